@@ -1,0 +1,6 @@
+namespace MILAVEX.CaseDesigner.Core.AppUpdater;
+
+public class AppUpdaterConfiguration
+{
+    public string Branch { get; set; } = "stable";
+}

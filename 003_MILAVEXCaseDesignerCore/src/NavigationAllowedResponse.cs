@@ -1,0 +1,5 @@
+namespace MILAVEX.CaseDesigner.Core;
+/// <summary>
+/// Reply saying navigation may go ahead.
+/// </summary>
+public record NavigationAllowedResponse : ICanNavigateRequestResponse { }

@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace MILAVEX.CaseDesigner.Core.Toolbar.Controls;
+
+/// <summary>
+/// Interaction logic for MainToolBar.xaml
+/// </summary>
+public partial class MainToolBar : UserControl
+{
+	/// <summary>
+	/// InitializeComponent loads MainToolBar.xaml, which defines no content.
+	/// </summary>
+	public MainToolBar()
+	{
+		InitializeComponent();
+	}
+}

@@ -1,0 +1,10 @@
+namespace MILAVEX.CaseDesigner.Core.Units;
+
+/// <summary>
+/// Selects which abbreviation an IUnit shows.
+/// </summary>
+public enum UnitSystem
+{
+    Metric,
+    Imperial
+}

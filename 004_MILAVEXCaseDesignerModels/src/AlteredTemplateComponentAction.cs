@@ -1,0 +1,11 @@
+namespace MILAVEX.CaseDesigner.Models
+{
+    /// <summary>
+    /// Members have implicit values, Update 0 and Remove 1.
+    /// </summary>
+    public enum AlteredTemplateComponentAction
+    {
+        Update,
+        Remove
+    }
+}

@@ -1,0 +1,11 @@
+namespace MILAVEX.CaseDesigner.Models;
+
+/// <summary>
+/// Picks how a component's quantity is counted: single items, cut lengths or surface area.
+/// </summary>
+public enum ComponentCalculationUnit
+{
+    Item = 0, //Used for parts that are just a single unit
+    Lenght,//Used for parts like Extrusions that are cut pieces. We'll need length and angles.
+    Surface
+}

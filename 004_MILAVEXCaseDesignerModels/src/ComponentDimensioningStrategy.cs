@@ -1,0 +1,11 @@
+namespace MILAVEX.CaseDesigner.Models;
+
+/// <summary>
+/// Values start at one, so a default of zero matches no member.
+/// </summary>
+public enum ComponentDimensioningStrategy
+{
+    Boundary = 1,
+    Cutout = 2,
+    Center = 3
+}

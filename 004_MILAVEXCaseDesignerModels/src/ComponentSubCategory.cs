@@ -1,0 +1,61 @@
+namespace MILAVEX.CaseDesigner.Models;
+
+/// <summary>
+/// Members are numbered implicitly from Undefined at zero onward. Inserting or reordering a member
+/// shifts every value after it, which changes what any stored number means. Add new subtypes only
+/// at the end.
+/// </summary>
+public enum ComponentSubCategory
+{
+    Undefined = 0,
+    HandleRecessed,
+    HandleSurface,
+    LatchRecessed,
+    LatchSurface,
+    Corner,
+    CornerStackable,
+    Hinge,
+    LidstaySurface,
+    LidstayRecessed,
+    EdgeExtrusion,
+    AngleExtrusion,
+    RackExtrusion,
+    HardFoam,
+    EggFoam,
+    Brace,
+    SurfaceCastor,
+    RackMountingBlock,
+    Dish,
+    Feet,
+    Vent,
+    CornerCastor,
+    EdgeCastor,
+    CastorBoard,
+    CastorBoardStripe,
+    CastorMountingPlate,
+    CastorPlaceHolder,
+    BirchHpl,
+    BirchPvc,
+    Rivets,
+    HybridEdgeExtrusion,
+    LidBaseExtrusion,
+    DoubleAngleExtrusion,
+    L_Brace,
+    OverLatch,
+    CornerHandle,
+    SurfacePullOutHandle,
+    RecessedPullOutHandle,
+    Carpet,
+    Ncase1Extrusion,
+    Ncase1Corner,
+    Ncase2Extrusion,
+    Ncase2Corner,
+    HingedBrace,
+    PianoHinge,
+    BracedCorner,
+    ExtrusionedBrace,
+    CornerLatch,
+    SlamLidExtrusion,
+    SlamLidBrace,
+    SlamLatch
+}

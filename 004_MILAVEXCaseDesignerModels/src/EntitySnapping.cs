@@ -1,0 +1,9 @@
+using Eyeshot.Geometry;
+
+namespace MILAVEX.CaseDesigner.Models
+{
+  /// <summary>
+  /// Names an entity and the axis it snaps along.
+  /// </summary>
+  public readonly record struct EntitySnapping(string EntityName, Axis Axis );
+}

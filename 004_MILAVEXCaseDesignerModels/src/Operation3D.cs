@@ -1,0 +1,16 @@
+namespace MILAVEX.CaseDesigner.Models;
+
+/// <summary>
+/// None is zero; the other operations take implicit values in the order listed.
+/// </summary>
+public enum Operation3D
+{
+    None = 0,
+    Scale_X,
+    Scale_Y,
+    Scale_XY,
+    Scale_3Point,
+    Scale_9Point,
+    Trimm_X,
+    Trimm_XY,
+}

@@ -1,0 +1,10 @@
+namespace MILAVEX.CaseDesigner.Models;
+
+/// <summary>
+/// Inside is zero, so a default ParentFace means Inside.
+/// </summary>
+public enum ParentFace
+{
+    Inside = 0,
+    Outside
+}

@@ -1,0 +1,7 @@
+namespace MILAVEX.CaseDesigner.Common.Data.DesignTimeContextFactoryBase;
+
+public enum DatabaseType
+{
+    MicrosoftSQLServer = 0,
+    SqLite = 1
+}

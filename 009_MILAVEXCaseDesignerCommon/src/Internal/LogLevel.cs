@@ -1,0 +1,13 @@
+namespace MILAVEX.CaseDesigner.Common.Internal
+{
+    enum LogLevel
+    {
+        /// <summary>
+        /// A lower value means more severe: Error is 0, Debug is 3.
+        /// </summary>
+        Error = 0,
+        Warning = 1,
+        Info = 2,
+        Debug = 3
+    }
+}

@@ -1,0 +1,16 @@
+namespace MILAVEX.CaseDesigner.Common.Licensing
+{
+    public enum LicenseActionType
+    {
+        /// <summary>
+        /// Members after None count up from 1 in declared order, so append new ones at the end.
+        /// </summary>
+        None = 0,
+        ActivationStarted,
+        ActivationFailed,
+        ActivationSucceeded,
+        ValidationSucceeded,
+        ValidationFailed,
+        ActivationRevoked
+    }
+}
