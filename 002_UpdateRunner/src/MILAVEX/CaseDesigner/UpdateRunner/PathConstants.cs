@@ -5,17 +5,17 @@ namespace MILAVEX.CaseDesigner.UpdateRunner;
 
 public static class PathConstants
 {
-    private const string WelreDex = "WelreDex";
+    private const string MilavexTelbetec = nameof(MilavexTelbetec);
     private const string CaseDesigner = "CaseDesigner";
 
     public static string UserDataPath { get; } = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-        WelreDex,
+        MilavexTelbetec,
         CaseDesigner);
 
     public static string SharedUserDataPath { get; } = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-        WelreDex,
+        MilavexTelbetec,
         CaseDesigner);
 
     public static string UserDocumentPath { get; } = Path.Combine(
@@ -30,7 +30,7 @@ public static class PathConstants
         Path.GetDirectoryName(Environment.ProcessPath) 
         ?? throw new InvalidOperationException("Could not obtain the location of the current application");
 
-    public static string ApplicationRegistryKey { get; } = $@"SOFTWARE\{WelreDex}\{CaseDesigner}";
+    public static string ApplicationRegistryKey { get; } = $@"SOFTWARE\{MilavexTelbetec}\{CaseDesigner}";
 
     /// <summary>
     /// Settable, unlike the other paths; AppContext.BaseDirectory normally ends with a directory
