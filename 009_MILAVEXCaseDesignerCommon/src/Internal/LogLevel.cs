@@ -8,6 +8,8 @@ namespace MILAVEX.CaseDesigner.Common.Internal
         Error = 0,
         Warning = 1,
         Info = 2,
-        Debug = 3
+        Debug = 3,
+        Trace = 4,
+        Information = Info
     }
 }

@@ -11,6 +11,17 @@ namespace MILAVEX.CaseDesigner.Common.Licensing
         ActivationSucceeded,
         ValidationSucceeded,
         ValidationFailed,
-        ActivationRevoked
+        ActivationRevoked,
+        // Names the app's handlers use for the reasons above; the last two are raised nowhere.
+        Activate = ActivationStarted,
+        ActivationSuccessful = ActivationSucceeded,
+        NewLicense = ActivationSucceeded,
+        ValidationPassed = ValidationSucceeded,
+        ValidationSuccessful = ValidationSucceeded,
+        Failed = ValidationFailed,
+        Revoke = ActivationRevoked,
+        RevocationFailed = ActivationRevoked,
+        ValidationException,
+        ValidatedOffline
     }
 }

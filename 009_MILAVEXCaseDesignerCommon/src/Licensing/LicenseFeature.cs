@@ -7,6 +7,7 @@ namespace MILAVEX.CaseDesigner.Common.Licensing
         /// <summary>
         /// The numbers are not contiguous; keep existing values when adding features.
         /// </summary>
-        Test = 21
+        Test = 21,
+        IsAdmin = Admin
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Xml;
-using Microsoft.IdentityModel.Tokens;
 using MILAVEX.CaseDesigner.Common.Internal;
 using MILAVEX.CaseDesigner.Common.Licensing.Services;
 using QlmLicenseLib;
@@ -194,7 +193,7 @@ namespace MILAVEX.CaseDesigner.Common.Licensing
                 return LicenseKeyResult.WithError(info);
             }
             // Without both a computer ID and a computer key there is no activation to release.
-            if (CollectionUtilities.IsNullOrEmpty(info.ComputerID) || CollectionUtilities.IsNullOrEmpty(info.ComputerKey))
+            if (string.IsNullOrEmpty(info.ComputerID) || string.IsNullOrEmpty(info.ComputerKey))
             {
                 return LicenseKeyResult.WithError($"ActivationKey key '{activationKey}' is not activated");
             }
@@ -314,7 +313,7 @@ namespace MILAVEX.CaseDesigner.Common.Licensing
             // Quotes are doubled for the same reason as in the receipt filter; only the first
             // matching customer is returned.
             IQlmCustomerInfo[] infos = _qlmLicense.GetCustomersInfoEx("", "email", "=", $"'{emailAddress?.Replace("'", "''")}'");
-            if (!CollectionUtilities.IsNullOrEmpty(infos))
+            if (infos is { Length: > 0 })
             {
                 return CustomerDataResult.WithSuccess(infos[0]);
             }

@@ -9,6 +9,10 @@ namespace MILAVEX.CaseDesigner.Common.Licensing
         Unlicensed = 1,
         Trial = 2,
         Subscription = 3,
-        Permanent = 4
+        Permanent = 4,
+        // Names the app uses for the models above.
+        None = Unknown,
+        Offline = Unlicensed,
+        Perpetual = Permanent
     }
 }

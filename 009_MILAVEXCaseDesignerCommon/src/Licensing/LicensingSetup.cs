@@ -17,12 +17,12 @@ public static class LicensingSetup
     /// <summary>
     /// Registers licensing services. Uses the mocked licensing service when the settings request it.
     /// </summary>
-    public static IContainerRegistry UseLicensing( this IContainerRegistry registry, string licenseServiceUrl, Action<LicenseServerSettings> licensingOptions )
+    public static IContainerRegistry UseLicensing( this IContainerRegistry registry, string wsdlUrl, Action<LicenseServerSettings> licensingOptions )
     {
         // The URL is set before the callback runs, so the callback can still replace it.
         LicenseServerSettings lss = new()
         {
-            WebServiceUrl = licenseServiceUrl
+            WebServiceUrl = wsdlUrl
         };
 
         // This must run before the mock check below, because the callback is where

@@ -7,6 +7,9 @@ namespace MILAVEX.CaseDesigner.Common.Licensing
         /// </summary>
         None = 0,
         Monthly = 1,
-        Annually = 2
+        Annually = 2,
+        Unspecified = None,
+        OneMonth = Monthly,
+        ThreeMonths = 3
     }
 }

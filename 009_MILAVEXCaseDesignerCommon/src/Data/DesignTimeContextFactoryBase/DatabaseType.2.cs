@@ -6,5 +6,5 @@ namespace MILAVEX.CaseDesigner.Common.Data.DesignTimeContextFactoryBase;
 public enum DatabaseType
 {
     SqlServer,
-    SqLite
+    Sqlite
 }

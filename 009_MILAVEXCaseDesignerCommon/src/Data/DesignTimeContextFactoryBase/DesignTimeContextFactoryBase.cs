@@ -5,7 +5,6 @@ using System.Linq;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Design;
 using Microsoft.Extensions.Configuration;
-using Microsoft.IdentityModel.Tokens;
 using System.IO;
 
 namespace MILAVEX.CaseDesigner.Common.Data.DesignTimeContextFactoryBase;
@@ -33,7 +32,7 @@ public abstract class DesignTimeContextFactoryBase<TContext> : IDesignTimeDbCont
         {
             _dataProjectFolder = Environment.GetEnvironmentVariable("DataProjectFolder");
 
-            if (_dataProjectFolder.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(_dataProjectFolder))
             {
                 DisplayMessage("To run migrations the easy way, use the Migrate.bat helper script from the <SolutionRoot>\\BuildTools folder", MessageType.Warn);
                 var s = Environment.CurrentDirectory;
@@ -62,13 +61,13 @@ public abstract class DesignTimeContextFactoryBase<TContext> : IDesignTimeDbCont
                 //Create the context with the specified provider
                 var options = CreateDbContextOptions(provider);
                 var result = CreateDbContext(options);
-                DisplayMessage($"Using provider: {provider.DatabaseType} - {provider.Name}", MessageType.Ok);
+                DisplayMessage($"Using provider: {provider.Type} - {provider.Name}", MessageType.Ok);
 
                 return result;
             }
             catch (KeyNotFoundException)
             {
-                if (!provider.Optional)
+                if (!provider.IsDevelopmentName)
                 {
                     throw;
                 }
@@ -129,17 +128,17 @@ public abstract class DesignTimeContextFactoryBase<TContext> : IDesignTimeDbCont
         try
         {
             var connectionString = GetConnectionString(provider.Name);
-            if (connectionString.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(connectionString))
             {
                 throw new KeyNotFoundException("Could not find connection string in configuration file.");
             }
 
-            switch (provider.DatabaseType)
+            switch (provider.Type)
             {
-                case DatabaseType.MicrosoftSQLServer:
+                case DatabaseType.SqlServer:
                     _ = optionsBuilder.UseSqlServer(connectionString, x => x.MigrationsAssembly(provider.MigrationsAssemblyName));
                     break;
-                case DatabaseType.SqLite:
+                case DatabaseType.Sqlite:
                     connectionString = connectionString.Replace("{ProjectDir}", _dataProjectFolder, StringComparison.OrdinalIgnoreCase);
                     _ = optionsBuilder.UseSqlite(connectionString, x => x.MigrationsAssembly(provider.MigrationsAssemblyName));
                     break;
@@ -174,7 +173,7 @@ public abstract class DesignTimeContextFactoryBase<TContext> : IDesignTimeDbCont
 
     private static Dictionary<string, string> ParseRequiredArguments(string[] args)
     {
-        if (args.IsNullOrEmpty())
+        if (args is not { Length: > 0 })
         {
             throw new ArgumentNullException(nameof(args), "Update-Database command expects an argument that indicates what provider to use. E.G. '-Args provider=<providerName>' ");
         }

@@ -3,4 +3,4 @@ using System.Runtime.CompilerServices;
 namespace MILAVEX.CaseDesigner.Common.Data.DesignTimeContextFactoryBase;
 
 // ReSharper disable once InconsistentNaming
-public record ProviderOptions( string Name, string MigrationsAssemblyName, DatabaseType DatabaseType, bool Optional = false);
+public record ProviderOptions( string Name, string MigrationsAssemblyName, DatabaseType Type, bool IsDevelopmentName = false);
