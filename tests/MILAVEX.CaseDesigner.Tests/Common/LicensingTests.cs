@@ -8,7 +8,7 @@ public class LicensingTests
     // Registered the way the app's RegisterTypes does it, with an empty licence folder and no mock.
     private static (ILicensingService Service, List<LicenseActionEventArgs> Events) CreateService()
     {
-        var container = new PrismContainer();
+        var container = new Prism.DryIoc.DryIocContainerExtension();
         container.UseLicensing(wsdlUrl: "http://127.0.0.1:9/qlmservice.asmx", options =>
         {
             options.LicenseFilePath = Directory.CreateTempSubdirectory().FullName;
