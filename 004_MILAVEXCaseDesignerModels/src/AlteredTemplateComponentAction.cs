@@ -6,6 +6,11 @@ namespace MILAVEX.CaseDesigner.Models
     public enum AlteredTemplateComponentAction
     {
         Update,
-        Remove
+        Remove,
+        Create,
+        UserAdd,
+        // Names callers use for the actions above.
+        Exchanged = Update,
+        Removed = Remove
     }
 }

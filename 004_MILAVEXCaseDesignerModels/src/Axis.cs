@@ -8,5 +8,7 @@ public enum Axis
     Undefined = 0,
     X,
     Y,
-    Z
+    Z,
+    None = Undefined,
+    YAxis = Y
 }

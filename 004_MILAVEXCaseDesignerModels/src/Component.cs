@@ -1,6 +1,3 @@
-using CaseDesigner.Components.Models.BasicComponents;
-using CaseDesigner.Enums;
-using CaseDesigner.Machining;
 using devDept.Eyeshot.Entities;
 using Newtonsoft.Json;
 using Prism.Commands;

@@ -7,5 +7,9 @@ public enum ComponentCalculationUnit
 {
     Item = 0, //Used for parts that are just a single unit
     Lenght,//Used for parts like Extrusions that are cut pieces. We'll need length and angles.
-    Surface
+    Surface,
+    // Names callers use for the units above.
+    None = Item,
+    Length = Lenght,
+    Area = Surface
 }

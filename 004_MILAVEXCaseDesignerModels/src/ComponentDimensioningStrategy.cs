@@ -7,5 +7,6 @@ public enum ComponentDimensioningStrategy
 {
     Boundary = 1,
     Cutout = 2,
-    Center = 3
+    Center = 3,
+    ExtrusionApertures = 4
 }

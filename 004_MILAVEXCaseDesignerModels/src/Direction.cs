@@ -11,5 +11,6 @@ public enum Direction
     [Description("+")] Up,
     [Description("-")] Down,
     Left,
-    Right
+    Right,
+    Positive = Up
 }

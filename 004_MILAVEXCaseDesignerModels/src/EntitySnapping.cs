@@ -1,5 +1,3 @@
-using Eyeshot.Geometry;
-
 namespace MILAVEX.CaseDesigner.Models
 {
   /// <summary>

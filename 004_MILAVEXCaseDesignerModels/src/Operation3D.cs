@@ -13,4 +13,6 @@ public enum Operation3D
     Scale_9Point,
     Trimm_X,
     Trimm_XY,
+    CreateLinear,
+    CreatePanel,
 }

@@ -6,5 +6,6 @@ namespace MILAVEX.CaseDesigner.Models;
 public enum ParentFace
 {
     Inside = 0,
-    Outside
+    Outside,
+    Top
 }

@@ -10,5 +10,6 @@ public enum SalesRegion
     CDRETAILUK,
     CDRETAILEU,
     CDRETAILCA,
-    CDRETAILAU
+    CDRETAILAU,
+    Undefined = None
 }

@@ -1,4 +1,3 @@
-using Eyeshot.Geometry;
 using Newtonsoft.Json;
 
 namespace MILAVEX.CaseDesigner.Models

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using Newtonsoft.Json;
-using MILAVEX.CaseDesigner.Models.EntityConfigurations;
 
 namespace MILAVEX.CaseDesigner.Models
 {

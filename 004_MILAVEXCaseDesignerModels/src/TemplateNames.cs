@@ -14,5 +14,13 @@ public enum  TemplateNames
     Double_FT = 11,
     Triple_TFB = 12,
     Triple_FBT = 13,
-    Triple_FTB = 14
+    Triple_FTB = 14,
+    // Templates the 2.0.53 migration names; their ids are not known here and follow on.
+    Slanted,
+    OfficeTablet,
+    InstrumentCaseWheels,
+    InstrumentCaseHandleWithWheels,
+    SingleWheelBaseBoxPlain,
+    SingleWheelBaseBoxHandle,
+    InstrumentCaseSlanted
 }
