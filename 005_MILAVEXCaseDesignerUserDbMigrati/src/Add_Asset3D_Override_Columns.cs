@@ -98,7 +98,7 @@ namespace MILAVEX.CaseDesigner.UserDbMigrations
                         .HasMaxLength(50)
                         .HasColumnType("TEXT");
 
-                    b.Property<long?>(nameof(ComponentPrice.LastModifiedStamp))
+                    b.Property<long?>("LastModifiedStamp")
                         .HasColumnType("INTEGER");
 
                     b.Property<double>("Price")
@@ -146,7 +146,7 @@ namespace MILAVEX.CaseDesigner.UserDbMigrations
                     b.Property<string>("Toolshapes")
                         .HasColumnType("TEXT");
 
-                    b.Property<double?>(nameof(ComponentPropertyOverrides.WastePercentage))
+                    b.Property<double?>("WastePercentage")
                         .HasColumnType("REAL");
 
                     b.HasKey("Id");

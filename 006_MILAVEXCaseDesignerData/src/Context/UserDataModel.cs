@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using MILAVEX.CaseDesigner.Common.Attributes;
 using MILAVEX.CaseDesigner.Data.Entities;
 
 namespace MILAVEX.CaseDesigner.Data.Context

@@ -22,10 +22,11 @@ public class CaseDesignerModelDesignTimeFactory : DesignTimeContextFactoryBase<C
     {
         // The SQL Server company database keeps its own migrations, separate from the SQLite ones.
         providers.Add(new ProviderOptions(Name: "companyDb", MigrationsAssemblyName: "MILAVEX.CaseDesigner.CompanyDbMigrations", Type: DatabaseType.SqlServer, IsDevelopmentName: false));
-        providers.Add(new ProviderOptions(Name: "localDb", MigrationsAssemblyName: "MILAVEX.CaseDesigner.LocalDbMigrations", Type: DatabaseType.Sqlite, IsDevelopmentName: false));
-        // Shares the local migrations assembly with localDb, so both SQLite targets always get the
-        // same schema history.
-        providers.Add(new ProviderOptions(Name: "devLocalDb", MigrationsAssemblyName: "MILAVEX.CaseDesigner.LocalDbMigrations", Type: DatabaseType.Sqlite, IsDevelopmentName: true));
+        providers.Add(new ProviderOptions(Name: "localDb", MigrationsAssemblyName: "MILAVEX.CaseDesigner.Data", Type: DatabaseType.Sqlite, IsDevelopmentName: false));
+        // The local migrations live in this assembly, where the run-time local options (no migrations
+        // assembly named) look for them; devLocalDb shares them, so both SQLite targets always get
+        // the same schema history.
+        providers.Add(new ProviderOptions(Name: "devLocalDb", MigrationsAssemblyName: "MILAVEX.CaseDesigner.Data", Type: DatabaseType.Sqlite, IsDevelopmentName: true));
     }
 
     #endregion
