@@ -82,3 +82,10 @@ public sealed class BaseTypeRequiredAttribute : Attribute
 [AttributeUsage(AttributeTargets.Method)]
 public sealed class PureAttribute : Attribute
 { }
+
+/// <summary>
+/// Indicates that the value of the marked element can never be null.
+/// </summary>
+[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Method)]
+public sealed class NotNullAttribute : Attribute
+{ }

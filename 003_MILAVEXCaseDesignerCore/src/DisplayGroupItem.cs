@@ -1,4 +1,5 @@
 using MILAVEX.CaseDesigner.Common;
+using Prism.Mvvm;
 
 namespace MILAVEX.CaseDesigner.Core;
 

@@ -232,7 +232,7 @@ internal class DocumentWrapper : Document
         }
     }
 
-    internal void RemoveAlteredTemplateComponentsByParameterAndDisplayContext(string displayContext, string[] parameterNames)
+    internal void RemoveAlteredTemplateComponentsByParameterAndDisplayContext(string displayContext, params string[] parameterNames)
     {
         // search for displayInfoIds to remove
         foreach (string componentUniqueReference in GetComponentUniqueReferencesByParameters(parameterNames))
@@ -241,7 +241,7 @@ internal class DocumentWrapper : Document
         }
     }
 
-    internal List<string> GetComponentUniqueReferencesByParameters(string[] parameterNames)
+    internal List<string> GetComponentUniqueReferencesByParameters(params string[] parameterNames)
     {
         if (Template == null)
         {

@@ -5,7 +5,7 @@ using DynamicExpresso.Exceptions;
 using DynamicExpresso.Reflection;
 using MILAVEX.CaseDesigner.Core.DataServices;
 using MILAVEX.CaseDesigner.Core.Settings;
-using static MILAVEX.CaseDesigner.Common.Utilities.ParseTextHelper;
+using static MILAVEX.CaseDesigner.Core.ParseTextHelper;
 using MILAVEX.CaseDesigner.Models;
 using DynamicExpresso;
 
@@ -262,7 +262,7 @@ namespace MILAVEX.CaseDesigner.Core
                     var settingLookUp = ParseBracketPairs(resolvedResult).FirstOrDefault(x => x.Content.StartsWith("[:Settings[")).Content;
                     // the property name is the text after "[:Settings[" up to the first dot, with
                     // trailing brackets removed
-                    var propertyName = settingLookUp.ParseBracketPairs().First(x => x.Depth == 0).Content.Split(".").First().Replace("[:Settings[", "").TrimEnd(']');
+                    var propertyName = ParseBracketPairs(settingLookUp).First(x => x.Depth == 0).Content.Split(".").First().Replace("[:Settings[", "").TrimEnd(']');
                     
                     if (propertyName.IsNotUsable())
                     {
@@ -312,7 +312,7 @@ namespace MILAVEX.CaseDesigner.Core
                 {
                     var componentLookUp = ParseBracketPairs(resolvedResult).FirstOrDefault(x => x.Content.StartsWith("[:Components[")).Content;
 
-                    var componentId = componentLookUp.ParseBracketPairs().First(x => x.Depth == 0).Content.Split(".").First().Replace("[:Components[", "").TrimEnd(']');
+                    var componentId = ParseBracketPairs(componentLookUp).First(x => x.Depth == 0).Content.Split(".").First().Replace("[:Components[", "").TrimEnd(']');
 
                     if (componentId.IsNotUsable() || !ValidateIdentifiers(componentId))
                     {

@@ -34,7 +34,7 @@ public interface INavigationService
     /// <param name="reactToDocumentAvailability">the contents of the button component depend on the availability of the active document</param>
     /// <param name="iconName">IconName from <see cref="Models.ColoredIconType"/> to use for this navigation item</param>
     /// <param name="parameters">Navigation parameters (optional)</param>
-    NavigationItem AddNavigationItem(StringId id, string toolPaletteViewName, string contentViewName, bool createMainToolbarButton = true, bool reactToDocumentAvailability = false, string? iconName = null, params (string, string)[] parameters);
+    NavigationItem AddNavigationItem(StringId id, string toolPaletteViewName, string contentViewName, bool createMainToolbarButton = true, bool reactToDocumentAvailability = false, string? iconName = null, params (string Key, string Value)[] parameters);
 
     /// <summary>
     /// Overload with an explicit button caption and no navigation parameters; the two optional

@@ -16,17 +16,17 @@ public interface IPickStateService
     /// <summary>
     /// Gets the current state.
     /// </summary>
-    PickStateContext? CurrentState { get; }
+    PickStateContext CurrentState { get; }
 
     /// <summary>
     /// Gets the previous state.
     /// </summary>
-    PickStateContext? PreviousState { get; }
+    PickStateContext PreviousState { get; }
         
     /// <summary>
     /// Screen-side details of the active pick; null when no pick is in progress.
     /// </summary>
-    public PickStateScreenContext? CurrentScreenContext { get; }
+    public PickStateScreenContext CurrentScreenContext { get; }
     /// <summary>
     /// Enters the pick state.
     /// </summary>

@@ -35,5 +35,5 @@ public interface ITimingLoggerEntry
     /// <summary>
     /// Returns an elapsed timespan and the elapsed count
     /// </summary>
-    (TimeSpan elapsedTime, int elapsedCount) GetElapsed();
+    (TimeSpan elapsed, int logCount) GetElapsed();
 }

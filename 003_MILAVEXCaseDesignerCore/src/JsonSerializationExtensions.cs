@@ -333,7 +333,7 @@ public static class JsonSerializationExtensions
     /// <summary>
     /// Converts a string to a size object.
     /// </summary>
-    public static Size? ToSize(this string source)
+    public static Size ToSize(this string source)
     {
         // Null text gives a default Size instead of null.
         return Deserialize<Size>(source);

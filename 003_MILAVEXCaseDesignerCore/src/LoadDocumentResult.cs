@@ -13,5 +13,7 @@ public enum LoadDocumentResult
     InvalidFile,
     DocumentAlreadyOpen,
     Cancelled,
-    Failed
+    Failed,
+    SanitizeError,
+    BackupRestored
 }

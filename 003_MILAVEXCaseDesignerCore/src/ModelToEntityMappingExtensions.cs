@@ -35,12 +35,12 @@ internal static class ModelToEntityMappingExtensions
         }
     }
 
-    internal static TemplateOverride? ToTemplateOverrideEntity(this ICaseDesignerFile caseDesignerFile)
+    internal static Entities.TemplateOverride? ToTemplateOverrideEntity(this ICaseDesignerFile caseDesignerFile)
     {
         if (caseDesignerFile != null)
         {
             // The whole file is stored as one JSON document, keyed by its document's template id.
-            return new TemplateOverride()
+            return new Entities.TemplateOverride()
             {
                 TemplateId = caseDesignerFile.Document.TemplateId,
                 Document = caseDesignerFile.ToJsonString(),

@@ -45,7 +45,7 @@ namespace MILAVEX.CaseDesigner.Core
         /// Calls accumulate into one affected set; a later SetParameterValue for the same name
         /// replaces the earlier entry through AddOrUpdate.
         /// </summary>
-        public async Task<EvaluatedParametersResult> Evaluate(ITemplateParameters evaluatedParameters)
+        public async Task<EvaluatedParametersResult> Evaluate(ITemplateParameters? evaluatedParameters = null)
         {
             // If no parameters were set (no calls to SetParameterValue), evaluate all parameters
             if (_affectedUnevaluatedParameters.Count == 0)

@@ -16,5 +16,8 @@ public enum PickStateAction
     /// <summary>
     /// The move
     /// </summary>
-    Move
+    Move,
+    Add,
+    Brace,
+    InsertComponent
 }

@@ -11,6 +11,7 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using Prism.Regions;
 using MILAVEX.CaseDesigner.Common.Licensing;
+using ValidationResult = System.ComponentModel.DataAnnotations.ValidationResult;
 
 namespace MILAVEX.CaseDesigner.Core;
 

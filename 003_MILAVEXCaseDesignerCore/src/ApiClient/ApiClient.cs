@@ -3,7 +3,6 @@ using Microsoft.Extensions.Options;
 using Newtonsoft.Json.Linq;
 using MILAVEX.CaseDesigner.Api.Contracts.Request;
 using MILAVEX.CaseDesigner.Api.Contracts.Response;
-using MILAVEX.CaseDesigner.Common.CommonData;
 using MILAVEX.CaseDesigner.Models;
 using Prism.Ioc;
 using Prism.Logging;

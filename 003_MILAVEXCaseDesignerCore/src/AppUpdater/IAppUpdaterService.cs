@@ -47,7 +47,18 @@ public enum UpdateState
     /// <summary>
     /// The status up to date.
     /// </summary>
-    UpToDate
+    UpToDate,
+
+    /// <summary>
+    /// The names the update button's view model uses; the failed check has no state of its own above.
+    /// </summary>
+    Unavailable = None,
+    CheckingForUpdate = Checking,
+    Started = Checked,
+    Updating = Downloading,
+    UpdateDownloaded = Downloaded,
+    IdleAndEverythingIsUpToDate = UpToDate,
+    UpdateFailedToCheck
 }
 
 /// <summary>

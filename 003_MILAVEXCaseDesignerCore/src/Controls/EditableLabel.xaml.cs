@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using static MILAVEX.CaseDesigner.Core.Controls.EditLabelActionEventArgs;
+using static MILAVEX.CaseDesigner.Core.EditLabelActionEventArgs;
 
 namespace MILAVEX.CaseDesigner.Core.Controls
 {

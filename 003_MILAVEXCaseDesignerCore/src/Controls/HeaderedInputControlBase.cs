@@ -401,7 +401,7 @@ namespace MILAVEX.CaseDesigner.Core.Controls
 
 		private static void UnitSystemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			if (d is not HeaderedInputControlBase control || e.NewValue == e.OldValue || e.NewValue is not UnitSystem) return;
+			if (d is not HeaderedInputControlBase control || e.NewValue == e.OldValue || e.NewValue is not Units.UnitSystem) return;
 			// Unit is dereferenced without a null check, so changing the unit system while Unit is
 			// null reaches GetAbbreviation on null.
 			control.Suffix = control.Unit.GetAbbreviation(control.UnitSystem) ?? string.Empty;

@@ -1,4 +1,3 @@
-using MILAVEX.CaseDesigner.Core.Extensions;
 using Microsoft.EntityFrameworkCore;
 using MILAVEX.CaseDesigner.Models;
 using MILAVEX.CaseDesigner.Data.Context;

@@ -73,7 +73,7 @@ internal class ComponentDataService : ComponentDataServiceBase, IComponentDataSe
         return result;
     }
 
-    public async Task<List<Models.Component>> GetByCategoriesAsync(IList<ComponentCategory> categories, IList<ComponentSubCategory> subCategories, Boolean applyShowInListFilter = true)
+    public async Task<List<Models.Component>> GetByCategoriesAsync(IList<ComponentCategory> categories, IList<ComponentSubCategory>? subCategories = null, Boolean applyShowInListFilter = true)
     {
         if (categories.IsNotUsable() && subCategories.IsNotUsable())
         {

@@ -26,7 +26,7 @@ public interface IComponentDataService
     /// </summary>
     /// <param name="categories">A list of categories</param>
     /// <param name="subCategories">A list of sub-categories</param>
-    Task<List<Component>> GetByCategoriesAsync(IList<ComponentCategory> categories, IList<ComponentSubCategory> subCategories, bool applyShowInListFilter = true);
+    Task<List<Component>> GetByCategoriesAsync(IList<ComponentCategory> categories, IList<ComponentSubCategory>? subCategories = null, bool applyShowInListFilter = true);
 
     /// <summary>
     /// Gets a list of component that were are part of a list of supplied categories as well as a list of specific components

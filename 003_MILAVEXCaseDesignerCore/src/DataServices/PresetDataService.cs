@@ -1,5 +1,4 @@
 using Microsoft.EntityFrameworkCore;
-using MILAVEX.CaseDesigner.Common.Logging;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Models;
 

@@ -1,5 +1,4 @@
 using AutoMapper;
-using MILAVEX.CaseDesigner.Common.Extensions;
 using MILAVEX.CaseDesigner.Api.Contracts.Response;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Data.Entities;

@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Data.Entities;
-using MILAVEX.CaseDesigner.Data.Static;
 using MILAVEX.CaseDesigner.Models;
 using Template = MILAVEX.CaseDesigner.Models.Template;
 

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using MILAVEX.CaseDesigner.Common.FileIO;
-using MILAVEX.CaseDesigner.Common.Threading;
 using MILAVEX.CaseDesigner.Core.DataServices;
 using MILAVEX.CaseDesigner.Models;
 using Ganss.Excel;

@@ -1,7 +1,6 @@
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using MILAVEX.CaseDesigner.Core.ApiClient;
-using MILAVEX.CaseDesigner.Core.Interfaces;
 using Prism.Logging;
 using MILAVEX.CaseDesigner.Data.Context;
 

@@ -61,5 +61,27 @@ public enum FileFilters
     /// </summary>
     [Description("Excel Files (*.xlsx)|*.xlsx")]
     [DefaultExtension("xlsx")]
-    ExcelFiles = 1 << 8
+    ExcelFiles = 1 << 8,
+    /// <summary>
+    /// Names the callers use for the filters above; each carries its filter's attributes, since
+    /// either name may be the one a value's ToString() gives.
+    /// </summary>
+    [Description("Step Files (*.stp, *.step)|*.stp;*.step")]
+    [DefaultExtension("stp")]
+    Step = StepFiles,
+    [Description("Dxf Files (*.dxf)|*.dxf")]
+    [DefaultExtension("dxf")]
+    DxF = DxfFiles,
+    [Description("Dxf Files (*.dxf)|*.dxf")]
+    [DefaultExtension("dxf")]
+    Dwg = DxfFiles,
+    [Description("Image Files (*.png, *.jpg, *.jpeg, *.bmp)|*.png;*.jpg;*.jpeg;*.bmp")]
+    [DefaultExtension("png")]
+    Image = ImageFiles,
+    [Description("Case Designer Data Transfer Files (*.cddt)|*.cddt")]
+    [DefaultExtension("cddt")]
+    Settings = DataTransferFiles,
+    [Description("Excel Files (*.xlsx)|*.xlsx")]
+    [DefaultExtension("xlsx")]
+    Excel = ExcelFiles
 }

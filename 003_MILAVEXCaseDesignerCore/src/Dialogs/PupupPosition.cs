@@ -10,6 +10,7 @@ public enum PupupPosition
     /// Placed at the mouse cursor.
     /// </summary>
     MouseCursor = 0,
+    MouseClick = MouseCursor,
 
     TopLeftWindow = 10,
     TopCenterWindow = 11,

@@ -10,7 +10,10 @@ public enum SnapType
     Parent,
     ComponentMirror,
     CenterViewOrientated,
-    ParentSnapping
+    ParentSnapping,
+    Center,
+    Edge,
+    Side
 }
 
 /// <summary>
@@ -44,7 +47,11 @@ public enum Orientation
 {
     Undefined,
     Horizontal,
-    Vertical
+    Vertical,
+    Horizonatal = Horizontal,
+    InZ,
+    Length,
+    Width
 }
 
 /// <summary>
@@ -54,5 +61,8 @@ public enum ValueLabelType
 {
     Undefined,
     Distance,
-    Dimension
+    Dimension,
+    Length,
+    ModelWidthHeight,
+    ZoneWidthHeight
 }

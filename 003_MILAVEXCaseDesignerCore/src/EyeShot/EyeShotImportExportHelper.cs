@@ -45,7 +45,7 @@ public static class EyeShotImportExportHelper
     /// <summary>
     /// Deep copies of blocks and entities, so the export steps never change the document on screen.
     /// </summary>
-    private static (BlockKeyedCollection, EntityList) GetClonedCollections(Document document)
+    private static (BlockKeyedCollection, EntityList) GetClonedCollections(DesignDocument document)
     {
         BlockKeyedCollection localBlocks =
             [..document.Blocks.Select(b => b.CloneWithEntityData())];
@@ -56,7 +56,7 @@ public static class EyeShotImportExportHelper
         return (localBlocks, localEntities);
     }
 
-    private static DesignDocument GetClonedDocument(this Document document)
+    private static DesignDocument GetClonedDocument(this DesignDocument document)
     {
         var (blocks, entities) = GetClonedCollections(document);
         var result = new DesignDocument { Units = linearUnitsType.Millimeters };
@@ -73,7 +73,7 @@ public static class EyeShotImportExportHelper
         return result;
     }
     
-    public static bool ExportToStepFile(this Document document, string filePath)
+    public static bool ExportToStepFile(this DesignDocument document, string filePath)
     {
         try
         {

@@ -416,7 +416,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
             if (rotationAngle.HasValue && vectorRotation.Angle == 90d)
             {
                 var v = vectorRotation;
-                v.Angle = rotationAngle.Value;
+                v = v with { Angle = rotationAngle.Value };
                 return v;
             }
 
@@ -441,7 +441,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
             // transformed.
             var result = (Vector3D?)originalVector?.Clone() ?? Vector3D.AxisY;
             // Only block references carry a transformation; for any other entity null is returned.
-            if (entity is not BlockReference)
+            if (entity is not BlockReference _)
                 return null;
 
             result.TransformBy((entity as BlockReference)!.Transformation);
@@ -924,7 +924,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
             // an empty id.
             var input = entities as Entity[] ?? entities!.ToArray();
 
-            return input.IsNullOrEmpty() ? [] : input.Where(x => x is { EntityData: CaseComponent }).Select(x => x.Id()).ToList();
+            return input.IsNullOrEmpty() ? [] : input.Where(x => x is { EntityData: CaseComponent _ }).Select(x => x.Id()).ToList();
         }
 
 
@@ -935,6 +935,24 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return input.IsNotUsable() ? new List<Entity>() : new List<Entity>(input.Select(e => e.CloneWithEntityData()));
         }
+
+        /// <summary>
+        ///     Clone of the entity with its EntityData cloned too: a component keeps its UniqueReference,
+        ///     other cloneable data is cloned and anything else is shared.
+        /// </summary>
+        public static T CloneWithEntityData<T>(this T entity) where T : Entity
+        {
+            var clone = (T)entity.Clone();
+            clone.EntityData = entity.EntityData switch
+            {
+                CaseComponent component => component.CloneWithReference(component.UniqueReference),
+                ICloneable cloneable => cloneable.Clone(),
+                var data => data
+            };
+            return clone;
+        }
+
+        public static T CloneWithEntityData<T>(this Entity entity) where T : Entity => (T)entity.CloneWithEntityData();
 
         public static BlockKeyedCollection CloneWithEntityData(this IEnumerable<Block>? input)
         {
@@ -1055,8 +1073,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
             {
                 // For block references the id is the component's UniqueReference, or null without
                 // component data; other entities fall back to string data or "".
-                return input is not BlockReference
-                    ? input?.EntityData is not CaseComponent ? input?.EntityData as string ?? "" : (input.EntityData as CaseComponent)!.UniqueReference
+                return input is not BlockReference _
+                    ? input?.EntityData is not CaseComponent _ ? input?.EntityData as string ?? "" : (input.EntityData as CaseComponent)!.UniqueReference
                     : (input.EntityData as CaseComponent)?.UniqueReference!;
             }
             catch (Exception e)

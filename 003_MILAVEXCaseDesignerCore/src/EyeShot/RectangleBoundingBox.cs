@@ -90,6 +90,7 @@ public class RectangleBoundingBox
     public bool DoOverlap(RectangleBoundingBox other) => other.Left < Right && other.Right > Left && other.Bottom < Top && other.Top > Bottom;
 }
 
+#if false // Second copy of MirrorType, left out of the build: the fuller one is in EyeShot/Enums.cs.
 /// <summary>
 /// Enum to define the mirror type
 /// </summary>
@@ -104,3 +105,4 @@ public enum MirrorType
     /// </summary>
     Vertical
 }
+#endif

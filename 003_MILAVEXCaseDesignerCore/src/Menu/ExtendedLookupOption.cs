@@ -1,4 +1,3 @@
-using MILAVEX.CaseDesigner.Common.Enums;
 using MILAVEX.CaseDesigner.Models;
 using Prism.Events;
 using Prism.Ioc;

@@ -109,5 +109,9 @@ public enum MenuItemType
     /// <summary>
     /// Height in rack units.
     /// </summary>
-    RackUnitHeightInput
+    RackUnitHeightInput,
+    LookupList,
+    SharedLookupList,
+    ComponentSearch,
+    UserComponentSearch
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using AsyncAwaitBestPractices;
+using MILAVEX.CaseDesigner.Core.Menu.Controls;
 using MILAVEX.CaseDesigner.Core.Settings;
 using MILAVEX.CaseDesigner.Core.Units;
 using MILAVEX.CaseDesigner.Models;
@@ -138,7 +139,7 @@ public abstract class InputViewModelBase<T> : ViewModelBase, IInputViewModelBase
         {
             if (MenuItem?.BindingName != null && _menuItem.EnableForceValueUpdate)
             {
-                _documentManager.SetParameterValueAsync(MenuItem.BindingName, Value, forceDocumentUpdate: true)
+                _documentManager.SetParameterValueAsync(MenuItem.BindingName, Value, force: true)
                            .SafeFireAndForget();
             }
         }

@@ -8,7 +8,6 @@ using DynamicExpresso;
 using MILAVEX.CaseDesigner.Data;
 using MILAVEX.CaseDesigner.Models;
 using Prism.Logging;
-using MILAVEX.CaseDesigner.Models.Enums;
 
 namespace MILAVEX.CaseDesigner.Core.Menu;
 

@@ -14,12 +14,15 @@ public class DefaultSettingPropsAttribute : Attribute
     /// <summary>
     /// With the single-argument constructor, AdminOnly defaults to false.
     /// </summary>
-    public DefaultSettingPropsAttribute(SettingScope settingScope, bool adminOnly) : this(settingScope)
+    public DefaultSettingPropsAttribute(SettingScope settingScope, bool adminOnly = false, bool saveOnSet = false) : this(settingScope)
     {
         AdminOnly = adminOnly;
+        SaveOnSet = saveOnSet;
     }
 
     public SettingScope SettingScope { get; }
 
     public bool AdminOnly { get; }
+
+    public bool SaveOnSet { get; }
 }

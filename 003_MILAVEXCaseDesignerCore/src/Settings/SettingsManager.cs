@@ -108,7 +108,7 @@ public class SettingsManager : BindableBase, ISettingsManager
 
         // The currency is applied only when the user currency actually changed since the last
         // save.
-        if (_changedSettingNames.ContainsKey(nameof(UserSettings.UserCurrency)))
+        if (_changedSettingNames.ContainsKey(nameof(Calculation.PriceCalculationSettings.UserCurrency)))
         {
             AppInitializer.SetApplicationCurrency();
         }

@@ -7,5 +7,8 @@ public enum RelativeUnitType
 {
     Single,
     Length,
-    Area
+    Area,
+    None = Single,
+    LengthBased = Length,
+    AreaBased = Area
 }

@@ -37,9 +37,9 @@ namespace MILAVEX.CaseDesigner.Core.Units
             if (unitSystem == UnitSystem.Metric) return size;
 
             var convertedSize = size;
-            convertedSize.X = UnitSets.Length.ToImperial(size.X);
-            convertedSize.Y = UnitSets.Length.ToImperial(size.Y);
-            convertedSize.Z = UnitSets.Length.ToImperial(size.Z);
+            convertedSize = convertedSize with { X = UnitSets.Length.ToImperial(size.X) };
+            convertedSize = convertedSize with { Y = UnitSets.Length.ToImperial(size.Y) };
+            convertedSize = convertedSize with { Z = UnitSets.Length.ToImperial(size.Z) };
             return convertedSize;
         }
 
@@ -79,9 +79,9 @@ namespace MILAVEX.CaseDesigner.Core.Units
             if (unitSystem == UnitSystem.Metric) return size;
 
             var convertedSize = size;
-            convertedSize.X = UnitSets.Length.ToMetric(size.X);
-            convertedSize.Y = UnitSets.Length.ToMetric(size.Y);
-            convertedSize.Z = UnitSets.Length.ToMetric(size.Z);
+            convertedSize = convertedSize with { X = UnitSets.Length.ToMetric(size.X) };
+            convertedSize = convertedSize with { Y = UnitSets.Length.ToMetric(size.Y) };
+            convertedSize = convertedSize with { Z = UnitSets.Length.ToMetric(size.Z) };
             return convertedSize;
         }
 

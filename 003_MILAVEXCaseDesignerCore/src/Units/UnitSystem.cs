@@ -6,5 +6,9 @@ namespace MILAVEX.CaseDesigner.Core.Units;
 public enum UnitSystem
 {
     Metric,
-    Imperial
+    Imperial,
+    SI = Metric,
+    English = Imperial,
+    Standard = Imperial,
+    US = Imperial
 }

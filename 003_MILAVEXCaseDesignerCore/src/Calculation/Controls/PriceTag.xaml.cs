@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using MILAVEX.CaseDesigner.Core.Units;
 
 namespace MILAVEX.CaseDesigner.Core.Calculation.Controls;
 

@@ -320,7 +320,7 @@ public static partial class CommonExtensions
     /// 725 becomes 5 and -30 becomes 330. Anything within 0.001 of 360, including 360 itself,
     /// becomes 0.
     /// </summary>
-    public static double NormalizeRotationAngle(double angle)
+    public static double NormalizeRotationAngle(this double angle)
     {
         while (angle > 360)
         {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using MILAVEX.CaseDesigner.Common.Builtin;
 
 namespace MILAVEX.CaseDesigner.Core.Menu.Controls;
 

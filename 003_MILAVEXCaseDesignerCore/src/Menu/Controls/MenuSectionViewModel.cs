@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
-using MILAVEX.CaseDesigner.Core.Menu.Items.Extensions;
 using MILAVEX.CaseDesigner.Core.Units;
+using Prism.Mvvm;
 
 namespace MILAVEX.CaseDesigner.Core.Menu.Controls;
 

@@ -1,5 +1,4 @@
 using System;
-using MILAVEX.CaseDesigner.Core.Exceptions;
 using MILAVEX.CaseDesigner.Core.Units;
 
 namespace MILAVEX.CaseDesigner.Core.Menu.Controls;

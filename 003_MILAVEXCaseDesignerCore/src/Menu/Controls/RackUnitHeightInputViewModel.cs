@@ -3,12 +3,9 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
-using MILAVEX.CaseDesigner.Core.Bindings;
-using MILAVEX.CaseDesigner.Core.Bindings.Combining;
-using MILAVEX.CaseDesigner.Core.Exceptions;
-using MILAVEX.CaseDesigner.Core.GlobalApplicationState;
 using MILAVEX.CaseDesigner.Core.Settings;
 using MILAVEX.CaseDesigner.Core.Units;
+using Prism.Ioc;
 
 namespace MILAVEX.CaseDesigner.Core.Menu.Controls;
 

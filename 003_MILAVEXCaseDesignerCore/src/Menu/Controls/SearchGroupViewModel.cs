@@ -5,6 +5,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Timers;
+using MILAVEX.CaseDesigner.Models;
+using Prism.Ioc;
 
 namespace MILAVEX.CaseDesigner.Core.Menu.Controls;
 

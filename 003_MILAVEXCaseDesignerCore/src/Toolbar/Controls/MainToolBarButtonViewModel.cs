@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
-using MILAVEX.CaseDesigner.Common.Extensions;
 using Prism.Commands;
 using Prism.Mvvm;
 

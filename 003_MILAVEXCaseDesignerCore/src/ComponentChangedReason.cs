@@ -1,0 +1,12 @@
+namespace MILAVEX.CaseDesigner.Core;
+
+/// <summary>
+/// Why a saved component changed.
+/// </summary>
+public enum ComponentChangedReason
+{
+    Edit,
+    Update,
+    Remove,
+    StateChanged
+}

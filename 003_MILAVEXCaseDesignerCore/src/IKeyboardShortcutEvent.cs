@@ -1,0 +1,6 @@
+namespace MILAVEX.CaseDesigner.Core;
+
+/// <summary>
+/// Marks the keyboard shortcut events.
+/// </summary>
+public interface IKeyboardShortcutEvent { }
