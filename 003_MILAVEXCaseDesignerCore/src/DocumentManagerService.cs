@@ -674,8 +674,9 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
 
         Documents.Remove(_activeDocumentWrapper);
 
-        _activeDocumentWrapper = null;
+        // Raised while the closed document is still set, so the event carries it.
         RaiseDocumentStateChanged(DocumentStateChangedReason.DocumentClosed);
+        _activeDocumentWrapper = null;
         return true;
     }
 

@@ -11,5 +11,8 @@ public enum ComponentCalculationUnit
     // Names callers use for the units above.
     None = Item,
     Length = Lenght,
-    Area = Surface
+    Area = Surface,
+    LinearMeter = Lenght,
+    EACH = Item,
+    SQUARE_FOOT = Surface,
 }

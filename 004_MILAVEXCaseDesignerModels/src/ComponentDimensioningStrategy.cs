@@ -8,5 +8,9 @@ public enum ComponentDimensioningStrategy
     Boundary = 1,
     Cutout = 2,
     Center = 3,
-    ExtrusionApertures = 4
+    ExtrusionApertures = 4,
+    // Names 014's callers use.
+    Nominal,
+    BoundingBox = Boundary,
+    Actual = Cutout,
 }

@@ -12,5 +12,7 @@ public enum Direction
     [Description("-")] Down,
     Left,
     Right,
-    Positive = Up
+    Positive = Up,
+    Top = Up,
+    Botton = Down,
 }

@@ -6,5 +6,6 @@ namespace MILAVEX.CaseDesigner.Models;
 public enum DxfExportView
 {
     Inside = 0,
-    Outside
+    Outside,
+    Front = Outside,
 }

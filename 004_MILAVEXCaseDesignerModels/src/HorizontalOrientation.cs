@@ -7,5 +7,6 @@ public enum HorizontalOrientation
 {
     Center = 0,
     Left =-1,
-    Right = 1
+    Right = 1,
+    None = Center,
 }

@@ -15,4 +15,18 @@ public enum Operation3D
     Trimm_XY,
     CreateLinear,
     CreatePanel,
+    Cutout,
+    Louver,
+    // Names 014's callers use.
+    Extrusion,
+    Scale,
+    BaserackExtrusion,
+    Region,
+    Solid,
+    Y,
+    Skip,
+    Default = None,
+    Trim_X = Trimm_X,
+    Spaced3Point = Scale_3Point,
+    Spaced9Point = Scale_9Point,
 }

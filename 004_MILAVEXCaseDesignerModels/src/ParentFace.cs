@@ -7,5 +7,12 @@ public enum ParentFace
 {
     Inside = 0,
     Outside,
-    Top
+    Top,
+    // Names 014's callers use.
+    Min,
+    Front,
+    Back,
+    Default = Inside,
+    Outter = Outside,
+    BackFace = Back,
 }

@@ -7,5 +7,8 @@ public enum VerticalOrientation
 {
     Center = 0,
     Top =1,
-    Bottom = -1
+    Bottom = -1,
+    None = Center,
+    Above = Top,
+    Below = Bottom,
 }

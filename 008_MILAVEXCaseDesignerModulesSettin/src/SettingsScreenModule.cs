@@ -1,7 +1,9 @@
 using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen.Menu;
+using MILAVEX.CaseDesigner.Modules.SettingsScreen.ViewModels;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen.Views;
 using Prism.Ioc;
+using Prism.Mvvm;
 
 namespace MILAVEX.CaseDesigner.Modules.SettingsScreen;
 
@@ -26,5 +28,6 @@ public class SettingsScreenModule : ModuleBase
     protected override void RegisterTypes(IContainerRegistry containerRegistry)
     {
         containerRegistry.RegisterSingleton<SettingsScreenPaletteViewModel>();
+        ViewModelLocationProvider.Register<DataTransferSettingsView, DataTransferSettingsViewModel>();
     }
 }

@@ -2,7 +2,6 @@
 using devDept.Eyeshot.Entities;
 using MILAVEX.CaseDesigner.Core.EyeShot;
 using devDept.Eyeshot;
-using devDept.Eyeshot.Labels;
 using devDept.Geometry;
 using devDept.Graphics;
 using System.Collections.Concurrent;

@@ -36,7 +36,7 @@ public partial class EyeShotModelerService : IEyeShotModelerService
         // Find best parent
         var bestParent = entity.FindClosestParent(
             ModelerEntities,
-            allowedParents: allowedParentTypes
+            allowedParentTypes: allowedParentTypes
         );
         if (bestParent is null)
         {

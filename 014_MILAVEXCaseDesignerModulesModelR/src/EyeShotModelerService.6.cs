@@ -292,7 +292,7 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
 
 			result.Scale(scaleX, scaleY, 1);
 			result.Regen(1);
-			var translationVector = new Vector2D(result.Center(msz: false), Point2D.Origin);
+			var translationVector = new Vector2D(result.Center(round: false), Point2D.Origin);
 
 			// Only Operation3D.Y recentres on Y; other operations shift along X alone.
 			if (caseComponent.Operation3D != Operation3D.Y)

@@ -2,7 +2,6 @@ using devDept.Eyeshot.Entities;
 using devDept.Geometry;
 using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.EyeShot;
-using MILAVEX.CaseDesigner.Core.Phoenix;
 using MILAVEX.CaseDesigner.Models;
 using BoundingBox = MILAVEX.CaseDesigner.Core.EyeShot.BoundingBox;
 

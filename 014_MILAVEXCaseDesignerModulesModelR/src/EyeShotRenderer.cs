@@ -1,5 +1,8 @@
 using System.Diagnostics;
 using System.Windows;
+using System.Drawing;
+using Point = System.Drawing.Point;
+using Size = System.Drawing.Size;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using devDept.Geometry;

@@ -1,6 +1,8 @@
 using devDept.Geometry;
 using Block = devDept.Eyeshot.Block;
+using System.Drawing;
 using Point = System.Drawing.Point;
+using Size = System.Drawing.Size;
 
 namespace MILAVEX.CaseDesigner.Modules.ModelRenderer;
 

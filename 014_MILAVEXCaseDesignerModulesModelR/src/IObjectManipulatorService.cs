@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using MILAVEX.CaseDesigner.Modules.ModelRenderer.Core;
 
 namespace MILAVEX.CaseDesigner.Modules.ModelRenderer

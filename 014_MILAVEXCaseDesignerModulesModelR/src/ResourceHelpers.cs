@@ -15,5 +15,15 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
         {
             return new BitmapImage(new Uri("pack://application:,,,/MILAVEX.CaseDesigner.Modules.ModelRenderer;component/Components/Images/" + resourceFilename));
         }
+
+        /// <summary>
+        /// The bitmap as PNG bytes.
+        /// </summary>
+        public static byte[] ToByteArray(this System.Drawing.Bitmap bitmap)
+        {
+            using var stream = new System.IO.MemoryStream();
+            bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+            return stream.ToArray();
+        }
     }
 }

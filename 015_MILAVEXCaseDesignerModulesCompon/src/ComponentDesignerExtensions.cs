@@ -1,4 +1,3 @@
-using MILAVEX.CaseDesigner.Core.Interfaces;
 using MILAVEX.CaseDesigner.Models;
 using Prism.Ioc;
 

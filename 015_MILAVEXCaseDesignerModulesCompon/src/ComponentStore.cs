@@ -149,13 +149,13 @@ public partial class ComponentStore : BindableBase, INotifyDataErrorInfo
     }
 
 
-    public Operation3D? Operation3D
+    public Operation3D Operation3D
     {
         get => _component.Operation3D;
         set => SetComponentProperty(c => c.Operation3D, value);
     }
 
-    public RelativeUnitType UnitType
+    public ComponentCalculationUnit UnitType
     {
         get => _component.CalculationUnit;
         set => SetComponentProperty(c => c.CalculationUnit, value);

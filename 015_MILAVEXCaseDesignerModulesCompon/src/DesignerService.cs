@@ -632,7 +632,7 @@ public class DesignerService : IDesignerService
 
         // The size is rounded to one decimal before it is used, so the fillet check and extrusion
         // use the rounded values.
-        size = size.Round(1);
+        size = EyeShotModelingExtensions.Round(size, 1);
 
         var region = Region.CreateRectangle(Plane.XY, size.X, size.Y);
 
@@ -701,7 +701,7 @@ public class DesignerService : IDesignerService
 
             // The last segment wraps to the first, closing the outline.
             var nextCurveIndex = index == radiiDictionary.Count - 1 ? 0 : index + 1;
-            if (Curve.Fillet(cc.CurveList[index], cc.CurveList[nextCurveIndex], radius.Value, false, false, true, true, ref arc))
+            if (Curve.Fillet(cc.CurveList[index], cc.CurveList[nextCurveIndex], radius.Value, false, false, true, true, out arc))
             {
                 // The corner key is kept on the arc so each rounded corner can be identified.
                 arc.EntityData = radius.Key;
@@ -730,7 +730,7 @@ public class DesignerService : IDesignerService
 
         // The translation starts from the centre of the solid, so the tool shape centres on the
         // point.
-        var translationVector = new Vector3D(ToolShapeEntities.ByLayerName("TOOLSHAPE").First().Center(), newInsertionPoint);
+        var translationVector = new Vector3D(EyeShotModelingExtensions.Center(ToolShapeEntities.ByLayerName("TOOLSHAPE").First()), newInsertionPoint);
         foreach (var entity in ToolShapeEntities)
         {
             entity.Translate(translationVector);
@@ -757,7 +757,7 @@ public class DesignerService : IDesignerService
         foreach (var entity in ToolShapeEntities)
         {
             // Each entity turns -90 degrees about its own centre, so the shape rotates in place.
-            entity.Rotate(Utility.DegToRad(-90), vector, entity.Center());
+            entity.Rotate(Utility.DegToRad(-90), vector, EyeShotModelingExtensions.Center(entity));
         }
 
         Model.Entities.Regen();
@@ -895,8 +895,8 @@ public class DesignerService : IDesignerService
                 // plus a new tag, which is kept on the entity for later calls.
                 Drilling newDrilling = new()
                 {
-                    X = drilling.Center().X,
-                    Y = drilling.Center().Y,
+                    X = EyeShotModelingExtensions.Center(drilling).X,
+                    Y = EyeShotModelingExtensions.Center(drilling).Y,
                     Z = drilling.BoxMax.Z,
                     Diameter = 5.5,
                     Tag = Guid.NewGuid().ToString(),

@@ -2,7 +2,6 @@ using System.Windows.Input;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
 using devDept.Geometry;
-using MILAVEX.CaseDesigner.Core.Services;
 using MILAVEX.CaseDesigner.Models;
 
 namespace MILAVEX.CaseDesigner.Modules.ComponentManagement

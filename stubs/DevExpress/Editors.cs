@@ -1,10 +1,11 @@
-// Stand-in for DevExpress.Xpf.Editors and DevExpress.Xpf.PropertyGrid (editors, property grid and their event args): plain WPF controls that hold their properties and draw nothing.
+// Stand-in for DevExpress.Xpf.Editors and DevExpress.Xpf.PropertyGrid (editors, column edit settings, property grid and their event args): plain WPF controls that hold their properties and draw nothing.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/editors", "DevExpress.Xpf.Editors")]
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/propertygrid", "DevExpress.Xpf.PropertyGrid")]
+[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/editors", "DevExpress.Xpf.Editors.Settings")]
 
 namespace DevExpress.Xpf.Editors
 {
@@ -99,5 +100,21 @@ namespace DevExpress.Xpf.PropertyGrid
         public event CollectionButtonsVisibilityEventHandler? CollectionButtonsVisibility;
         public event CustomDisplayTextEventHandler? CustomDisplayText;
 #pragma warning restore CS0067
+    }
+}
+
+namespace DevExpress.Xpf.Editors.Settings
+{
+    /// <summary>Editor settings of a grid column; they only hold their values.</summary>
+    public abstract class BaseEditSettings : Freezable { }
+
+    public class TextEditSettings : BaseEditSettings
+    {
+        public static readonly DependencyProperty DisplayFormatProperty =
+            DependencyProperty.Register(nameof(DisplayFormat), typeof(string), typeof(TextEditSettings));
+
+        public string? DisplayFormat { get => (string?)GetValue(DisplayFormatProperty); set => SetValue(DisplayFormatProperty, value); }
+
+        protected override Freezable CreateInstanceCore() => new TextEditSettings();
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.Xpf.Grid (GridControl, TableView): plain WPF controls that hold their properties and draw nothing.
+// Stand-in for DevExpress.Xpf.Grid (GridControl, its columns, TableView): plain WPF controls that hold their properties and draw nothing.
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
@@ -10,6 +10,7 @@ using DevExpress.Mvvm.Xpf;
 
 namespace DevExpress.Xpf.Grid
 {
+    /// <summary>The view is a logical child, so it shares the grid's DataContext.</summary>
     public abstract class DataControlBase : Control
     {
         public const int NewItemRowHandle = int.MinValue + 1;
@@ -19,13 +20,39 @@ namespace DevExpress.Xpf.Grid
 
         public static readonly DependencyProperty ViewProperty =
             DependencyProperty.Register(nameof(View), typeof(DataViewBase), typeof(DataControlBase),
-                new PropertyMetadata((d, e) => { if (e.NewValue is DataViewBase v) v.DataControl = (DataControlBase)d; }));
+                new PropertyMetadata((d, e) => { if (e.NewValue is DataViewBase v) { v.DataControl = (DataControlBase)d; ((DataControlBase)d).AddLogicalChild(v); } }));
 
         public object? ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataViewBase? View { get => (DataViewBase?)GetValue(ViewProperty); set => SetValue(ViewProperty, value); }
     }
 
-    public class GridControl : DataControlBase { }
+    /// <summary>The grid holds its columns; they are not drawn.</summary>
+    public class GridControl : DataControlBase
+    {
+        public static readonly DependencyProperty ColumnsProperty =
+            DependencyProperty.Register(nameof(Columns), typeof(GridColumnCollection), typeof(GridControl));
+
+        public GridControl() => SetValue(ColumnsProperty, new GridColumnCollection());
+
+        public GridColumnCollection Columns => (GridColumnCollection)GetValue(ColumnsProperty);
+    }
+
+    /// <summary>Freezable, so bindings inside the columns see the grid's DataContext.</summary>
+    public class GridColumnCollection : FreezableCollection<GridColumn> { }
+
+    public class GridColumn : Freezable
+    {
+        public static readonly DependencyProperty EditSettingsProperty =
+            DependencyProperty.Register(nameof(EditSettings), typeof(DevExpress.Xpf.Editors.Settings.BaseEditSettings), typeof(GridColumn));
+
+        public string? FieldName { get; set; }
+        public object? Header { get; set; }
+        public bool ReadOnly { get; set; }
+        public DataTemplate? CellTemplate { get; set; }
+        public DevExpress.Xpf.Editors.Settings.BaseEditSettings? EditSettings { get => (DevExpress.Xpf.Editors.Settings.BaseEditSettings?)GetValue(EditSettingsProperty); set => SetValue(EditSettingsProperty, value); }
+
+        protected override Freezable CreateInstanceCore() => new GridColumn();
+    }
 
     public abstract class DataViewBase : Control
     {

@@ -236,11 +236,12 @@ namespace devDept.Eyeshot
         public void CopyToClipboardRaster(System.Drawing.Size size) { }
     }
 
-    public class Design : Workspace { }
 }
 
 namespace devDept.Eyeshot.Control
 {
+    public class Design : devDept.Eyeshot.Workspace { }
+
     public class ToolBarButton
     {
         public enum styleType { PushButton, ToggleButton, FlatWhenNotHovering }

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Prism.Logging;
 using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.Menu.Controls;
-using MILAVEX.CaseDesigner.Core.Navigation;
 using MILAVEX.CaseDesigner.Core.Menu;
 using Prism.Events;
 

@@ -16,7 +16,7 @@ namespace MILAVEX.CaseDesigner.Core.DataUpdate
     {
         private readonly IPriceDataService _userPriceDataService;
         private readonly ITranslationDataService _userTranslationDataService;
-        private readonly AppUpdaterConfiguration _config;
+        private readonly DataUpdateConfiguration _config;
         private readonly ISettingsManager _settingsManager;
         private readonly PriceCalculationSettings _priceCalculationSettings;
 
@@ -27,7 +27,7 @@ namespace MILAVEX.CaseDesigner.Core.DataUpdate
             IPriceDataService userPriceDataService,
             ITranslationDataService translationDataService,
             CaseDesignerModel caseDesignerDbContext,
-            AppUpdaterConfiguration config,
+            DataUpdateConfiguration config,
             List<ISettings> settings,
             ISettingsManager settingsManager
         ) : base(apiClient, caseDesignerDbContext, mapper, logger)
@@ -176,7 +176,7 @@ namespace MILAVEX.CaseDesigner.Core.DataUpdate
             await ApiClient.EnsureAuthorizedWithApiKey();
 
             // Check if App Version is up to date
-            if (await ApiClient.AppVersionUpToDate(_config.Branch, ApplicationConstants.CurrentVersion))
+            if (await ApiClient.AppVersionUpToDate(_config.AppBranch, ApplicationConstants.CurrentVersion))
             {
                 return true;
             }

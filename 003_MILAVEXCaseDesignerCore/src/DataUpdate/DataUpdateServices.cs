@@ -30,8 +30,8 @@ public static class DataUpdateSetup
         updateOptions.Invoke(config);
         registry.RegisterInstance(config);
         
-        // Both services are singletons; the full service also needs AppUpdaterConfiguration and
-        // ISettingsManager in the container.
+        // Both services are singletons; the full service also needs ISettingsManager in the
+        // container.
         registry.RegisterSingleton<IAllAppDataUpdateService, AllAppDataUpdateService>();
         registry.RegisterSingleton<ILocalAppDataUpdateService, LocalAppDataUpdateService>();
         return registry;

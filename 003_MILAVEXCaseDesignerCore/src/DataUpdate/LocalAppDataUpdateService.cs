@@ -38,8 +38,7 @@ namespace MILAVEX.CaseDesigner.Core.DataUpdate
         }
 
         /// <summary>
-        /// Returns true whether the update committed or was rolled back, so callers cannot tell the
-        /// outcome from the result.
+        /// Returns true when the update committed, false when it was rolled back.
         /// </summary>
         public virtual async Task<bool> UpdateLocalAppData(Action<string> loadStatusMessageCallback = null)
         {
@@ -86,6 +85,7 @@ namespace MILAVEX.CaseDesigner.Core.DataUpdate
                 _logger.Log("Error in UpdateLocalAppData with error " + ex.Message);
                 // Roll back the transaction in case of error
                 await _caseDesignerDbContext.Database.RollbackTransactionAsync();
+                return false;
             }
                 
             return true;

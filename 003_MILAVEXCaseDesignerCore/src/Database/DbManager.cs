@@ -16,11 +16,11 @@ namespace MILAVEX.CaseDesigner.Core.Database;
 public static class DbManager
 {
   /// <summary>
-  /// Resolved once when the class is first touched, so it stays null if the container is not ready
-  /// yet; ReplaceDefaultLogger and the logger parameter of ExecuteUserDbMigrations cover that case,
-  /// and every log call is null-conditional.
+  /// The logger set by ReplaceDefaultLogger, else the container's, looked up at each use so it is
+  /// found once the container exists; before that it is null, and every log call is null-conditional.
   /// </summary>
-  private static ILogger? _logger = ContainerLocator.Container?.Resolve<ILogger>();
+  private static ILogger? _replacedLogger;
+  private static ILogger? _logger => _replacedLogger ?? ContainerLocator.Container?.Resolve<ILogger>();
 
   /// <summary>
   /// Sets an explicit logger to the DbManager. This should only be used until dependency injection has been configured.
@@ -28,7 +28,7 @@ public static class DbManager
   /// <param name="logger"></param>
   public static void ReplaceDefaultLogger(ILogger logger)
   {
-    _logger = logger;
+    _replacedLogger = logger;
   }
 
   /// <summary>

@@ -498,6 +498,11 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
             return entity?.EntityData is CaseComponent { HasParentSnapping: true };
         }
 
+        public static bool HasAnchors(this Entity? entity)
+        {
+            return entity?.EntityData is CaseComponent { Anchors: not null };
+        }
+
 
         public static SnappingPlane? ParentSnappingPlane(this BlockReference? entity)
         {

@@ -15,8 +15,8 @@ public class PreviewReportCommandArgs
     /// <summary>
     /// Each property names one report type to pass to PreviewReport.
     /// </summary>
-    public static PreviewReportCommandArgs CostReport => new(ReportType.Cost);
-    public static PreviewReportCommandArgs BomReport => new(ReportType.Bom);
-    public static PreviewReportCommandArgs SnapshotReport => new(ReportType.Snapshot);
-    public static PreviewReportCommandArgs DxfReport => new(ReportType.Dxf);
+    public static PreviewReportCommandArgs CostReport => new(ReportType.Calculation);
+    public static PreviewReportCommandArgs BomReport => new(ReportType.BillOfMaterials);
+    public static PreviewReportCommandArgs SnapshotReport => new(ReportType.Snapshots);
+    public static PreviewReportCommandArgs DxfReport => new(ReportType.DxfSnapshots);
 }

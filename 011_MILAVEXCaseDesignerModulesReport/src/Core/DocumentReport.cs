@@ -152,10 +152,10 @@ public class DocumentReport
             // A null value throws here before the field is assigned.
             foreach (var snapShot in value)
             {
-                snapShot.Size = snapShot.Size.FromMetric(_unitSystem);
-                snapShot.SizeX = snapShot.Size.X.AsStringInUnitSystem(_unitSystem);
-                snapShot.SizeY = snapShot.Size.Y.AsStringInUnitSystem(_unitSystem);
-                snapShot.SizeZ = snapShot.Size.Z.AsStringInUnitSystem(_unitSystem);
+                snapShot.Size = snapShot.Size.Value.FromMetric(_unitSystem);
+                snapShot.SizeX = snapShot.Size.Value.X.AsStringInUnitSystem(_unitSystem);
+                snapShot.SizeY = snapShot.Size.Value.Y.AsStringInUnitSystem(_unitSystem);
+                snapShot.SizeZ = snapShot.Size.Value.Z.AsStringInUnitSystem(_unitSystem);
             }
 
             _dxfSnapshots = value;

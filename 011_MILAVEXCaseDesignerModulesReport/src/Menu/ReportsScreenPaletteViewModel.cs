@@ -12,10 +12,10 @@ public class ReportsScreenPaletteViewModel : ViewModelBase, IToolPaletteWidthAwa
 {
     private double _desiredToolPaletteWidth = 100;
     /// <summary>
-    /// Defaults to CalculationDrawing so there is always a valid active type before the first
+    /// Defaults to Calculation so there is always a valid active type before the first
     /// navigation.
     /// </summary>
-    private ReportType _lastActiveReportType = ReportType.CalculationDrawing;
+    private ReportType _lastActiveReportType = ReportType.Calculation;
 
     /// <summary>
     /// Each button pairs a report type with a resource key for its preview image. A type missing
@@ -24,11 +24,11 @@ public class ReportsScreenPaletteViewModel : ViewModelBase, IToolPaletteWidthAwa
     public ObservableCollection<ReportNavigationButton> ReportButtons { get; } =
         new ObservableCollection<ReportNavigationButton>
         {
-            new(ReportType.CalculationDrawing, "CalculationDrawingImage"),
-            new(ReportType.BomDrawing, "BomDrawingImage"),
+            new(ReportType.Calculation, "CalculationDrawingImage"),
+            new(ReportType.BillOfMaterials, "BomDrawingImage"),
             new(ReportType.Snapshots, "SnapshotsDrawingImage"),
-            new(ReportType.DxfDrawing, "DxfDrawingImage"),
-            new(ReportType.ReportExtrusionsCuttingList, "ReportExtrusionsCuttingListDrawingImage"),
+            new(ReportType.DxfSnapshots, "DxfDrawingImage"),
+            new(ReportType.Extrusions, "ReportExtrusionsCuttingListDrawingImage"),
         };
 
     #region IToolPaletteWidthAware
@@ -42,11 +42,11 @@ public class ReportsScreenPaletteViewModel : ViewModelBase, IToolPaletteWidthAwa
     {
         //this will ensure we always open the latest report type
         var type = navigationContext.Parameters.GetValue<ReportType>("ReportType");
-        // A missing or None parameter falls back to CalculationDrawing, so exactly one button
+        // A missing or None parameter falls back to Calculation, so exactly one button
         // stays highlighted.
-        if (type == ReportType.None)
+        if (type == ReportType.Undefined)
         {
-            type = ReportType.CalculationDrawing;
+            type = ReportType.Calculation;
         }
 
         UpdateButtonStates(type);

@@ -26,7 +26,7 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels
         private readonly ISystemDialogService _systemDialogService;
         private readonly IReportStorageService _reportStorageService;
         private XtraReport _previewReport;
-        private ReportType _currentReport = ReportType.MaterialList;
+        private ReportType _currentReport = ReportType.Calculation;
         private readonly GeneralSettings _generalSettings;
         private readonly DxfGenerationSettings _dxfSettings;
         private readonly INavigationService _navigationService;
@@ -74,9 +74,9 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels
             System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { }));
 
             ReportType type = navigationContext.Parameters.GetValue<ReportType>(nameof(ReportType));
-            // Navigating without a report type falls back to the material list.
-            if (type == ReportType.None)
-                type = ReportType.MaterialList;
+            // Navigating without a report type falls back to the calculation report.
+            if (type == ReportType.Undefined)
+                type = ReportType.Calculation;
 
             // _currentReport is updated only after a successful load, but the DXF export flag
             // follows the requested type either way.
@@ -86,7 +86,7 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels
                     _currentReport = type;
 
                 // DXF export is offered only for the DXF layout report.
-                CanExportAsDxf = type is ReportType.DxfLayout;
+                CanExportAsDxf = type is ReportType.DxfSnapshots;
 
                 DisableLoadingState();
             });
@@ -184,17 +184,17 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels
                 // into the data source. Report types not listed here get no snapshots.
                 switch (report.Type)
                 {
-                    case ReportType.CaseView:
-                        var snapshotArgs = new Core.SnapshotCommandArgs();
+                    case ReportType.Snapshots:
+                        var snapshotArgs = new SnapshotCommandArgs();
 
                         _applicationCommands.CreateSnapshots.Execute(snapshotArgs);
 
                         dataSource.Snapshots = snapshotArgs.Snapshots;
                         break;
-                    case ReportType.DxfLayout:
+                    case ReportType.DxfSnapshots:
                         SetDxfReportSnapshots(dataSource);
                         break;
-                    case ReportType.ExtrusionCutting:
+                    case ReportType.Extrusions:
                         SetExtrusionSnapshots(dataSource);
                         break;
                 }
@@ -206,7 +206,7 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels
 
         private void SetDxfReportSnapshots(DocumentReport report)
         {
-            var dxfSnapshotArgs = new Core.DxfReportSnapshotCommandArgs();
+            var dxfSnapshotArgs = new DxfReportSnapshotCommandArgs();
             _applicationCommands.CreateDxfSnapshots.Execute(dxfSnapshotArgs);
 
             report.DxfSnapshots = dxfSnapshotArgs.PanelSnapshots;
@@ -231,7 +231,7 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels
 
         private void SetExtrusionSnapshots(DocumentReport report)
         {
-            var extrusionSnapshotArgs = new Core.ExtrusionsCuttingSnapshotCommandArgs();
+            var extrusionSnapshotArgs = new ExtrusionsCuttingSnapshotCommandArgs();
             _applicationCommands.CreateExtrusionCuttingSnapshots.Execute(extrusionSnapshotArgs);
 
             report.ExtrusionCuttingDetails = extrusionSnapshotArgs.ExtrusionCuttingDetails;

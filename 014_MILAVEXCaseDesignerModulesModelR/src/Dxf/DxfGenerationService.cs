@@ -6,7 +6,6 @@ using System.Threading;
 using devDept.Eyeshot;
 using devDept.Eyeshot.Control;
 using devDept.Eyeshot.Entities;
-using devDept.Eyeshot.Native;
 using devDept.Eyeshot.Translators;
 using devDept.Geometry;
 using MILAVEX.CaseDesigner.Core;

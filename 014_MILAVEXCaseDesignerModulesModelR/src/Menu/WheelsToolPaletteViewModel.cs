@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.DataServices;
 using MILAVEX.CaseDesigner.Core.Dialogs;
+using MILAVEX.CaseDesigner.Core.Menu;
 using MILAVEX.CaseDesigner.Core.Menu.Controls;
 using MILAVEX.CaseDesigner.Models;
 using MILAVEX.CaseDesigner.Modules.ModelRenderer.Presets;

@@ -121,6 +121,6 @@ public partial class PresetItemsList : UserControl
 
         // The returned task is not awaited, so exceptions from the action are not observed here. A
         // missing key becomes 0, which the view model treats as a new preset.
-        _presetViewModel.OnPresetAction(new PresetItem((e.TextValue), e.Key ?? 0), presetAction);
+        _presetViewModel.OnPresetAction(new PresetItem((e.TextValue), (int)(e.Key ?? 0)), presetAction);
     }
 }

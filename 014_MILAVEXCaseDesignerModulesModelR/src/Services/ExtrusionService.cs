@@ -141,7 +141,7 @@ public partial class ExtrusionService : EntityInteractableBase, IExtrusionServic
         // The chamfering runs on a worker thread. The renderer refresh continues on the captured
         // UI context, which needs this method to be called from the UI thread. Faults are handed
         // to SafeFireAndForget rather than thrown here.
-        _ = Task.Run(() =>
+        Task.Run(() =>
         {
             // With no list given, all rack extrusions are read on the worker thread when it runs,
             // not when this method is called.
@@ -514,6 +514,33 @@ public partial class ExtrusionService : EntityInteractableBase, IExtrusionServic
     #endregion
 
     #region Chamfering
+    /// <inheritdoc />
+    public Task ChamferFlatExtrusions(CancellationToken cancellationToken = default) => ChamferExtrusions(GetChamferableExtrusions(), ChamferType.Flat, cancellationToken);
+
+    /// <inheritdoc />
+    public Task ChamferStandingExtrusions(CancellationToken cancellationToken = default) => ChamferExtrusions(GetChamferableExtrusions(), ChamferType.Standing, cancellationToken);
+
+    /// <summary>
+    /// Every extrusion but the rack extrusions, which ChamferRackExtrusions handles.
+    /// </summary>
+    private List<BlockReference> GetChamferableExtrusions() =>
+        [.. ModelerEntities.ByCategory(ComponentCategory.Extrusion).OriginalEntities().Where(x => x.SubCategory() != ComponentSubCategory.RackExtrusion).Cast<BlockReference>()];
+
+    /// <summary>
+    /// Extrusions of the same sub-category that overlap the given one: for a flat chamfer those under the same parent, for a
+    /// standing chamfer those under another parent.
+    /// </summary>
+    private IEnumerable<Entity> FindOverlappingExtrusionsForChamfering(BlockReference extrusion, ChamferType chamferingFilter) =>
+        _eyeshotModelerService.GetIntersectingEntities(extrusion).ByCategory(ComponentCategory.Extrusion).OriginalEntities()
+            .Where(x => x.SubCategory() == extrusion.SubCategory())
+            .Where(x => (x.ParentReference() == extrusion.ParentReference()) == (chamferingFilter == ChamferType.Flat));
+
+    /// <summary>
+    /// Extrusions, shown or hidden and with their cut pieces, that belong to the view.
+    /// </summary>
+    private IEnumerable<Entity> GetViewRelevantExtrusions(CaseView viewOrientation) =>
+        ModelerEntities.ByCategory(ComponentCategory.Extrusion, false).ByRelatedView(viewOrientation);
+
     /// <summary>
     /// Chamfers the extrusions of the given rack extrusions.
     /// </summary>
@@ -760,7 +787,7 @@ public partial class ExtrusionService : EntityInteractableBase, IExtrusionServic
             //Save the Chamfering Cut in the CaseComponent.Tag Information
             var templateEndPiece = ModelerEntities.ById(extrusion.Id())?.CaseComponent();
             if (templateEndPiece != null)
-                templateEndPiece.Tag = (string) ExtrusionCuttingInfo.Create(templateEndPiece.Tag).WithCut(planeOrientation, ChamferType.Stading);
+                templateEndPiece.Tag = (string) ExtrusionCuttingInfo.Create(templateEndPiece.Tag).WithCut(planeOrientation, ChamferType.Standing);
         }
         catch (Exception ex)
         {

@@ -5,8 +5,7 @@ using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.EyeShot;
 using MILAVEX.CaseDesigner.Core.Settings;
 using MILAVEX.CaseDesigner.Models;
-using MILAVEX.CaseDesigner.Models.TemplateParameter;
-using MILAVEX.CaseDesigner.Modules.ModelRenderer.Panes;
+using AsyncAwaitBestPractices;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -548,7 +547,7 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
                 {
                     var newParent = _eyeshotModelerService.FindParentByRayTrace(entity);
                     var relativeInsertionPoint = entity.InsertionPoint().ToRelativeInsertionPointOnParent(newParent.Transformation);
-                    var point2dInsertion = relativeInsertionPoint.ToPoint2D();
+                    var point2dInsertion = relativeInsertionPoint.ToPoint2D(CaseView.None);
 
                     // The clone keeps the original id so the re-added latch can be found again by
                     // entityId.
@@ -1287,6 +1286,35 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
             {
                 ResizeAndPositionPianoHinge(overlappingPianoHinge);
             }
+        }
+
+        /// <summary>
+        /// In a brace pick the brace's allowed parents can be picked; otherwise every part on the materials page and every part
+        /// but panels and extrusions on the others. Only parts of a visible view count.
+        /// </summary>
+        public async void SetSelectables(StringId? navigationItemId = null)
+        {
+            navigationItemId ??= _navigationService.CurrentNavigationItemId;
+            var pickStateComponent = await GetPickStateComponent();
+            var selectableEntities = pickStateComponent is not null
+                ? ModelerEntities.ByAllowedParents(pickStateComponent.AllowedParents)
+                : ModelerEntities.Where(x => x.CaseComponent() is not null)
+                    .WhereIf(navigationItemId != NavigationIds.NavMaterials, x => x.Category() is not (ComponentCategory.Panel or ComponentCategory.Extrusion));
+
+            var viewOrientations = _eyeShotRendererService.VisibleViewOrientations;
+            selectableEntities = selectableEntities.Where(x => viewOrientations.Intersect(x.RelatedViewOrientations()).Any());
+
+            _eyeshotModelerService.SetSelectable(selectableEntities.Ids());
+            _eyeshotModelerService.RefreshRenderer();
+        }
+
+        /// <summary>
+        /// Corners that sit only on angle extrusions are aligned on their closest one.
+        /// </summary>
+        public void AlignAllCornersOnAngleExtrusions()
+        {
+            foreach (var cornerId in ModelerEntities.ByCategory(ComponentCategory.Corners).Where(x => x.AllowedParents().OnlyAngleExtrusions).Ids())
+                _eyeshotModelerService.AlignEntityToClosestParent(cornerId);
         }
 
         private void ConfigurePickstate()

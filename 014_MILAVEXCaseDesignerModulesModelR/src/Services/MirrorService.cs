@@ -612,9 +612,9 @@ public class MirrorService : IMirrorService
     /// orientation as the second rectangle.</param>
     /// <param name="second">The rectangle whose outer boundary is used to test the fit of the first rectangle. Must have the same
     /// orientation as the first rectangle.</param>
-    /// <param name="orientation">The orientation to apply when comparing the two rectangles. The default is EyeShot's orientation system.</param>
+    /// <param name="orientation">The orientation to apply when comparing the two rectangles. The default tests both axes.</param>
     /// <returns>true if the first rectangle fits within the outer boundary of the second rectangle using the specified orientation; otherwise, false.</returns>
-    private static bool FitBounding2D(BoundingBox first, BoundingBox second, Models.CaseView view, MILAVEX.CaseDesigner.Core.EyeShot.Orientation orientation = MILAVEX.CaseDesigner.Core.EyeShot.Orientation.EyeShot)
+    private static bool FitBounding2D(BoundingBox first, BoundingBox second, Models.CaseView view, MILAVEX.CaseDesigner.Core.EyeShot.Orientation orientation = MILAVEX.CaseDesigner.Core.EyeShot.Orientation.Undefined)
     {
         // Both boxes are reduced to 2D rectangles in the same view before the containment test, so
         // depth along the viewing axis is ignored.

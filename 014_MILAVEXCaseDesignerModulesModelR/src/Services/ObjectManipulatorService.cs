@@ -7,6 +7,7 @@ using MILAVEX.CaseDesigner.Modules.ModelRenderer.Core;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Size = System.Drawing.Size;
 using System.Linq;
 using System.Windows.Input;
 

@@ -118,7 +118,7 @@ public class PaddingService : EntityInteractableBase, IPaddingService
         var addEntityArgs = new AddEntityArgs
         {
             ComponentId = componentId,
-            Size = new Size(Math.Round(bounding2d.Width, 1), Math.Round(bounding2d.Height, 1)),
+            Size = new Size(Math.Round(bounding2d.Width, 1), Math.Round(bounding2d.Height, 1), 0),
             AllowedParentCategories = [ComponentCategory.Panel],
             ParentReference = entity.Id(),
             InsertionPointOnParent = Point3D.Origin,

@@ -1,7 +1,6 @@
 using System.Drawing;
 using MILAVEX.CaseDesigner.Core.EyeShot;
 using MILAVEX.CaseDesigner.Models;
-using MILAVEX.CaseDesigner.Models.MeasurementSystem;
 using eyeShot = devDept.Eyeshot.Entities;
 using geo = devDept.Geometry;
 
@@ -152,6 +151,22 @@ public partial class SnappingService : ISnappingService
         // second call before FindAndShowSnaplines returns a zero vector.
         RemoveAllSnapLines();
         return delta;
+    }
+
+    /// <summary>
+    /// Collects the planes and 2D boxes of the parents the dragged entity is allowed on in its view, lowest first, so the
+    /// top one is last.
+    /// </summary>
+    private void InitializeParentSnappingCollections()
+    {
+        _parentSnappingPlanes.Clear();
+        _parentBoundingBoxes.Clear();
+        foreach (var parent in _eyeShotModelerService.ModelerEntities.ByAllowedParents(_entityForSnapping!.AllowedParents()).ByRelatedView(CurrentViewOrientation)
+                     .OriginalEntities().OfType<eyeShot.BlockReference>().Where(x => x.Id() != _entityForSnapping.Id()).OrderBy(x => x.BoxMax.Z))
+        {
+            AddSnappingPlanesForParent(parent);
+            _parentBoundingBoxes[parent] = new BoundingBox2D(parent.BoxMin, parent.BoxMax, CurrentViewOrientation);
+        }
     }
 
     private void AddSnappingPlanesForParent(eyeShot.BlockReference parent)

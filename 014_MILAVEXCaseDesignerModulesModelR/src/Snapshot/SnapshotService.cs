@@ -8,6 +8,7 @@ using MILAVEX.CaseDesigner.Core.EyeShot;
 using MILAVEX.CaseDesigner.Core.Settings;
 using MILAVEX.CaseDesigner.Models;
 using System.Drawing;
+using Size = System.Drawing.Size;
 using Prism.Logging;
 using System.Drawing.Imaging;
 using Color = System.Drawing.Color;

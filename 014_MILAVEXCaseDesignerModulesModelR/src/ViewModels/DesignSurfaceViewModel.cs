@@ -9,7 +9,7 @@ using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.DataUpdate;
 using MILAVEX.CaseDesigner.Core.Dialogs;
 using MILAVEX.CaseDesigner.Core.EyeShot;
-using MILAVEX.CaseDesigner.Core.MVVM.Dialogs;
+using MILAVEX.CaseDesigner.Modules.ModelRenderer.Core.Dialogs;
 using MILAVEX.CaseDesigner.Core.Settings;
 using MILAVEX.CaseDesigner.Core.Units;
 using MILAVEX.CaseDesigner.Models;
@@ -17,7 +17,6 @@ using MILAVEX.CaseDesigner.Modules.ModelRenderer.Core;
 using MILAVEX.CaseDesigner.Modules.ModelRenderer.Core.Commands;
 using MILAVEX.CaseDesigner.Modules.ModelRenderer.Dxf;
 using MILAVEX.CaseDesigner.Modules.ModelRenderer.Snapshot;
-using MILAVEX.CaseDesigner.Modules.ModelRenderer.Snapping;
 
 using Prism.Commands;
 using Prism.Logging;
@@ -37,7 +36,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
-using CommonExtensions = MILAVEX.CaseDesigner.Core.CommonExtensions;
+using CommonExtensions = MILAVEX.CaseDesigner.CommonExtensions;
 
 namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.ViewModels;
 
@@ -212,6 +211,30 @@ public partial class DesignSurfaceViewModel : ViewModelBase, IPickStateAware, ID
 		}
 	}
 	
+	private void ConfigurePickstate()
+	{
+		_pickStateService.SubscribeEnterPickState(OnEnterPickState);
+		_pickStateService.SubscribeExitPickState(OnExitPickState);
+	}
+
+	/// <summary>
+	/// With all set (while and right after a build) every entity can be picked. Otherwise the page's service decides:
+	/// hardware and materials, wheels, padding; on other pages nothing can be picked.
+	/// </summary>
+	private void SetSelectableEntities(bool all)
+	{
+		if (all)
+			_eyeshotModelerService.SetSelectable(_eyeshotModelerService.ModelerEntities.Ids());
+		else if (CurrentAppNavigationContext == NavigationIds.NavHardware || CurrentAppNavigationContext == NavigationIds.NavMaterials)
+			_hardwareService.SetSelectables(CurrentAppNavigationContext);
+		else if (CurrentAppNavigationContext == NavigationIds.NavWheels)
+			_castorBoardService.SetSelectables();
+		else if (CurrentAppNavigationContext == NavigationIds.NavPadding)
+			_paddingService.SetSelectables();
+		else
+			_eyeshotModelerService.SetSelectable([]);
+	}
+
 	public void OnEnterPickState(PickStateContext e)
 	{
 		IsPickStateActive = true;

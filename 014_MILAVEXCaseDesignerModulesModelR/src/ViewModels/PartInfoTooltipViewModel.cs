@@ -1,5 +1,4 @@
 using MILAVEX.CaseDesigner.Core.EyeShot;
-using MILAVEX.CaseDesigner.Core.Extensions;
 using MILAVEX.CaseDesigner.Core.Units;
 using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Models;

@@ -10,7 +10,6 @@ using devDept.Geometry;
 using MILAVEX.CaseDesigner.Models;
 using MILAVEX.CaseDesigner.Modules.ModelRenderer.Core;
 using System.Numerics;
-using MILAVEX.CaseDesigner.Modules.ModelRenderer.Adorners;
 using System.Windows.Media.TextFormatting;
 using System.Collections.Concurrent;
 using System.Reflection.Emit;

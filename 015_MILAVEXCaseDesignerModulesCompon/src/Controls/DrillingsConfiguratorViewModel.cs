@@ -12,6 +12,8 @@ using MILAVEX.CaseDesigner.Core;
 
 namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls
 {
+    using MILAVEX.CaseDesigner.Core.EyeShot;
+
     public class DrillingsConfiguratorViewModel : ConfiguratorControlBase
     {
         private bool _hideDrillings;

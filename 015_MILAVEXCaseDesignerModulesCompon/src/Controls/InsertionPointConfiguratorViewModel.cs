@@ -6,6 +6,8 @@ using MILAVEX.CaseDesigner.Core;
 
 namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls
 {
+    using MILAVEX.CaseDesigner.Core.EyeShot;
+
     public class InsertionPointConfiguratorViewModel : ConfiguratorControlBase
     {
         private bool _pickFaceZ;

@@ -4,7 +4,6 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls
     using System.Windows;
     using System.Windows.Controls;
     using System.Numerics;
-    using MILAVEX.CaseDesigner.Models.EntityObjects;
     using Vector2 = MathNet.Numerics.LinearAlgebra.Vector<double>;
     using MILAVEX.CaseDesigner.Models;
 

@@ -1,7 +1,5 @@
 using Prism.Commands;
 using Prism.Events;
-using MILAVEX.CaseDesigner.Core.Events;
-using MILAVEX.CaseDesigner.Core.Services;
 using MILAVEX.CaseDesigner.Models;
 using devDept.Geometry;
 

@@ -12,7 +12,7 @@ using Prism.Regions;
 
 namespace MILAVEX.CaseDesigner.Modules.HomeScreen.ViewModels;
 
-public class HomeScreenMainViewModel : ViewModelBase, IToolPaletteWidthAware, IKeyboardShortcutAware
+public class HomeScreenMainViewModel : ViewModelBase, IToolPaletteWidthAware, IKeyboardShortcutAware, ILoadingStateAware
 {
     private double _desiredToolPaletteWidth = 100; //tool menu width
     #region Fields

@@ -53,6 +53,14 @@ public class HardwareSelectionPopupViewModel : ViewModelBase, IDialogAware
 
     public StringId CurrentViewContext { get; private set; }
 
+    /// <summary>
+    /// Named after the dialog parameter keys they read.
+    /// </summary>
+    public string SelectedComponentId => _parameters.GetValue<string>(nameof(SelectedComponentId));
+    public string SelectedEntityName => _parameters.GetValue<string>(nameof(SelectedEntityName));
+    public CaseComponent CaseComponent => _selectedComponent;
+    public List<string> TemplateReferencedComponentCodes => _templateReferencedComponentCodes;
+
     public ObservableCollection<ExtendedLookupOption> LookupItems { get; }
 
     /// <summary>
@@ -140,7 +148,7 @@ public class HardwareSelectionPopupViewModel : ViewModelBase, IDialogAware
             return;
         }
 
-        var allComponents = await _componentDataService.GetByCategoriesAsync(
+        IList<Component> allComponents = await _componentDataService.GetByCategoriesAsync(
             categories, subCategories, _templateReferencedComponentCodes);
         if (allComponents.IsNotUsable())
         {

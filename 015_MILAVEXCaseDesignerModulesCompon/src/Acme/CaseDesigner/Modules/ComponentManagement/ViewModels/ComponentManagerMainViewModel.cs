@@ -4,16 +4,12 @@ using System.IO;
 using System.Windows.Data;
 using System.Windows.Input;
 
-using Acme.CaseDesigner.Core;
-using Acme.CaseDesigner.Core.Assets;
-using Acme.CaseDesigner.Core.DataTransfer;
-using Acme.CaseDesigner.Core.Dialogs;
-using Acme.CaseDesigner.Core.MacroSupport;
-using Acme.CaseDesigner.Core.Menu;
-using Acme.CaseDesigner.Core.PartInterference.Management;
-using Acme.CaseDesigner.Core.Services.DocumentContents;
-using Acme.CaseDesigner.Core.Settings;
-using Acme.CaseDesigner.Core.Units;
+using MILAVEX.CaseDesigner.Core;
+using MILAVEX.CaseDesigner.Core.DataTransfer;
+using MILAVEX.CaseDesigner.Core.Dialogs;
+using MILAVEX.CaseDesigner.Core.Menu;
+using MILAVEX.CaseDesigner.Core.Settings;
+using MILAVEX.CaseDesigner.Core.Units;
 
 using devDept.Eyeshot;
 using devDept.Geometry;
@@ -21,9 +17,9 @@ using devDept.Graphics;
 
 using Microsoft.Win32;
 
-using Acme.CaseDesigner.Modules.ComponentManagement.Controls;
+using MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls;
 
-using Acme.CaseDesigner.Models;
+using MILAVEX.CaseDesigner.Models;
 
 using Prism.Commands;
 using Prism.Events;
@@ -36,7 +32,7 @@ using System.Diagnostics.CodeAnalysis;
 
 using ICollectionView = System.ComponentModel.ICollectionView;
 
-namespace Acme.CaseDesigner.Modules.ComponentManagement.ViewModels;
+namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.ViewModels;
 
 /// <summary>
 /// View model for the component manager screen. It routes the global component commands to the

@@ -1,0 +1,6 @@
+namespace MILAVEX.CaseDesigner.Modules.ModelRenderer;
+
+public static class EyeShotLayers
+{
+    public const string FASTENER = LayerNames.Fastener;
+}
