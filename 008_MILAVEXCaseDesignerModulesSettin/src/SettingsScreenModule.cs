@@ -1,9 +1,7 @@
 using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen.Menu;
-using MILAVEX.CaseDesigner.Modules.SettingsScreen.ViewModels;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen.Views;
 using Prism.Ioc;
-using Prism.Mvvm;
 
 namespace MILAVEX.CaseDesigner.Modules.SettingsScreen;
 
@@ -28,6 +26,5 @@ public class SettingsScreenModule : ModuleBase
     protected override void RegisterTypes(IContainerRegistry containerRegistry)
     {
         containerRegistry.RegisterSingleton<SettingsScreenPaletteViewModel>();
-        ViewModelLocationProvider.Register<DataTransferSettingsView, DataTransferSettingsViewModel>();
     }
 }

@@ -190,6 +190,9 @@ namespace MILAVEX.CaseDesigner.NetFramework
             // Validation reports through LicensingActionResultChanged, so the handler must be
             // attached before this call.
             licensingService.Validate();
+            // The shell appears whatever the result, also when Validate() swallowed an exception
+            // and raised none; only a valid licence leads on to a screen (see the handler).
+            SplashScreenModule.CloseSplashScreen();
         }
 
         private void LogStartupArgsErrors(IEnumerable<Error> errors)
@@ -224,10 +227,6 @@ namespace MILAVEX.CaseDesigner.NetFramework
                 }
 
                 await InitializeComponentCache();
-            }
-            else if (e.ValidationChangedReason == LicenseActionType.Failed)
-            {
-                SplashScreenModule.CloseSplashScreen();
             }
 
             if (e.ValidationChangedReason is LicenseActionType.ValidationSuccessful

@@ -4,13 +4,13 @@ using MILAVEX.CaseDesigner.Modules.ModelRenderer.Core;
 namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
 {
     /// <summary>
-    /// Request for one edit on an entity; Code, Category and SubCategory are not set by this
-    /// constructor and keep their defaults.
+    /// Request for one edit on an entity; Category and SubCategory are not set by this constructor
+    /// and keep their defaults, and Code (the component an Add places) is given by initializer.
     /// </summary>
     internal class EditEntityArgs
     {
         public EditEntityAction ActionType { get; }
-        public string? Code { get; }
+        public string? Code { get; init; }
         public string? EntityId { get; }
         public ComponentCategory Category { get; }
         public ComponentSubCategory SubCategory { get; }

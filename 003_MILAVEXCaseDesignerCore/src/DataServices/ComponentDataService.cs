@@ -619,9 +619,9 @@ internal class ComponentDataService : ComponentDataServiceBase, IComponentDataSe
             MachiningTime = item.MachiningTime == component.DefaultMachiningTime ? null : item.MachiningTime,
             AssemblyTime = item.AssemblyTime == component.DefaultAssemblyTime ? null : item.AssemblyTime,
             ShowInSelectionLists = item.ShowInSelectionLists == component.IsTransactable ? null : item.ShowInSelectionLists,
-            DrillingLayer = item.DrillingLayer,
-            ToolShapeLayer = item.ToolShapeLayer,
-            RoutingLayer = item.RoutingLayer,
+            DrillingLayer = _dxfSettings?.DxfLayers.GetByNameOrDefault(item.DrillingLayer)?.Id,
+            ToolShapeLayer = _dxfSettings?.DxfLayers.GetByNameOrDefault(item.ToolShapeLayer)?.Id,
+            RoutingLayer = _dxfSettings?.DxfLayers.GetByNameOrDefault(item.RoutingLayer)?.Id,
             ExecuteDrillings = item.ExecuteDrillings,
             FastenerCode = item.FastenerCode != component.FastenerCode ? item.FastenerCode : null
         };

@@ -72,11 +72,14 @@ public class MainWindowViewModel : ViewModelBase, IContainsToolPaletteContainer,
 
     private void ActiveDocumentManagerServiceOnActiveDocumentStateChanged(object? sender, DocumentStateChangedEventArgs e)
     {
-        // Closing the last document resets the title to the bare application name.
-        if (e.Reason == DocumentStateChangedReason.LastDocumentClosed)
+        // Closing the last document resets the title to the bare application name and clears the
+        // price tag. The service holds one document at a time, so DocumentClosed (raised with no
+        // document) closes the last one.
+        if (e.Reason is DocumentStateChangedReason.LastDocumentClosed or DocumentStateChangedReason.DocumentClosed)
         {
             this.Title = ApplicationConstants.LongAppName;
             this.HasActiveDocument = false;
+            this.PriceTagService_TagChangedHandler(this, null);
             return;
         }
 

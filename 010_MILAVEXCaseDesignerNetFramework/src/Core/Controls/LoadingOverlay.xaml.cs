@@ -36,7 +36,7 @@ public partial class LoadingOverlay
     /// Handlers are stored under RequestCloseEvent, so any delegate type added here must be
     /// compatible with RequestCloseEventHandler, the type it was registered with.
     /// </summary>
-    public event DisplayClickEventHandler RequestClose
+    public event RequestCloseEventHandler RequestClose
     {
         add => AddHandler(RequestCloseEvent, value);
         remove => RemoveHandler(RequestCloseEvent, value);
