@@ -626,7 +626,7 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
             await AssembleAsync(newDoc);
             TrySetActiveDocument(newDoc);
 
-            RaiseDocumentStateChanged(DocumentStateChangedReason.DocumentOpened);
+            RaiseDocumentStateChanged(DocumentStateChangedReason.Open);
         }
         catch (FileLoadException e)
         {
@@ -674,9 +674,9 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
 
         Documents.Remove(_activeDocumentWrapper);
 
-        // Raised while the closed document is still set, so the event carries it.
-        RaiseDocumentStateChanged(DocumentStateChangedReason.DocumentClosed);
         _activeDocumentWrapper = null;
+        // Only one document is held, so closing it closes the last one; the event carries no document.
+        RaiseDocumentStateChanged(DocumentStateChangedReason.LastDocumentClosed);
         return true;
     }
 
@@ -718,7 +718,7 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
             await AssembleAsync(document);
 
             TrySetActiveDocument(document);
-            RaiseDocumentStateChanged(DocumentStateChangedReason.DocumentCreated);
+            RaiseDocumentStateChanged(DocumentStateChangedReason.Activation);
         }
         catch (Exception e)
         {

@@ -1,0 +1,92 @@
+using MILAVEX.CaseDesigner.Core;
+using MILAVEX.CaseDesigner.Core.Dialogs;
+using MILAVEX.CaseDesigner.Data.Context;
+using MILAVEX.CaseDesigner.Tests.TestSupport;
+using Entities = MILAVEX.CaseDesigner.Data.Entities;
+
+namespace MILAVEX.CaseDesigner.Tests.Core;
+
+[Collection(AppServices.Collection)]
+public class DocumentJobTests
+{
+    // A template whose component source takes the component code and sizes from its parameters.
+    internal static void SeedTemplate(AppServices app)
+    {
+        using var db = app.Resolve<CaseDesignerModel>();
+        db.Categories.Add(new Entities.Category(1, sort: 1) { Description = "Panels", EnumValue = 1 });
+        db.Categories.Add(new Entities.Category(2, sort: 2) { Description = "Latches", EnumValue = 3 });
+        db.Components.Add(new Entities.Component(1, "PNL-1", true, "comp-pnl-1", weight: 2, defaultbaseprice: 10) { CategoryId = 1, SubCategoryId = 1 });
+        db.Components.Add(new Entities.Component(2, "LAT-1", true, "comp-lat-1", weight: 0.5, defaultbaseprice: 4) { CategoryId = 2, SubCategoryId = 2 });
+        db.Templates.Add(new Entities.Template("Case")
+        {
+            Id = 1,
+            Parameters = """[{"Name":"Width","Value":400},{"Name":"Depth","Value":"F@Width / 2"},{"Name":"Panel","Value":"S@'PNL-1'"}]""",
+            Components = """[{"code":"S@Panel","UniqueReference":"front","ParentReference":"Front","Size":{"X":"F@Width","Y":"F@Depth","Z":3}},{"code":"LAT-1","UniqueReference":"latch","ParentReference":"front"}]""",
+        });
+        db.SaveChanges();
+    }
+
+    [Fact]
+    public async Task NewDocumentTakesCaseComponentsFromTemplateAndEvaluatedParameters()
+    {
+        var app = await AppServices.CreateAsync();
+        SeedTemplate(app);
+        var documents = app.Resolve<IDocumentManagerService>();
+
+        var result = await documents.NewDocumentAsync(1);
+
+        Assert.Equal(LoadDocumentResult.Success, result);
+        var components = documents.ActiveDocument!.CaseComponents;
+        Assert.Equal(["PNL-1", "LAT-1"], components.Select(c => c.Code));
+        Assert.Equal(new MILAVEX.CaseDesigner.Models.Size(400, 200, 3), components[0].Size);
+        Assert.Equal(2, components[0].Weight);
+    }
+
+    [Fact]
+    public async Task SavedDocumentOpensEqualAndUnreadableFileGivesLoadError()
+    {
+        var app = await AppServices.CreateAsync();
+        SeedTemplate(app);
+        var documents = app.Resolve<IDocumentManagerService>();
+        await documents.NewDocumentAsync(1);
+        await documents.SetParameterValueAsync("Width", 500.0);
+        app.Dialogs.NextFileName = Path.Combine(app.Folder, "case.cdd");
+
+        Assert.True(documents.SaveActiveDocument());
+        var saved = Json(documents.ActiveDocument!);
+        Assert.True(documents.CloseActiveDocument());
+        var result = await documents.OpenDocumentAsync(app.Dialogs.NextFileName);
+
+        Assert.Equal(LoadDocumentResult.Success, result);
+        Assert.Equal(saved, Json(documents.ActiveDocument!));
+        File.WriteAllText(Path.Combine(app.Folder, "bad.cdd"), "not a case design");
+        Assert.Equal(LoadDocumentResult.Failed, await documents.OpenDocumentAsync(Path.Combine(app.Folder, "bad.cdd")));
+        Assert.Equal(saved, Json(documents.ActiveDocument!));
+    }
+
+    [Fact]
+    public async Task TemplateDefaultOverrideIsStoredForNewDocumentsAndRevertRemovesIt()
+    {
+        var app = await AppServices.CreateAsync();
+        SeedTemplate(app);
+        var documents = app.Resolve<IDocumentManagerService>();
+        await documents.NewDocumentAsync(1);
+        await documents.SetParameterValueAsync("Width", 500.0);
+
+        Assert.True(await documents.SaveAsNewTemplateAsync());
+        Assert.Equal([1], app.Resolve<UserDataModel>().TemplateOverrides.Select(x => x.TemplateId));
+        app.Dialogs.Answer = MessageDialogResult.No; // unsaved changes are dropped
+        Assert.Equal(LoadDocumentResult.Success, await documents.NewDocumentAsync(1));
+        Assert.Equal(500, documents.ActiveDocument!.CaseComponents[0].Size.X);
+
+        app.Dialogs.Answer = MessageDialogResult.Yes;
+        Assert.True(await documents.RevertToDefaultTemplate());
+        app.Dialogs.Answer = MessageDialogResult.No;
+        Assert.Empty(app.Resolve<UserDataModel>().TemplateOverrides);
+        Assert.Equal(LoadDocumentResult.Success, await documents.NewDocumentAsync(1));
+        Assert.Equal(400, documents.ActiveDocument!.CaseComponents[0].Size.X);
+    }
+
+    private static string Json(IDocument document) =>
+        Newtonsoft.Json.JsonConvert.SerializeObject(new { document.Name, document.CaseComponents, document.Parameters, document.TemplateId });
+}
