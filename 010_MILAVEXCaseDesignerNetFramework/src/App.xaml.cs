@@ -63,6 +63,7 @@ namespace MILAVEX.CaseDesigner.NetFramework
             // Migrations must finish before base.OnStartup, which registers types and resolves
             // services that read the user database.
             await DbManager.ExecuteUserDbMigrations(_logger);
+            await DbManager.ExecuteLocalDbMigrations(AppSettings.LocalDbPathOverride);
 
             base.OnStartup(e);
         }

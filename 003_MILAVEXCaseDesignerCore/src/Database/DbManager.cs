@@ -1,7 +1,9 @@
 using System.Diagnostics;
 using Microsoft.Data.SqlClient;
 using Microsoft.Data.Sqlite;
+using Microsoft.EntityFrameworkCore;
 using MILAVEX.CaseDesigner.Data;
+using MILAVEX.CaseDesigner.Data.Context;
 using Prism.Ioc;
 using Prism.Logging;
 
@@ -75,6 +77,19 @@ public static class DbManager
     await MigrateUserDb.RunAsync(GetUserDbConnectionString(), logger ?? _logger);
     // Pools are cleared after migrating so that no pooled connection keeps the freshly migrated
     // file locked.
+    CloseSqliteDbConnections();
+  }
+
+  /// <summary>
+  /// Creates the local application database if it is missing and applies its migrations, so that
+  /// the ReadWrite connections of <see cref="GetLocalDbConnectionString"/> find a working schema.
+  /// </summary>
+  public static async Task ExecuteLocalDbMigrations(string? dbPath = null)
+  {
+    var builder = new SqliteConnectionStringBuilder(GetLocalDbConnectionString(dbPath)) { Mode = SqliteOpenMode.ReadWriteCreate };
+    PathHelper.EnsureDirectoryExists(Path.GetDirectoryName(builder.DataSource)!);
+    await using var context = new CaseDesignerModel(new DbContextOptionsBuilder<CaseDesignerModel>().UseSqlite(builder.ToString()).Options);
+    await context.Database.MigrateAsync();
     CloseSqliteDbConnections();
   }
 

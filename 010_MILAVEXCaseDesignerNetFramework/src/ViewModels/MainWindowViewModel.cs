@@ -73,9 +73,8 @@ public class MainWindowViewModel : ViewModelBase, IContainsToolPaletteContainer,
     private void ActiveDocumentManagerServiceOnActiveDocumentStateChanged(object? sender, DocumentStateChangedEventArgs e)
     {
         // Closing the last document resets the title to the bare application name and clears the
-        // price tag. The service holds one document at a time, so DocumentClosed (raised with no
-        // document) closes the last one.
-        if (e.Reason is DocumentStateChangedReason.LastDocumentClosed or DocumentStateChangedReason.DocumentClosed)
+        // price tag.
+        if (e.Reason == DocumentStateChangedReason.LastDocumentClosed)
         {
             this.Title = ApplicationConstants.LongAppName;
             this.HasActiveDocument = false;

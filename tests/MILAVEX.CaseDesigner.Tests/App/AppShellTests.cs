@@ -46,14 +46,6 @@ public class AppShellTests
         _ => NeedsWpf(e.InnerException)
     };
 
-    // The keyboard shortcut service scans the MILAVEX assemblies' types, which stops at their WPF types here.
-    private sealed class NoShortcuts : IKeyboardShortcutService
-    {
-        public void AttachVm(ViewModelBase viewModel) { }
-        public void RaiseShortcut<TEvent>(TEvent payload) where TEvent : KeyboardShortcutEvent<TEvent>, IKeyboardShortcutEvent, new() { }
-        public void HandleShortcut<TEvent>(Action<TEvent> handler) where TEvent : KeyboardShortcutEvent<TEvent>, IKeyboardShortcutEvent, new() { }
-    }
-
     private sealed class PriceTags : IPriceCalculationService
     {
         public event EventHandler<PriceTagChangedEventArgs>? TagChanged;
@@ -95,7 +87,7 @@ public class AppShellTests
         Assert.False(settings.GetValue<bool>("UseMockLicensingService"));
         Assert.Equal("http://127.0.0.1:5080/", settings["ApiBaseAddress"]);
 
-        var app = AppServices.Create(register: c => c.RegisterInstance<IKeyboardShortcutService>(new NoShortcuts()));
+        var app = AppServices.Create(register: c => c.RegisterInstance<IKeyboardShortcutService>(new NoKeyboardShortcuts()));
         var shell = app.Resolve<MainWindowViewModel>();
         var licensing = app.Resolve<ILicensingService>();
         var events = new List<LicenseActionEventArgs>();
@@ -145,7 +137,7 @@ public class AppShellTests
     {
         var prices = new PriceTags();
         var app = AppServices.Create(register: c => c
-            .RegisterInstance<IKeyboardShortcutService>(new NoShortcuts())
+            .RegisterInstance<IKeyboardShortcutService>(new NoKeyboardShortcuts())
             .RegisterInstance<IPriceCalculationService>(prices));
         var shell = app.Resolve<MainWindowViewModel>();
         var documents = app.Resolve<IDocumentManagerService>();
@@ -156,7 +148,7 @@ public class AppShellTests
         // What CloseActiveDocument raises (the dispatcher hop it takes needs WPF).
         var stateChanged = (EventHandler<DocumentStateChangedEventArgs>)documents.GetType()
             .GetField(nameof(IDocumentManagerService.ActiveDocumentStateChanged), BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(documents)!;
-        stateChanged(documents, new DocumentStateChangedEventArgs(DocumentStateChangedReason.DocumentClosed, null!));
+        stateChanged(documents, new DocumentStateChangedEventArgs(DocumentStateChangedReason.LastDocumentClosed, null!));
 
         Assert.Equal((0d, 0d, false), (shell.CasePrice, shell.CaseWeight, shell.HasActiveDocument));
         Assert.Equal(ApplicationConstants.LongAppName, shell.Title);

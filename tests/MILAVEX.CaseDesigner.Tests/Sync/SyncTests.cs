@@ -246,9 +246,10 @@ public sealed class SyncTests : IAsyncLifetime
     {
         var api = _app.Resolve<IApiClient>();
 
-        // EventLogger's hook after its event-log entry (the Windows event log is not there on Linux).
-        new ServerLogger(api).Send("Export failed");
+        // The awaited entry logs the client in first; EventLogger's hook (after its event-log entry, which is not
+        // there on Linux) sends without waiting, and two first logins at once would race on the client's headers.
         await api.CreateServerLogEntry(new InvalidOperationException("Snapshot failed"));
+        new ServerLogger(api).Send("Export failed");
 
         var entries = new List<ServerRow.ErrorLogEntry>();
         for (var i = 0; i < 50 && entries.Count < 2; i++, await Task.Delay(100))

@@ -64,8 +64,7 @@ public sealed class AppServices
         ContainerLocator.SetContainerExtension(app.Container);
         ResetFolders();
         await DbManager.ExecuteUserDbMigrations(new TestLogger(app.Logged));
-        await using (var localDb = new CaseDesignerModel(new DbContextOptionsBuilder<CaseDesignerModel>().UseSqlite($"Data Source={app.LocalDbPath}").Options))
-            await localDb.Database.MigrateAsync();
+        await DbManager.ExecuteLocalDbMigrations(app.LocalDbPath);
         SqliteConnection.ClearAllPools();
 
         app.RegisterTypes(apiBaseUrl);

@@ -38,3 +38,14 @@ public sealed class TestDialogs : ISystemDialogService, IPopupDialogService, IMe
     public MessageDialogResult ShowYesNo(string message, string caption, MessageBoxIcon icon = MessageBoxIcon.Question) => Ask(message);
     public MessageDialogResult ShowYesNoCancel(string message, string caption, MessageBoxIcon icon = MessageBoxIcon.Question) => Ask(message);
 }
+
+/// <summary>
+/// Every view model's base asks for the keyboard shortcut service, which scans the MILAVEX assemblies'
+/// types and stops at their WPF ones; the screens' shortcuts are not under test, so none are hooked up.
+/// </summary>
+internal sealed class NoKeyboardShortcuts : IKeyboardShortcutService
+{
+    public void AttachVm(ViewModelBase viewModel) { }
+    public void RaiseShortcut<TEvent>(TEvent shortcutEvent) where TEvent : KeyboardShortcutEvent<TEvent>, IKeyboardShortcutEvent, new() { }
+    public void HandleShortcut<TEvent>(Action<TEvent> handler) where TEvent : KeyboardShortcutEvent<TEvent>, IKeyboardShortcutEvent, new() { }
+}

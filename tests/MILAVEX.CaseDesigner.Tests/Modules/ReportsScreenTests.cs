@@ -1,0 +1,93 @@
+using System.Reflection;
+using System.Text;
+using DevExpress.XtraReports.UI;
+using MILAVEX.CaseDesigner.Core;
+using MILAVEX.CaseDesigner.Data.Context;
+using MILAVEX.CaseDesigner.Models;
+using MILAVEX.CaseDesigner.Modules.ReportsScreen;
+using MILAVEX.CaseDesigner.Modules.ReportsScreen.Core;
+using MILAVEX.CaseDesigner.Modules.ReportsScreen.Menu;
+using MILAVEX.CaseDesigner.Modules.ReportsScreen.Services;
+using MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels;
+using MILAVEX.CaseDesigner.Modules.ReportsScreen.Views;
+using MILAVEX.CaseDesigner.Tests.TestSupport;
+using Prism.Commands;
+using Prism.Modularity;
+using static MILAVEX.CaseDesigner.Tests.Modules.ModuleTestData;
+using Entities = MILAVEX.CaseDesigner.Data.Entities;
+
+namespace MILAVEX.CaseDesigner.Tests.Modules;
+
+[Collection(AppServices.Collection)]
+public class ReportsScreenTests
+{
+    // The module's own registrations, three stored layouts, and the reports screen under its id. Every
+    // preview view model built joins the shared preview command, so each app here knows the screen.
+    private static async Task<(AppServices App, Guid[] Ids)> CreateScreenAsync(RecordingRegionManager? regions = null)
+    {
+        var app = await CreateAsync(regions, r => ((IModule)new ReportsScreenModule(null!)).RegisterTypes(r));
+        app.Resolve<INavigationService>().AddNavigationItem(NavigationIds.NavReports, nameof(ReportsScreenPaletteView), nameof(ReportPreviewView), true, false, (string?)null, (string?)null);
+        var reports = new[] { ReportType.Calculation, ReportType.Snapshots, ReportType.BillOfMaterials }
+            .Select(type => new Entities.Report(type + " layout", Encoding.UTF8.GetBytes($"<layout of='{type}' />")) { Id = Guid.NewGuid(), Type = (int)type }).ToList();
+        using (var db = app.Resolve<CaseDesignerModel>())
+        {
+            db.Reports.AddRange(reports);
+            db.SaveChanges();
+        }
+        return (app, reports.Select(r => r.Id).ToArray());
+    }
+
+    [Fact]
+    public async Task LayoutsAreListedFromTheLocalDatabaseByType()
+    {
+        var (app, ids) = await CreateScreenAsync();
+        var storage = app.Resolve<IReportStorageService>();
+
+        Assert.Equal(ids[1], storage.GetByType(ReportType.Snapshots).Id!.Value);
+        Assert.Null(storage.GetByType(ReportType.Extrusions));
+        Assert.Equal(ids.Order(), storage.GetAll().Select(r => r.Id!.Value).Order());
+        var designed = storage.Load(ids[2].ToString(), null!);
+        Assert.Equal(("BillOfMaterials layout", ReportType.BillOfMaterials), (designed.DisplayName, (ReportType)designed.Tag!));
+    }
+
+    [Fact]
+    public async Task APaletteButtonOpensThePreviewOfItsReportType()
+    {
+        var regions = new RecordingRegionManager();
+        var (app, _) = await CreateScreenAsync(regions);
+        app.Resolve<ReportPreviewViewModel>();
+        var palette = app.Resolve<ReportsScreenPaletteViewModel>();
+
+        Assert.Equal(["Calculation Report", "Bill of Materials Report", "Snapshots Report", "DXF Report", "Extrusions Report"], palette.ReportButtons.Select(b => b.Title));
+        var bom = palette.ReportButtons[1];
+        bom.ReportButtonCommand.Execute(bom.CommandArgs);
+
+        var (_, source, parameters) = regions.Requests.Last(r => r.Region == "ContentRegion");
+        Assert.StartsWith(nameof(ReportPreviewView), source);
+        RecordingRegionManager.Arrive(palette, parameters);
+        Assert.Equal([bom], palette.ReportButtons.Where(b => b.IsActive));
+    }
+
+    [Fact]
+    public async Task PreviewGathersTheDocumentsPriceAndSnapshotsAndExportWritesThem()
+    {
+        var (app, _) = await CreateScreenAsync();
+        SeedCatalogue(app);
+        await app.Resolve<IDocumentManagerService>().NewDocumentAsync(1);
+        app.Resolve<IApplicationCommands>().CreateSnapshots.RegisterCommand(
+            new DelegateCommand<SnapshotCommandArgs>(args => args.Snapshots[CaseView.Front] = [1, 2, 3]));
+        var preview = app.Resolve<ReportPreviewViewModel>();
+
+        // OnNavigatedTo first lets WPF's dispatcher draw the loading state; the load it then starts is run here.
+        var load = (Task<bool>)typeof(ReportPreviewViewModel).GetMethod("LoadReport", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .Invoke(preview, [ReportType.Snapshots])!;
+        Assert.True(await load);
+
+        var data = Assert.Single((List<DocumentReport>)preview.PreviewReport.DataSource!);
+        Assert.Equal([1, 2, 3], data.FrontSnapShot);
+        Assert.Equal("P-1", Assert.Single(data.PriceCalculationDetails).Code);
+        var file = Path.Combine(app.Folder, "report.pdf");
+        preview.PreviewReport.ExportToPdf(file);
+        Assert.Contains("FrontSnapShot: 3 bytes", File.ReadAllLines(file));
+    }
+}
