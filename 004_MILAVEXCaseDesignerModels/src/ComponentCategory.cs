@@ -42,7 +42,6 @@ public enum ComponentCategory
     Nature,
     Pad,
     PanelFeature,
-    PanelOrLayer,
     PART,
     SHAPE,
     Template,
@@ -54,5 +53,7 @@ public enum ComponentCategory
     Extrusion = Extrusions,
     Handle = Handles,
     Castorboard = CastorBoards,
-    Caster = Castors
+    Caster = Castors,
+    // 014's PanelService names the panels so.
+    PanelOrLayer = Panels
 }

@@ -110,6 +110,8 @@ namespace devDept.Eyeshot
         public void AddRange(IEnumerable<T> items) { foreach (var i in items.ToList()) Add(i); }
         public bool TryAdd(T item) { if (Contains(_key(item))) return false; Add(item); return true; }
         public void AddOrReplace(T item) { Remove(_key(item)); Add(item); }
+        // Items are found by their name: the index of the item of that name, or -1.
+        public new int IndexOf(T item) => TryGetValue(_key(item), out var found) ? Items.IndexOf(found) : -1;
         public void Remove(IEnumerable<T> items) { foreach (var i in items.ToList()) Remove(i); }
         public IEnumerable<T> Values => Items;
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); CollectionChanged?.Invoke(this, new(NotifyCollectionChangedAction.Add, item, index)); }
@@ -183,6 +185,9 @@ namespace devDept.Eyeshot
                     b.Entities.Blocks = Blocks;
                     foreach (var x in b.Entities) x.Blocks = Blocks;
                 }
+                // A removed block takes the document's references to it along.
+                foreach (var b in e.OldItems?.OfType<Block>() ?? [])
+                    Entities.RemoveAll(x => x is BlockReference br && br.BlockName == b.Name);
             };
         }
         public Block RootBlock => Blocks.TryGetValue(Blocks.RootBlockName, out var b) ? b : AddRoot();

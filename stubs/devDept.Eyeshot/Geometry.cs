@@ -71,6 +71,9 @@ public class Point3D : ICloneable
     public static Point3D operator *(double d, Point3D a) => a * d;
     public static Point3D operator /(Point3D a, double d) => new(a.X / d, a.Y / d, a.Z / d);
     public override bool Equals(object? obj) => obj is Point3D p && p.X == X && p.Y == Y && p.Z == Z;
+    // Points and vectors compare by their coordinates.
+    public static bool operator ==(Point3D? a, Point3D? b) => a is null ? b is null : a.Equals(b);
+    public static bool operator !=(Point3D? a, Point3D? b) => !(a == b);
     public override int GetHashCode() => HashCode.Combine(X, Y, Z);
     public override string ToString() => $"{X}, {Y}, {Z}";
 }
@@ -189,6 +192,11 @@ public class Plane : ICloneable
         return planeIntersectionType.Intersecting;
     }
     public object Clone() => new Plane(Origin, AxisX, AxisY);
+    // Planes compare as surfaces: the same normal through the same points.
+    public override bool Equals(object? obj) => obj is Plane p && AxisZ == p.AxisZ && Math.Abs(DistanceTo(p.Origin)) < 1e-9;
+    public override int GetHashCode() => AxisZ.GetHashCode();
+    public static bool operator ==(Plane? a, Plane? b) => a is null ? b is null : a.Equals(b);
+    public static bool operator !=(Plane? a, Plane? b) => !(a == b);
     public override string ToString() => $"Origin {Origin}, Normal {AxisZ}";
 }
 

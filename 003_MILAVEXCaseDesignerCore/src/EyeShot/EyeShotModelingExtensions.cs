@@ -177,7 +177,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         /// <param name="other">targeted plane.</param>
         public static bool IsParallelTo(this Plane plane, Plane other)
         {
-            return Plane.Intersection(plane, other, out _) != planeIntersectionType.Parallel;
+            return Plane.Intersection(plane, other, out _) != planeIntersectionType.Intersecting;
         }
 
 
@@ -1627,15 +1627,14 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
             Point3D p1, p2;
 
-            // With one entity, its box corners are transformed directly when translated is set.
+            // With one entity, its box is taken, placed by the block transform when translated is set.
             if (enumerable.Count == 1)
             {
                 p1 = (Point3D)enumerable.First().BoxMin.Clone();
                 p2 = (Point3D)enumerable.First().BoxMax.Clone();
                 if (translated)
                 {
-                    p1.TransformBy(entity.Transformation);
-                    p2.TransformBy(entity.Transformation);
+                    Utility.GetBoundingBoxTransformed(entity.Transformation, p1, p2, out p1, out p2);
                 }
 
                 return new BoundingBox(p1, p2);

@@ -44,14 +44,15 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
 
             try
             {
-                // The six views run in parallel on the thread pool; each walks only the components
-                // whose parent is that view's name, such as "Bottom". The catch only sees
+                // The views run in parallel on the thread pool; each walks only the components
+                // whose parent is that view's name, such as "Bottom" (Back is passed by name, as
+                // it shares its value with Rear). The catch only sees
                 // exceptions thrown while starting the tasks, not failures inside them, which
                 // surface when the returned task is awaited.
                 return Task.WhenAll(Task.Run(() => RenderCaseViewAsync(CaseView.Case)),
                     Task.Run(() => RenderCaseViewAsync(CaseView.Bottom)), Task.Run(() => RenderCaseViewAsync(CaseView.Top)),
                     Task.Run(() => RenderCaseViewAsync(CaseView.Left)),
-                    Task.Run(() => RenderCaseViewAsync(CaseView.Front)),
+                    Task.Run(() => RenderCaseViewAsync(CaseView.Front)), Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Back))),
                     Task.Run(() => RenderCaseViewAsync(CaseView.Right)));
             }
             catch (Exception ex)
