@@ -1,6 +1,7 @@
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using MILAVEX.CaseDesigner.Common.Encryption;
+using MILAVEX.CaseDesigner.Core.Database;
 using MILAVEX.CaseDesigner.Data;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Data.Entities;
@@ -105,11 +106,8 @@ public sealed class DataTests : IDisposable
     [Fact]
     public async Task NewLocalDbGetsFullSchemaAndComponentRoundTrips()
     {
-        // Migrating must be allowed to create the file; the app then opens it ReadWrite.
-        await using (var context = LocalDb(Cs("LocalDb.db")))
-        {
-            await context.Database.MigrateAsync();
-        }
+        // The app creates and migrates the file at start; then it opens it ReadWrite.
+        await DbManager.ExecuteLocalDbMigrations(Path.Combine(_folder, "LocalDb.db"));
         var cs = Cs("LocalDb.db", SqliteOpenMode.ReadWrite);
 
         var tables = Query(cs, "SELECT name FROM sqlite_master WHERE type = 'table'");
