@@ -8,7 +8,7 @@ namespace MILAVEX.CaseDesigner.Core.Toolbar.Controls;
 public partial class MainToolBar : UserControl
 {
 	/// <summary>
-	/// InitializeComponent loads MainToolBar.xaml, which defines no content.
+	/// InitializeComponent loads MainToolBar.xaml: one button per navigation item.
 	/// </summary>
 	public MainToolBar()
 	{
