@@ -22,15 +22,15 @@ public partial class QuickActionToolbar
     /// Defaults to the home view, where both the hardware and the wheel button groups stay
     /// collapsed.
     /// </summary>
-    public static readonly System.Windows.DependencyProperty ViewContextProperty = System.Windows.DependencyProperty.Register(nameof(ViewContext), typeof(StringId),
-        typeof(QuickActionToolbar), new System.Windows.PropertyMetadata(NavigationIds.NavHome, ViewContextChanged));
+    public static readonly System.Windows.DependencyProperty ViewContextProperty = System.Windows.DependencyProperty.Register(nameof(ViewContext), typeof(string),
+        typeof(QuickActionToolbar), new System.Windows.PropertyMetadata((string)NavigationIds.NavHome, ViewContextChanged));
 
     private static void ViewContextChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
     {
         // A null view context leaves the current button visibility unchanged.
         if (d is QuickActionToolbar mySelf && e.NewValue != null)
         {
-            mySelf.SetVisibilityOnViewContextChange((StringId)e.NewValue);
+            mySelf.SetVisibilityOnViewContextChange((string)e.NewValue);
         }
     }
 
@@ -98,8 +98,7 @@ public partial class QuickActionToolbar
     }
 
     /// <summary>
-    /// The registered type is StringId, so this string accessor casts it on get and sets it with a
-    /// string.
+    /// The navigation id as text (a view model's DisplayContext), e.g. "Hardware".
     /// </summary>
     public string ViewContext
     {
