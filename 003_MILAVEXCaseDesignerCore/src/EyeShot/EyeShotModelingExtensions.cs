@@ -56,9 +56,9 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
             var zSideRatio = Math.Min(viewportSize.Width / size.Y, viewportSize.Height / size.Z);
 
             if (zSideRatio < Math.Min(xSideRatio, ySideRatio))
-                return CaseView.ZRotate;
+                return CaseView.Left;
 
-            return ySideRatio < xSideRatio ? CaseView.XRotate : CaseView.YView;
+            return ySideRatio < xSideRatio ? CaseView.Top : CaseView.Front;
         }
 
 
@@ -69,12 +69,12 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return view switch
             {
-                viewType.Top => CaseView.XRotate,
-                viewType.Bottom => CaseView.XView,
-                viewType.Front => CaseView.YRotate,
-                viewType.Rear => CaseView.ZRotate,
-                viewType.Left => CaseView.YView,
-                viewType.Right => CaseView.ZView,
+                viewType.Top => CaseView.Top,
+                viewType.Bottom => CaseView.Right,
+                viewType.Front => CaseView.Bottom,
+                viewType.Rear => CaseView.Left,
+                viewType.Left => CaseView.Front,
+                viewType.Right => CaseView.Back,
                 _ => CaseView.Undefined
             };
         }
@@ -89,11 +89,11 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return view switch
             {
-                CaseView.YRotate => new Quaternion(Vector3D.AxisZ, 270),
-                CaseView.ZRotate => new Quaternion(Vector3D.AxisZ, 180),
-                CaseView.XView => new Quaternion(Vector3D.AxisZ, 0),
-                CaseView.YView => new Quaternion(Vector3D.AxisZ, 90) * new Quaternion(Vector3D.AxisY, 90),
-                CaseView.ZView => new Quaternion(Vector3D.AxisZ, 90) * new Quaternion(Vector3D.AxisY, -90),
+                CaseView.Bottom => new Quaternion(Vector3D.AxisZ, 270),
+                CaseView.Left => new Quaternion(Vector3D.AxisZ, 180),
+                CaseView.Right => new Quaternion(Vector3D.AxisZ, 0),
+                CaseView.Front => new Quaternion(Vector3D.AxisZ, 90) * new Quaternion(Vector3D.AxisY, 90),
+                CaseView.Back => new Quaternion(Vector3D.AxisZ, 90) * new Quaternion(Vector3D.AxisY, -90),
                 _ => new Quaternion(Vector3D.AxisZ, 90)
             };
         }
@@ -121,11 +121,11 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return view switch
             {
-                CaseView.YRotate => Vector3D.AxisY,
-                CaseView.ZRotate => Vector3D.AxisMinusX,
-                CaseView.XView => Vector3D.AxisX,
-                CaseView.YView => Vector3D.AxisZ,
-                CaseView.ZView => Vector3D.AxisMinusZ,
+                CaseView.Bottom => Vector3D.AxisY,
+                CaseView.Left => Vector3D.AxisMinusX,
+                CaseView.Right => Vector3D.AxisX,
+                CaseView.Front => Vector3D.AxisZ,
+                CaseView.Back => Vector3D.AxisMinusZ,
                 _ => Vector3D.AxisMinusY
             };
         }
@@ -316,14 +316,14 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
 
         /// <summary>
-        /// XRotate and YRotate share the ZX plane, ZRotate and XView share YZ, and all other views
+        /// Top and Bottom share the ZX plane, Left and Right share YZ, and all other views
         /// use XY; ToAxis, Vectors and RectangleBoundingBox follow the same grouping.
         /// </summary>
         public static Plane AsPlane(this CaseView caseView)
         {
-            return caseView is CaseView.XRotate or CaseView.YRotate
+            return caseView is CaseView.Top or CaseView.Bottom
                 ? Plane.ZX
-                : caseView is CaseView.ZRotate or CaseView.XView
+                : caseView is CaseView.Left or CaseView.Right
                     ? Plane.YZ
                     : Plane.XY;
         }
@@ -336,12 +336,12 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return caseView switch
             {
-                CaseView.XRotate => CaseView.YRotate,
-                CaseView.YRotate => CaseView.XRotate,
-                CaseView.ZRotate => CaseView.XView,
-                CaseView.XView => CaseView.ZRotate,
-                CaseView.YView => CaseView.ZView,
-                CaseView.ZView => CaseView.YView,
+                CaseView.Top => CaseView.Bottom,
+                CaseView.Bottom => CaseView.Top,
+                CaseView.Left => CaseView.Right,
+                CaseView.Right => CaseView.Left,
+                CaseView.Front => CaseView.Back,
+                CaseView.Back => CaseView.Front,
                 _ => CaseView.Undefined
             };
         }
@@ -643,12 +643,12 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             Vector3D result = viewOrientation switch
             {
-                CaseView.XRotate => new Vector3D(input.X, 0, input.Y),
-                CaseView.YRotate => new Vector3D(-input.X, 0, input.Y), // converted as Right-Handed
-                CaseView.ZRotate => new Vector3D(0, -input.X, input.Y), // from old to new
-                CaseView.XView => new Vector3D(0, input.X, input.Y), // converted as Right-Handed
-                CaseView.YView => new Vector3D(input.X, input.Y, 0),
-                CaseView.ZView => new Vector3D(input.X, -input.Y, 0), // from old to new 
+                CaseView.Top => new Vector3D(input.X, 0, input.Y),
+                CaseView.Bottom => new Vector3D(-input.X, 0, input.Y), // converted as Right-Handed
+                CaseView.Left => new Vector3D(0, -input.X, input.Y), // from old to new
+                CaseView.Right => new Vector3D(0, input.X, input.Y), // converted as Right-Handed
+                CaseView.Front => new Vector3D(input.X, input.Y, 0),
+                CaseView.Back => new Vector3D(input.X, -input.Y, 0), // from old to new 
                 _ => new Vector3D()
             };
 
@@ -662,8 +662,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
 
         /// <summary>
-        /// Projects a 3D point onto a view's 2D axes. YRotate, ZRotate and ZView negate one axis;
-        /// for example (5, 3, 7) in ZRotate becomes (-3, 7).
+        /// Projects a 3D point onto a view's 2D axes. Bottom, Left and Back negate one axis;
+        /// for example (5, 3, 7) in Left becomes (-3, 7).
         /// </summary>
         public static Point2D ToPoint2D(this Point3D input, CaseView viewOrientation)
         {
@@ -678,12 +678,12 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
             Point2D result = viewOrientation switch
             {
-                CaseView.XRotate => new Point2D(input.X, input.Z),
-                CaseView.YRotate => new Point2D(input.X == 0 ? 0 : -input.X, input.Z),
-                CaseView.ZRotate => new Point2D(input.Y == 0 ? 0 : -input.Y, input.Z), //changes with Z => -Y for new look
-                CaseView.XView => new Point2D(input.Y, input.Z),
-                CaseView.YView => new Point2D(input.X, input.Y),
-                CaseView.ZView => new Point2D(input.X, input.Y == 0 ? 0 : -input.Y), // changes with Y => -Y
+                CaseView.Top => new Point2D(input.X, input.Z),
+                CaseView.Bottom => new Point2D(input.X == 0 ? 0 : -input.X, input.Z),
+                CaseView.Left => new Point2D(input.Y == 0 ? 0 : -input.Y, input.Z), //changes with Z => -Y for new look
+                CaseView.Right => new Point2D(input.Y, input.Z),
+                CaseView.Front => new Point2D(input.X, input.Y),
+                CaseView.Back => new Point2D(input.X, input.Y == 0 ? 0 : -input.Y), // changes with Y => -Y
                 _ => new Point2D(input.X, input.Y)
             };
 
@@ -691,39 +691,39 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         }
 
         /// <summary>
-        /// This is not the inverse of ToPoint2D: no sign is restored here, so for YRotate, ZRotate
-        /// and ZView a round trip does not return the original point.
+        /// This is not the inverse of ToPoint2D: no sign is restored here, so for Bottom, Left
+        /// and Back a round trip does not return the original point.
         /// </summary>
         public static Point3D ToPoint3D(this Point2D input, CaseView viewOrientation)
         {
             return viewOrientation switch
             {
                 CaseView.Undefined => new Point3D(input.X, input.Y),
-                CaseView.XRotate => new Point3D(input.X, 0, input.Y),
-                CaseView.YRotate => new Point3D(input.X, 0, input.Y),
-                CaseView.ZRotate => new Point3D(0, input.X, input.Y),
-                CaseView.XView => new Point3D(0, input.X, input.Y),
-                CaseView.YView => new Point3D(input.X, input.Y),
-                CaseView.ZView => new Point3D(input.X, input.Y),
+                CaseView.Top => new Point3D(input.X, 0, input.Y),
+                CaseView.Bottom => new Point3D(input.X, 0, input.Y),
+                CaseView.Left => new Point3D(0, input.X, input.Y),
+                CaseView.Right => new Point3D(0, input.X, input.Y),
+                CaseView.Front => new Point3D(input.X, input.Y),
+                CaseView.Back => new Point3D(input.X, input.Y),
                 CaseView.ThreeD => new Point3D(input.X, input.Y),
                 _ => new Point3D(input.X, input.Y)
             };
         }
 
         /// <summary>
-        /// Swaps or flips axes per view; only ZRotate and ZView keep a right-handed result, while
-        /// XRotate swaps Y and Z.
+        /// Swaps or flips axes per view; only Left and Back keep a right-handed result, while
+        /// Top swaps Y and Z.
         /// </summary>
         public static Point3D ToPoint3D(this Point3D input, CaseView viewOrientation)
         {
             return viewOrientation switch
             {
-                CaseView.XRotate => new Point3D(input.X, input.Z, input.Y),
-                CaseView.YRotate => new Point3D(-input.X, input.Y, input.Z),
-                CaseView.ZRotate => new Point3D(-input.X, -input.Y, input.Z), //converted as right-handed
-                CaseView.XView => new Point3D(input.X, input.Y, input.Z),
-                CaseView.YView => new Point3D(input.X, input.Y, input.Z),
-                CaseView.ZView => new Point3D(input.X, -input.Y, -input.Z), //converted as right-handed
+                CaseView.Top => new Point3D(input.X, input.Z, input.Y),
+                CaseView.Bottom => new Point3D(-input.X, input.Y, input.Z),
+                CaseView.Left => new Point3D(-input.X, -input.Y, input.Z), //converted as right-handed
+                CaseView.Right => new Point3D(input.X, input.Y, input.Z),
+                CaseView.Front => new Point3D(input.X, input.Y, input.Z),
+                CaseView.Back => new Point3D(input.X, -input.Y, -input.Z), //converted as right-handed
                 _ => input
             };
         }
@@ -733,12 +733,12 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return viewOrientation switch
             {
-                CaseView.XRotate => new Point3D(0, input.BoxMin.Y, 0),
-                CaseView.YRotate => new Point3D(0, input.BoxMax.Y, 0),
-                CaseView.ZRotate => new Point3D(input.BoxMin.X, 0, 0),
-                CaseView.XView => new Point3D(input.BoxMax.X, 0, 0),
-                CaseView.YView => new Point3D(0, 0, input.BoxMax.Z),
-                CaseView.ZView => new Point3D(0, 0, input.BoxMin.Z),
+                CaseView.Top => new Point3D(0, input.BoxMin.Y, 0),
+                CaseView.Bottom => new Point3D(0, input.BoxMax.Y, 0),
+                CaseView.Left => new Point3D(input.BoxMin.X, 0, 0),
+                CaseView.Right => new Point3D(input.BoxMax.X, 0, 0),
+                CaseView.Front => new Point3D(0, 0, input.BoxMax.Z),
+                CaseView.Back => new Point3D(0, 0, input.BoxMin.Z),
                 _ => new Point3D(0, 0, 0)
             };
         }
@@ -748,11 +748,11 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return view switch
             {
-                CaseView.XRotate => Vector3D.AxisMinusY,
-                CaseView.YRotate => Vector3D.AxisY,
-                CaseView.ZRotate => Vector3D.AxisMinusX,
-                CaseView.XView => Vector3D.AxisX,
-                CaseView.YView => Vector3D.AxisZ,
+                CaseView.Top => Vector3D.AxisMinusY,
+                CaseView.Bottom => Vector3D.AxisY,
+                CaseView.Left => Vector3D.AxisMinusX,
+                CaseView.Right => Vector3D.AxisX,
+                CaseView.Front => Vector3D.AxisZ,
                 _ => Vector3D.AxisMinusZ
             };
         }
@@ -810,15 +810,15 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
 
         /// <summary>
-        /// YRotate multiplies by 1 and so leaves the value as is; only ZRotate flips the sign.
+        /// Bottom multiplies by 1 and so leaves the value as is; only Left flips the sign.
         /// </summary>
         public static double AxisOrientation(this double input, CaseView view)
         {
             switch (view)
             {
-                case CaseView.YRotate:
+                case CaseView.Bottom:
                     return input * 1;
-                case CaseView.ZRotate:
+                case CaseView.Left:
                     return input * -1;
 
                 default:
@@ -1027,12 +1027,12 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
             // ToVector3D for that view.
             return caseView switch
             {
-                CaseView.XRotate => blockReferences.OrderByDescending(y => y.InsertionPoint.Y),
-                CaseView.YRotate => blockReferences.OrderBy(y => y.InsertionPoint.Y),
-                CaseView.ZRotate => blockReferences.OrderByDescending(y => y.InsertionPoint.X),
-                CaseView.XView => blockReferences.OrderBy(y => y.InsertionPoint.X),
-                CaseView.YView => blockReferences.OrderBy(y => y.InsertionPoint.Z),
-                CaseView.ZView => blockReferences.OrderByDescending(y => y.InsertionPoint.Z),
+                CaseView.Top => blockReferences.OrderByDescending(y => y.InsertionPoint.Y),
+                CaseView.Bottom => blockReferences.OrderBy(y => y.InsertionPoint.Y),
+                CaseView.Left => blockReferences.OrderByDescending(y => y.InsertionPoint.X),
+                CaseView.Right => blockReferences.OrderBy(y => y.InsertionPoint.X),
+                CaseView.Front => blockReferences.OrderBy(y => y.InsertionPoint.Z),
+                CaseView.Back => blockReferences.OrderByDescending(y => y.InsertionPoint.Z),
                 _ => collection
             };
         }
@@ -1042,8 +1042,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return caseView switch
             {
-                CaseView.XRotate or CaseView.YRotate => [Axis.X, Axis.Z],
-                CaseView.ZRotate or CaseView.XView => [Axis.Y, Axis.Z],
+                CaseView.Top or CaseView.Bottom => [Axis.X, Axis.Z],
+                CaseView.Left or CaseView.Right => [Axis.Y, Axis.Z],
                 _ => [Axis.X, Axis.Y]
             };
         }
@@ -1052,8 +1052,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         {
             return caseView switch
             {
-                CaseView.XRotate or CaseView.YRotate => [Vector3D.AxisX, Vector3D.AxisZ],
-                CaseView.ZRotate or CaseView.XView => [Vector3D.AxisY, Vector3D.AxisZ],
+                CaseView.Top or CaseView.Bottom => [Vector3D.AxisX, Vector3D.AxisZ],
+                CaseView.Left or CaseView.Right => [Vector3D.AxisY, Vector3D.AxisZ],
                 _ => [Vector3D.AxisX, Vector3D.AxisY]
             };
         }
@@ -1136,8 +1136,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
             switch (viewOrientation)
             {
-                case CaseView.XRotate:
-                case CaseView.YRotate:
+                case CaseView.Top:
+                case CaseView.Bottom:
 
                     min.X = input.BoxMin.X;
                     max.X = input.BoxMax.X;
@@ -1147,8 +1147,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
                     break;
 
-                case CaseView.ZRotate:
-                case CaseView.XView:
+                case CaseView.Left:
+                case CaseView.Right:
 
                     min.X = input.BoxMin.Y;
                     max.X = input.BoxMax.Y;
@@ -1203,7 +1203,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
             switch (viewOrientation)
             {
-                case CaseView.XRotate:
+                case CaseView.Top:
                     first.X = points[0].X;
                     second.X = points[2].X;
 
@@ -1212,8 +1212,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
                     break;
 
-                case CaseView.YRotate:
-                    // YRotate mirrors X (see ToPoint2D), so the corners are read in reverse order
+                case CaseView.Bottom:
+                    // Bottom mirrors X (see ToPoint2D), so the corners are read in reverse order
                     // and negated, which keeps first.X at or below second.X.
                     first.X = -points[3].X;
                     second.X = -points[1].X;
@@ -1222,8 +1222,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
                     second.Y = points[1].Z;
                     break;
 
-                case CaseView.ZRotate:
-                    // ZRotate maps -Y onto the view's X axis, so the corners are swapped and
+                case CaseView.Left:
+                    // Left maps -Y onto the view's X axis, so the corners are swapped and
                     // negated in the same way.
                     first.X = -points[1].Y;
                     second.X = -points[0].Y;
@@ -1232,7 +1232,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
                     second.Y = points[3].Z;
                     break;
 
-                case CaseView.XView:
+                case CaseView.Right:
                     first.X = points[0].Y;
                     second.X = points[1].Y;
 
@@ -1240,7 +1240,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
                     second.Y = points[3].Z;
                     break;
 
-                case CaseView.YView:
+                case CaseView.Front:
                     first.X = points[0].X;
                     second.X = points[1].X;
 
@@ -1248,11 +1248,11 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
                     second.Y = points[2].Y;
                     break;
 
-                case CaseView.ZView:
+                case CaseView.Back:
                     first.X = points[0].X;
                     second.X = points[1].X;
 
-                    // ZView negates Y, so corner 2 supplies the lower bound and corner 1 the upper
+                    // Back negates Y, so corner 2 supplies the lower bound and corner 1 the upper
                     // one after the sign flip.
                     first.Y = -points[2].Y;
                     second.Y = -points[1].Y;
@@ -1281,7 +1281,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
             switch (caseView)
             {
-                case CaseView.XRotate or CaseView.YRotate:
+                case CaseView.Top or CaseView.Bottom:
 
                     first.X = boxMin.X;
                     second.X = boxMax.X;
@@ -1292,7 +1292,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
                     break;
 
-                case CaseView.ZRotate or CaseView.XView:
+                case CaseView.Left or CaseView.Right:
 
                     first.X = boxMin.Y;
                     second.X = boxMax.Y;
@@ -1403,7 +1403,7 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         /// <summary>
         /// Returns the extent of the parent along the view vector: BoxMin when that vector is a
         /// negative axis, otherwise BoxMax, taken as a dot product and made absolute. Example: for
-        /// ZRotate the vector is -X, so BoxMin.X = -40 gives 40.
+        /// Left the vector is -X, so BoxMin.X = -40 gives 40.
         /// </summary>
         private static double MaxParentValue(BlockReference possibleParent, CaseView view)
         {
@@ -1658,9 +1658,9 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
             // default case returns the view's own plane.
             return mirrorType switch
             {
-                MirrorType.Horizontal => view is CaseView.ZRotate or CaseView.XView ? Plane.XZ : Plane.YZ,
-                MirrorType.Vertical => view is CaseView.YView or CaseView.ZView ? Plane.XZ : Plane.XY,
-                _ => view is CaseView.XRotate or CaseView.YRotate ? Plane.ZX : view is CaseView.ZRotate or CaseView.XView ? Plane.YZ : Plane.XY
+                MirrorType.Horizontal => view is CaseView.Left or CaseView.Right ? Plane.XZ : Plane.YZ,
+                MirrorType.Vertical => view is CaseView.Front or CaseView.Back ? Plane.XZ : Plane.XY,
+                _ => view is CaseView.Top or CaseView.Bottom ? Plane.ZX : view is CaseView.Left or CaseView.Right ? Plane.YZ : Plane.XY
             };
         }
 

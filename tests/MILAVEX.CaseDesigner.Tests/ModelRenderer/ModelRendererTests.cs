@@ -166,8 +166,17 @@ public class ModelRendererTests
         Assert.Equal(Entity("P1").Transformation * new Point3D(100, 75, 3), latch.InsertionPoint);
     }
 
-    // Centering works in 2D view coordinates that Core converts only for its XRotate…ZView views, not for the
-    // Front/Back/… views the template gives the parts, and hiding is kept by the renderer control: both are left out.
+    // Hiding is kept by the renderer control and is left out.
+    [Fact]
+    public async Task CenteredHardwareMovesToItsPanelsCentreInTheView()
+    {
+        Assert.True(await Interactable<IHardwareService>().CenterOnParent("L1", Orientation.Horizontal));
+
+        // In the front view's 2D coordinates the latch (at 50, 40 on the panel) now stands at the panel's centre across.
+        Assert.Equal(Entity("P1").Center2D().X, Entity("L1").InsertionPoint2D().X, 1);
+        Assert.Equal(Entity("P1").Transformation * new Point3D(0, 40, 3), Entity("L1").InsertionPoint);
+    }
+
     [Fact]
     public async Task EditedEntityIsRotatedAndRemoved()
     {
@@ -192,6 +201,9 @@ public class ModelRendererTests
 
         var paddings = _modeler.ModelEntities.ByCategory(ComponentCategory.Padding, false).ToList();
         Assert.Equal(("P2", "PAD-2"), (Assert.Single(paddings).ParentReference(), paddings[0].ComponentId()));
+        // Sized to the panel's face in the back view (the panel lies in the XY plane).
+        var (panel, pad) = (Entity("P2").BoxSize, paddings[0].BoxSize);
+        Assert.Equal((Math.Round(panel.X), Math.Round(panel.Y)), (Math.Round(pad.X), Math.Round(pad.Y)));
     }
 
     [Fact]
@@ -204,6 +216,10 @@ public class ModelRendererTests
         var castor = await Interactable<ICastorService>().AddAsync("CST-1", placeholder.Id(), new Point2D(0, 0));
 
         Assert.Equal((board.Id(), placeholder.InsertionPoint()), (castor!.ParentReference(), castor.InsertionPoint()));
+        // With no other bottom panel beside B1, the full board spans all panels as the bottom view sees them: X across,
+        // Z up (from the back panel's outer face at -153 to the front panel's at 153).
+        var size = board.CaseComponent().Size;
+        Assert.Equal((400, 306), (Math.Round(size.X), Math.Round(size.Y)));
     }
 
     [Fact]
@@ -213,7 +229,9 @@ public class ModelRendererTests
         var mirror = _app.Resolve<IMirrorService>();
 
         Assert.True(await _app.Resolve<IHardwareService>().MirrorViewAsync(CaseView.Front));
-        Assert.Contains(_modeler.ModelEntities, x => x.ComponentId() == "LAT-1" && x.ParentReference() == "P2");
+        // Mirroring again first removes the copies on the opposite (back) face, so there is still one.
+        Assert.True(await _app.Resolve<IHardwareService>().MirrorViewAsync(CaseView.Front));
+        Assert.Single(_modeler.ModelEntities, x => x.ComponentId() == "LAT-1" && x.ParentReference() == "P2");
 
         var option = mirror.GetEntityMirrorOptions(latch.Id()).First(x => x.ParentId == "P1");
         Assert.NotEqual("", await Interactable<IHardwareService>().MirrorAsync(latch.Id(), option));
