@@ -18,16 +18,7 @@ namespace DevExpress.Xpf.Editors
         public object? EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
     }
 
-    public class SpinEdit : BaseEdit
-    {
-        public static readonly DependencyProperty MinValueProperty =
-            DependencyProperty.Register(nameof(MinValue), typeof(decimal?), typeof(SpinEdit));
-        public static readonly DependencyProperty MaxValueProperty =
-            DependencyProperty.Register(nameof(MaxValue), typeof(decimal?), typeof(SpinEdit));
-
-        public decimal? MinValue { get => (decimal?)GetValue(MinValueProperty); set => SetValue(MinValueProperty, value); }
-        public decimal? MaxValue { get => (decimal?)GetValue(MaxValueProperty); set => SetValue(MaxValueProperty, value); }
-    }
+    public class SpinEdit : BaseEdit { }
 
     public delegate void DialogOpeningEventHandler(object sender, DialogOpeningEventArgs e);
 

@@ -8,8 +8,6 @@ using System.Windows.Markup;
 
 namespace MahApps.Metro.Controls
 {
-    public class MetroWindow : Window { }
-
     public class MetroHeader : HeaderedContentControl { }
 
     public enum NumericInput { All, Numbers }
