@@ -3,19 +3,15 @@ namespace AsyncAwaitBestPractices
 {
     public static class SafeFireAndForgetExtensions
     {
-        /// <summary>
-        /// Runs the task without awaiting it at the call site. A fault never reaches the caller:
-        /// it goes to onException when given, else it is dropped.
-        /// </summary>
-        public static async void SafeFireAndForget(this Task task, Action<Exception>? onException = null, bool continueOnCapturedContext = false)
+        /// <summary>Runs the task without awaiting it at the call site. A fault never reaches the caller: it is dropped.</summary>
+        public static async void SafeFireAndForget(this Task task)
         {
             try
             {
-                await task.ConfigureAwait(continueOnCapturedContext);
+                await task.ConfigureAwait(false);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                onException?.Invoke(ex);
             }
         }
     }

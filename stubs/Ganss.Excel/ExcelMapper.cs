@@ -8,13 +8,13 @@ namespace Ganss.Excel
     /// <summary>Writes objects as sheet rows (one column per public property, header row first) and reads them back.</summary>
     public class ExcelMapper
     {
-        public Task SaveAsync<T>(string file, IEnumerable<T> objects, string sheetName = "Sheet1") =>
+        public Task SaveAsync<T>(string file, IEnumerable<T> objects, string sheetName) =>
             MiniExcel.SaveAsAsync(file, Rows(objects), sheetName: sheetName, overwriteFile: true);
 
-        public async Task<IEnumerable<T>> FetchAsync<T>(string file, int sheetIndex = 0)
+        // Reads the first sheet.
+        public async Task<IEnumerable<T>> FetchAsync<T>(string file)
         {
-            var sheetName = MiniExcel.GetSheetNames(file)[sheetIndex];
-            var rows = await MiniExcel.QueryAsync(file, useHeaderRow: true, sheetName: sheetName);
+            var rows = await MiniExcel.QueryAsync(file, useHeaderRow: true);
             var properties = Properties<T>().Where(p => p.CanWrite).ToList();
             var result = new List<T>();
             foreach (IDictionary<string, object?> row in rows)

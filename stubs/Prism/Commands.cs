@@ -14,14 +14,16 @@ namespace Prism.Commands
 
         public event EventHandler? CanExecuteChanged;
 
-        protected virtual void OnCanExecuteChanged()
+        protected virtual void OnCanExecuteChanged() => Raise(CanExecuteChanged, this, _synchronizationContext);
+
+        // Runs the handler now when on the given context (or none was captured), else posts it there.
+        internal static void Raise(EventHandler? handler, object sender, SynchronizationContext? context)
         {
-            var handler = CanExecuteChanged;
             if (handler is null) return;
-            if (_synchronizationContext is not null && _synchronizationContext != SynchronizationContext.Current)
-                _synchronizationContext.Post(_ => handler(this, EventArgs.Empty), null);
+            if (context is not null && context != SynchronizationContext.Current)
+                context.Post(_ => handler(sender, EventArgs.Empty), null);
             else
-                handler(this, EventArgs.Empty);
+                handler(sender, EventArgs.Empty);
         }
 
         public void RaiseCanExecuteChanged() => OnCanExecuteChanged();
@@ -192,14 +194,6 @@ namespace Prism.Commands
 
         private void OnRegisteredCommandCanExecuteChanged(object? sender, EventArgs e) => OnCanExecuteChanged();
 
-        protected virtual void OnCanExecuteChanged()
-        {
-            var handler = CanExecuteChanged;
-            if (handler is null) return;
-            if (_synchronizationContext is not null && _synchronizationContext != SynchronizationContext.Current)
-                _synchronizationContext.Post(_ => handler(this, EventArgs.Empty), null);
-            else
-                handler(this, EventArgs.Empty);
-        }
+        protected virtual void OnCanExecuteChanged() => DelegateCommandBase.Raise(CanExecuteChanged, this, _synchronizationContext);
     }
 }

@@ -79,8 +79,8 @@ namespace Prism.Services.Dialogs
 
     public interface IDialogService
     {
-        void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback, string? windowName = null);
-        void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback, string? windowName = null);
+        void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback);
+        void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback);
     }
 
     /// <summary>
@@ -90,18 +90,17 @@ namespace Prism.Services.Dialogs
     /// </summary>
     public class DialogService(IContainerExtension container) : IDialogService
     {
-        public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback, string? windowName = null) =>
-            Open(name, parameters, callback, windowName, modal: false);
+        public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback) =>
+            Open(name, parameters, callback, modal: false);
 
-        public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback, string? windowName = null) =>
-            Open(name, parameters, callback, windowName, modal: true);
+        public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback) =>
+            Open(name, parameters, callback, modal: true);
 
-        private void Open(string name, IDialogParameters parameters, Action<IDialogResult> callback, string? windowName, bool modal)
+        private void Open(string name, IDialogParameters parameters, Action<IDialogResult> callback, bool modal)
         {
-            var window = (IDialogWindow)(windowName is null ? container.Resolve(typeof(IDialogWindow)) : container.Resolve(typeof(IDialogWindow), windowName));
+            var window = (IDialogWindow)container.Resolve(typeof(IDialogWindow));
             var content = container.Resolve(typeof(object), name);
-            if (content is FrameworkElement { DataContext: null } view && ViewModelLocator.GetAutoWireViewModel(view) is null)
-                ViewModelLocator.SetAutoWireViewModel(view, true);
+            ViewModelLocator.AutoWireUnlessSet(content);
             if ((content as FrameworkElement)?.DataContext is not IDialogAware viewModel)
                 throw new InvalidOperationException($"The dialog '{name}' has no view model implementing IDialogAware.");
 

@@ -12,15 +12,10 @@ namespace Prism.Ioc
     public interface IContainerRegistry
     {
         IContainerRegistry RegisterInstance(Type type, object instance);
-        IContainerRegistry RegisterInstance(Type type, object instance, string name);
         IContainerRegistry RegisterSingleton(Type from, Type to);
-        IContainerRegistry RegisterSingleton(Type from, Type to, string name);
         IContainerRegistry RegisterManySingleton(Type type, params Type[] serviceTypes);
         IContainerRegistry Register(Type from, Type to);
         IContainerRegistry Register(Type from, Type to, string name);
-        IContainerRegistry RegisterMany(Type type, params Type[] serviceTypes);
-        bool IsRegistered(Type type);
-        bool IsRegistered(Type type, string name);
     }
 
     public interface IContainerExtension : IContainerProvider, IContainerRegistry
@@ -36,15 +31,10 @@ namespace Prism.Ioc
 
     public static class ContainerLocator
     {
-        private static Lazy<IContainerExtension>? _lazy;
-        private static IContainerExtension? _current;
-
-        public static IContainerExtension Current => _current ??= _lazy?.Value!;
+        public static IContainerExtension Current { get; private set; } = null!;
         public static IContainerProvider Container => Current;
 
-        public static void SetContainerExtension(Func<IContainerExtension> factory) => (_lazy, _current) = (new(factory), null);
-        public static void SetContainerExtension(IContainerExtension container) => (_lazy, _current) = (null, container);
-        public static void ResetContainer() => (_lazy, _current) = (null, null);
+        public static void SetContainerExtension(IContainerExtension container) => Current = container;
     }
 
     public static class IContainerProviderExtensions
@@ -56,20 +46,11 @@ namespace Prism.Ioc
     public static class IContainerRegistryExtensions
     {
         public static IContainerRegistry RegisterInstance<TInterface>(this IContainerRegistry r, TInterface instance) => r.RegisterInstance(typeof(TInterface), instance!);
-        public static IContainerRegistry RegisterInstance<TInterface>(this IContainerRegistry r, TInterface instance, string name) => r.RegisterInstance(typeof(TInterface), instance!, name);
-        public static IContainerRegistry RegisterSingleton(this IContainerRegistry r, Type type) => r.RegisterSingleton(type, type);
         public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry r) where TTo : TFrom => r.RegisterSingleton(typeof(TFrom), typeof(TTo));
-        public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry r, string name) where TTo : TFrom => r.RegisterSingleton(typeof(TFrom), typeof(TTo), name);
         public static IContainerRegistry RegisterSingleton<T>(this IContainerRegistry r) => r.RegisterSingleton(typeof(T), typeof(T));
         public static IContainerRegistry RegisterManySingleton<T>(this IContainerRegistry r, params Type[] serviceTypes) => r.RegisterManySingleton(typeof(T), serviceTypes);
-        public static IContainerRegistry Register(this IContainerRegistry r, Type type) => r.Register(type, type);
         public static IContainerRegistry Register<T>(this IContainerRegistry r) => r.Register(typeof(T), typeof(T));
-        public static IContainerRegistry Register<T>(this IContainerRegistry r, string name) => r.Register(typeof(T), typeof(T), name);
         public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry r) where TTo : TFrom => r.Register(typeof(TFrom), typeof(TTo));
-        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry r, string name) where TTo : TFrom => r.Register(typeof(TFrom), typeof(TTo), name);
-        public static IContainerRegistry RegisterMany<T>(this IContainerRegistry r, params Type[] serviceTypes) => r.RegisterMany(typeof(T), serviceTypes);
-        public static bool IsRegistered<T>(this IContainerRegistry r) => r.IsRegistered(typeof(T));
-        public static bool IsRegistered<T>(this IContainerRegistry r, string name) => r.IsRegistered(typeof(T), name);
     }
 
 }
@@ -118,25 +99,19 @@ namespace Prism.DryIoc
         }
 
         public IContainerRegistry RegisterInstance(Type type, object instance) => Add(type, new(instance.GetType(), true, null, instance));
-        public IContainerRegistry RegisterInstance(Type type, object instance, string name) => Add(type, new(instance.GetType(), true, name, instance));
         public IContainerRegistry RegisterSingleton(Type from, Type to) => Add(from, new(to, true, null));
-        public IContainerRegistry RegisterSingleton(Type from, Type to, string name) => Add(from, new(to, true, name));
         public IContainerRegistry Register(Type from, Type to) => Add(from, new(to, false, null));
         public IContainerRegistry Register(Type from, Type to, string name) => Add(from, new(to, false, name));
-        public IContainerRegistry RegisterMany(Type type, params Type[] serviceTypes) => AddMany(type, false, serviceTypes);
-        public IContainerRegistry RegisterManySingleton(Type type, params Type[] serviceTypes) => AddMany(type, true, serviceTypes);
 
-        // With no service types given, the class is registered under every interface it implements.
-        private IContainerRegistry AddMany(Type type, bool singleton, Type[] serviceTypes)
+        public IContainerRegistry RegisterManySingleton(Type type, params Type[] serviceTypes)
         {
-            var shared = new Registration(type, singleton, null);
-            foreach (var service in serviceTypes.Length > 0 ? serviceTypes : type.GetInterfaces())
-                Add(service, new Registration(type, singleton, null) { Shared = shared });
+            var shared = new Registration(type, true, null);
+            foreach (var service in serviceTypes)
+                Add(service, new Registration(type, true, null) { Shared = shared });
             return this;
         }
 
-        public bool IsRegistered(Type type) => Find(type, null) is not null;
-        public bool IsRegistered(Type type, string name) => Find(type, name) is not null;
+        private bool IsRegistered(Type type) => Find(type, null) is not null;
 
         private Registration? Find(Type type, string? name)
         {

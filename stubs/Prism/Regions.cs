@@ -132,7 +132,7 @@ namespace Prism.Regions
 
         private void AddAndActivate(Region region, object view)
         {
-            AutoWire(view);
+            ViewModelLocator.AutoWireUnlessSet(view);
             region.Add(view);
             if (region.ActiveView is null) region.Activate(view);
         }
@@ -193,7 +193,7 @@ namespace Prism.Regions
             if (target is null)
             {
                 target = _container.Resolve(typeof(object), viewName);
-                AutoWire(target);
+                ViewModelLocator.AutoWireUnlessSet(target);
             }
 
             if (current is not null && !ReferenceEquals(current, target))
@@ -222,12 +222,5 @@ namespace Prism.Regions
 
         private static bool KeepAlive(object view) => Participants(view).All(p =>
             p.GetType().GetCustomAttributes(typeof(RegionMemberLifetimeAttribute), true).FirstOrDefault() is not RegionMemberLifetimeAttribute attribute || attribute.KeepAlive);
-
-        // Views that did not set AutoWireViewModel themselves get their view model by the naming convention or registration.
-        private static void AutoWire(object view)
-        {
-            if (view is FrameworkElement { DataContext: null } element && ViewModelLocator.GetAutoWireViewModel(element) is null)
-                ViewModelLocator.SetAutoWireViewModel(element, true);
-        }
     }
 }

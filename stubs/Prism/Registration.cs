@@ -10,12 +10,6 @@ namespace Prism.Ioc
         public static IContainerRegistry RegisterForNavigation<TView>(this IContainerRegistry registry, string? name = null) =>
             registry.Register(typeof(object), typeof(TView), name ?? typeof(TView).Name);
 
-        public static IContainerRegistry RegisterForNavigation<TView, TViewModel>(this IContainerRegistry registry, string? name = null)
-        {
-            ViewModelLocationProvider.Register<TView, TViewModel>();
-            return registry.RegisterForNavigation<TView>(name);
-        }
-
         public static IContainerRegistry RegisterDialog<TView>(this IContainerRegistry registry, string? name = null) =>
             registry.Register(typeof(object), typeof(TView), name ?? typeof(TView).Name);
 
@@ -27,8 +21,5 @@ namespace Prism.Ioc
 
         public static IContainerRegistry RegisterDialogWindow<TWindow>(this IContainerRegistry registry) where TWindow : IDialogWindow =>
             registry.Register(typeof(IDialogWindow), typeof(TWindow));
-
-        public static IContainerRegistry RegisterDialogWindow<TWindow>(this IContainerRegistry registry, string name) where TWindow : IDialogWindow =>
-            registry.Register(typeof(IDialogWindow), typeof(TWindow), name);
     }
 }

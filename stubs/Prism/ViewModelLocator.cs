@@ -45,6 +45,13 @@ namespace Prism.Mvvm
         public static bool? GetAutoWireViewModel(DependencyObject obj) => (bool?)obj.GetValue(AutoWireViewModelProperty);
         public static void SetAutoWireViewModel(DependencyObject obj, bool? value) => obj.SetValue(AutoWireViewModelProperty, value);
 
+        // Views that did not set AutoWireViewModel themselves get their view model by the naming convention or registration.
+        internal static void AutoWireUnlessSet(object view)
+        {
+            if (view is FrameworkElement { DataContext: null } element && GetAutoWireViewModel(element) is null)
+                SetAutoWireViewModel(element, true);
+        }
+
         private static void AutoWireViewModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue is true)
