@@ -40,54 +40,32 @@ namespace DevExpress.Mvvm.Xpf
 
 namespace DevExpress.Mvvm.DataAnnotations
 {
-    public interface IMetadataLocator { IEnumerable<Type> MetadataTypes { get; } }
+    public interface IMetadataLocator { }
 
-    /// <summary>Keeps the metadata classes registered with it; the stand-in property grid reads none of them.</summary>
+    /// <summary>The stand-in property grid reads no metadata, so no builder is ever run and nothing is kept.</summary>
     public class MetadataLocator : IMetadataLocator
     {
-        private readonly List<Type> _metadataTypes = [];
         public static IMetadataLocator? Default { get; set; }
-        public IEnumerable<Type> MetadataTypes => _metadataTypes;
         public static MetadataLocator Create() => new();
-        public MetadataLocator AddMetadata<T>() { _metadataTypes.Add(typeof(T)); return this; }
+        public MetadataLocator AddMetadata<T>() => this;
     }
 
     public class MetadataBuilder<T>
     {
-        public Dictionary<string, string> PropertyEditors { get; } = [];
-        public Dictionary<string, Type> PropertyConverters { get; } = [];
-        public string? TypeEditor { get; private set; }
-
-        public PropertyMetadataBuilder<T, TProperty> Property<TProperty>(Expression<Func<T, TProperty>> property)
-            => new(this, ((MemberExpression)property.Body).Member.Name);
-
-        public MetadataBuilder<T> PropertyGridEditor(string templateKey) { TypeEditor = templateKey; return this; }
+        public PropertyMetadataBuilder<T, TProperty> Property<TProperty>(Expression<Func<T, TProperty>> property) => new();
+        public MetadataBuilder<T> PropertyGridEditor(string templateKey) => this;
     }
 
     public class PropertyMetadataBuilder<T, TProperty>
     {
-        private readonly MetadataBuilder<T> _parent;
-        public PropertyMetadataBuilder(MetadataBuilder<T> parent, string name) { _parent = parent; Name = name; }
-        public string Name { get; }
-
-        public PropertyMetadataBuilder<T, TProperty> PropertyGridEditor(string templateKey)
-        {
-            _parent.PropertyEditors[Name] = templateKey;
-            return this;
-        }
-
-        public TypeConverterBuilder<T, TProperty> TypeConverter<TConverter>() where TConverter : System.ComponentModel.TypeConverter, new()
-        {
-            _parent.PropertyConverters[Name] = typeof(TConverter);
-            return new(this);
-        }
+        public PropertyMetadataBuilder<T, TProperty> PropertyGridEditor(string templateKey) => this;
+        public TypeConverterBuilder<T, TProperty> TypeConverter<TConverter>() where TConverter : System.ComponentModel.TypeConverter, new() => new(this);
     }
 
     public class TypeConverterBuilder<T, TProperty>
     {
         private readonly PropertyMetadataBuilder<T, TProperty> _parent;
         public TypeConverterBuilder(PropertyMetadataBuilder<T, TProperty> parent) => _parent = parent;
-        public Type? ConvertToType { get; private set; }
-        public PropertyMetadataBuilder<T, TProperty> ConvertTo(Type type) { ConvertToType = type; return _parent; }
+        public PropertyMetadataBuilder<T, TProperty> ConvertTo(Type type) => _parent;
     }
 }

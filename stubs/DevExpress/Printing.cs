@@ -123,26 +123,13 @@ namespace DevExpress.Xpf.Printing
             dialog.PrintDocument(((IDocumentPaginatorSource)document).DocumentPaginator, Report.DisplayName);
         }
 
-        public virtual void Export(ExportFormat? format)
-        {
-            var options = new ExportOptionsViewModel(Document!) { ExportFormat = format ?? Document!.DefaultExportFormat };
-            options.FileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
-                Report!.DisplayName + "." + options.ExportFormat.ToString().ToLowerInvariant());
-            if (options.SelectFile())
-                Export(options);
-        }
+        /// <summary>The stand-in draws no export button, so only the parts' overrides of this run.</summary>
+        public virtual void Export(ExportFormat? format) { }
 
         /// <summary>The stand-in has no options dialog; the options are taken as they are.</summary>
         public bool ShowExportOptionsDialog(ExportOptionsViewModel options) => true;
 
-        public void Export(ExportOptionsViewModel options)
-        {
-            switch (options.ExportFormat)
-            {
-                case ExportFormat.Pdf: Report!.ExportToPdf(options.FileName); break;
-                case ExportFormat.Docx: Report!.ExportToDocx(options.FileName); break;
-                case ExportFormat.Xlsx: Report!.ExportToXlsx(options.FileName); break;
-            }
-        }
+        /// <summary>Every format gets the report's plain text.</summary>
+        public void Export(ExportOptionsViewModel options) => File.WriteAllLines(options.FileName, Report!.GetDocumentText());
     }
 }

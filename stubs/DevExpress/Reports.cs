@@ -64,8 +64,6 @@ namespace DevExpress.XtraReports.UI
         public IReadOnlyList<string> GetDocumentText() => _documentText ??= BuildDocumentText();
 
         public void ExportToPdf(string path) => File.WriteAllLines(path, GetDocumentText());
-        public void ExportToDocx(string path) => File.WriteAllLines(path, GetDocumentText());
-        public void ExportToXlsx(string path) => File.WriteAllLines(path, GetDocumentText());
 
         /// <summary>The report's name, then one block per data row: its properties as "Name: value", list properties one level deep.</summary>
         private List<string> BuildDocumentText()

@@ -8,7 +8,6 @@ namespace DevExpress.Utils
     {
         private static readonly HashSet<Assembly> TrustedAssemblies = [];
         public static void RegisterTrustedAssembly(Assembly assembly) { lock (TrustedAssemblies) TrustedAssemblies.Add(assembly); }
-        public static bool IsTrustedAssembly(Assembly assembly) { lock (TrustedAssemblies) return TrustedAssemblies.Contains(assembly); }
     }
 }
 

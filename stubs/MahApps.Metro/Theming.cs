@@ -12,14 +12,12 @@ namespace ControlzEx.Theming
         public LibraryTheme(Uri resourceAddress, object? libraryThemeProvider)
         {
             ResourceAddress = resourceAddress;
-            Name = Path.GetFileNameWithoutExtension(resourceAddress.OriginalString.Split('/').Last());
-            var parts = Name.Split('.');
+            var parts = Path.GetFileNameWithoutExtension(resourceAddress.OriginalString.Split('/').Last()).Split('.');
             BaseColorScheme = parts[0];
             ColorScheme = parts.Length > 1 ? parts[1] : string.Empty;
         }
 
         public Uri ResourceAddress { get; }
-        public string Name { get; }
         public string BaseColorScheme { get; }
         public string ColorScheme { get; }
         public ResourceDictionary Resources => _resources ??= new ResourceDictionary { Source = ResourceAddress };
@@ -30,7 +28,6 @@ namespace ControlzEx.Theming
         public Theme(LibraryTheme libraryTheme) => LibraryTheme = libraryTheme;
 
         public LibraryTheme LibraryTheme { get; }
-        public string Name => LibraryTheme.Name;
         public string BaseColorScheme => LibraryTheme.BaseColorScheme;
         public string ColorScheme => LibraryTheme.ColorScheme;
     }
@@ -41,8 +38,6 @@ namespace ControlzEx.Theming
         private Theme? _applied;
 
         public static ThemeManager Current { get; } = new();
-
-        public IReadOnlyList<Theme> Themes => _themes;
 
         public void ClearThemes() => _themes.Clear();
 

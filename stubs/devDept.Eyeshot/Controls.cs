@@ -28,9 +28,6 @@ namespace devDept.Eyeshot
     public interface IDesign
     {
         Viewport ActiveViewport { get; }
-        EntityList Entities { get; }
-        BlockKeyedCollection Blocks { get; }
-        void Invalidate();
     }
 
     public class Camera
@@ -127,9 +124,7 @@ namespace devDept.Eyeshot
             TranslateZ = translateZ; RotateX = rotateX; RotateY = rotateY; RotateZ = rotateZ; RotationStep = rotationStep; TranslationStep = translationStep;
         }
         public void Enable(Transformation t, bool center) { Transformation = (Transformation)t.Clone(); Visible = true; }
-        public void Enable(Transformation t, bool center, IEnumerable<Entity> entities) { Entities.Clear(); Entities.AddRange(entities); Enable(t, center); }
         public void Cancel() { Visible = false; Dragging = false; Entities.Clear(); }
-        public void Apply() { foreach (var e in Entities) e.TransformBy(Transformation); Cancel(); }
         protected virtual bool OnMouseDown(MouseButtonEventArgs e, Viewport viewport) { Dragging = true; MouseDown?.Invoke(this, new(Transformation)); return true; }
         protected virtual bool OnMouseUp(MouseButtonEventArgs e, Viewport viewport) { Dragging = false; MouseUp?.Invoke(this, new(Transformation)); return true; }
         protected virtual bool OnDrag(ref Point lastPoint, Point curPoint, Viewport viewport) { MouseDrag?.Invoke(this, new(Transformation)); lastPoint = curPoint; return true; }
@@ -172,7 +167,6 @@ namespace devDept.Eyeshot
         public event EventHandler<CameraMoveEventArgs>? CameraMoveEnd;
         public event EventHandler<CameraMoveEventArgs>? CameraChanged;
         public event EventHandler<WorkCompletedEventArgs>? WorkCompleted;
-        public event EventHandler? SelectionChanged;
         public Workspace() => InitializeViewports();
 
         public void InitializeViewports() { if (Viewports.Count == 0) Viewports.Add(new Viewport { Parent = this, Size = Size }); }
@@ -201,8 +195,6 @@ namespace devDept.Eyeshot
         }
         public void SaveView(out Camera saved) => saved = ActiveViewport.Camera.Clone();
         public void RestoreView(Camera saved) => ActiveViewport.Camera = saved.Clone();
-        public void ClearSelection() { Entities.ClearSelection(); SelectionChanged?.Invoke(this, EventArgs.Empty); }
-        public void Clear() { Entities.Clear(); Blocks.Clear(); }
         public bool IsBusy => false;
         public void StartWork(Translators.WorkUnit work) { if (!work.Done) work.DoWork(); WorkCompleted?.Invoke(this, new WorkCompletedEventArgs { WorkUnit = work }); }
         public System.Windows.Point GetMousePosition(MouseEventArgs e) => e.GetPosition(this);

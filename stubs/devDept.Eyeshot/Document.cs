@@ -16,7 +16,6 @@ namespace devDept.Eyeshot.Entities
         public BlockReference(Transformation t, string blockName) { BlockName = blockName; Transformation = t; }
         public BlockReference(Point3D insertionPoint, string blockName, double rotation = 0)
             : this(Transformation.CreateTranslation(insertionPoint.AsVector) * Transformation.CreateRotation(rotation, Vector3D.AxisZ), blockName) { }
-        public BlockReference(double x, double y, double z, string blockName, double rotation) : this(new Point3D(x, y, z), blockName, rotation) { }
         public Point3D InsertionPoint
         {
             get => new(Transformation[0, 3], Transformation[1, 3], Transformation[2, 3]);
@@ -25,8 +24,7 @@ namespace devDept.Eyeshot.Entities
         public override void TransformBy(Transformation t) => Transformation = t * Transformation;
         // The block's own entities, in block coordinates.
         public Entity[] GetEntities(BlockKeyedCollection blocks) => blocks.TryGetValue(BlockName, out var b) ? b.Entities.ToArray() : [];
-        // Copies of the block's entities placed by this reference (nested references exploded too when deep).
-        public Entity[] Explode(BlockKeyedCollection blocks) => GetEntities(blocks).Select(e => Placed(e, Transformation)).ToArray();
+        // Copies of the block's entities placed by this reference, nested references exploded too.
         public Entity[] ExplodeDeep(BlockKeyedCollection blocks, bool keepBlockReferences = false) => Deep(blocks, Transformation).ToArray();
         private IEnumerable<Entity> Deep(BlockKeyedCollection blocks, Transformation t)
         {
@@ -67,14 +65,11 @@ namespace devDept.Eyeshot
     public class EntityList : Collection<Entity>, IReadOnlyList<Entity>
     {
         internal BlockKeyedCollection? Blocks { get; set; }
-        public EntityList() { }
-        public EntityList(IEnumerable<Entity> entities) => AddRange(entities);
         public void AddRange(IEnumerable<Entity> entities) { foreach (var e in entities.ToList()) Add(e); }
         public void Add(Entity entity, string layerName) { entity.LayerName = layerName; Add(entity); }
         public void Add(Entity entity, string layerName, System.Drawing.Color color) { entity.Color = color; entity.ColorMethod = colorMethodType.byEntity; Add(entity, layerName); }
         public void Translate(Vector3D v) => Translate(v.X, v.Y, v.Z);
         public int RemoveAll(Predicate<Entity> match) { var gone = this.Where(e => match(e)).ToList(); foreach (var e in gone) Remove(e); return gone.Count; }
-        public void RemoveRange(IEnumerable<Entity> entities) { foreach (var e in entities.ToList()) Remove(e); }
         public Entity? Find(Predicate<Entity> match) => this.FirstOrDefault(e => match(e));
         public int FindIndex(Predicate<Entity> match) { for (var i = 0; i < Count; i++) if (match(this[i])) return i; return -1; }
         protected override void InsertItem(int index, Entity item) { if (Blocks != null) item.Blocks = Blocks; base.InsertItem(index, item); }
@@ -83,11 +78,9 @@ namespace devDept.Eyeshot
         public void Regen(RegenOptions options) { }
         public void ForEach(Action<Entity> action) { foreach (var e in this.ToList()) action(e); }
         public void Rotate(double angle, Vector3D axis) => Rotate(angle, axis, Point3D.Origin);
-        public void ClearSelection() { foreach (var e in this) e.Selected = false; }
         public void Translate(double dx, double dy, double dz = 0) { foreach (var e in this) e.Translate(dx, dy, dz); }
         public void Rotate(double angle, Vector3D axis, Point3D center) { foreach (var e in this) e.Rotate(angle, axis, center); }
         public void Scale(double factor) { foreach (var e in this) e.Scale(factor); }
-        public IEnumerable<Entity> Selected => this.Where(e => e.Selected);
         public Point3D BoxMin { get { Box(out var min, out _); return min; } }
         public Point3D BoxMax { get { Box(out _, out var max); return max; } }
         public Size3D BoxSize { get { Box(out var min, out var max); return new Size3D(min, max); } }
@@ -113,7 +106,6 @@ namespace devDept.Eyeshot
         // Items are found by their name: the index of the item of that name, or -1.
         public new int IndexOf(T item) => TryGetValue(_key(item), out var found) ? Items.IndexOf(found) : -1;
         public void Remove(IEnumerable<T> items) { foreach (var i in items.ToList()) Remove(i); }
-        public IEnumerable<T> Values => Items;
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); CollectionChanged?.Invoke(this, new(NotifyCollectionChangedAction.Add, item, index)); }
         protected override void RemoveItem(int index) { var item = this[index]; base.RemoveItem(index); CollectionChanged?.Invoke(this, new(NotifyCollectionChangedAction.Remove, item, index)); }
         protected override void SetItem(int index, T item) { base.SetItem(index, item); CollectionChanged?.Invoke(this, new(NotifyCollectionChangedAction.Reset)); }

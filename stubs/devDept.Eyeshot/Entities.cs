@@ -49,7 +49,6 @@ public abstract class Entity : ICloneable
     public void Rotate(double angle, Vector3D axis, Point3D center) => TransformBy(Transformation.CreateRotation(angle, axis, center));
     public void Scale(double factor) => TransformBy(Transformation.CreateScaling(factor));
     public void Scale(double sx, double sy, double sz) => TransformBy(Transformation.CreateScaling(sx, sy, sz));
-    public void Scale(Point3D center, double factor) => TransformBy(Transformation.CreateScaling(factor, factor, factor, center));
     object ICloneable.Clone() => Clone();
     public Entity Clone()
     {
@@ -80,7 +79,6 @@ public class Brep : PointsEntity
 {
     public class Face { public Color? Color { get; set; } }
     public Face[] Faces { get; }
-    public Brep() => Faces = [];
     public Brep(IEnumerable<Point3D> vertices, int faces = 6) : base(vertices) => Faces = Enumerable.Range(0, faces).Select(_ => new Face()).ToArray();
     protected override Entity Copy() { var b = new Brep(Vertices, Faces.Length); for (var i = 0; i < Faces.Length; i++) b.Faces[i].Color = Faces[i].Color; return b; }
     public static Brep CreateBox(double w, double d, double h) => new(Utility.GetBoundingBoxCorners(Point3D.Origin, new Point3D(w, d, h)));
@@ -88,29 +86,22 @@ public class Brep : PointsEntity
     public static Brep CreateCylinder(double radius, double height, double tolerance = 0) => new(Extruded(Circle(Plane.XY, Point3D.Origin, radius), new Vector3D(0, 0, height)), 3);
     public static Brep[]? Difference(Brep a, Brep b, double tolerance = 0) => [(Brep)a.Clone()];
     public static Brep[]? Union(Brep a, Brep b, double tolerance = 0) => [Hull(a, b)];
-    public static Brep[]? Intersection(Brep a, Brep b, double tolerance = 0) => [(Brep)a.Clone()];
     private static Brep Hull(Entity a, Entity b) { Utility.BoundingBox([a.BoxMin, a.BoxMax, b.BoxMin, b.BoxMax], out var min, out var max); return new Brep(Utility.GetBoundingBoxCorners(min, max)); }
     // The section is the bounding box seen along the plane normal, drawn on the plane (not the true profile).
-    public ICurve[] Section(Plane plane, double tolerance = 0) => SectionOf(this, plane);
-    internal static ICurve[] SectionOf(Entity e, Plane plane)
+    public ICurve[] Section(Plane plane, double tolerance = 0)
     {
-        var pts = Utility.GetBoundingBoxCorners(e.BoxMin, e.BoxMax).Select(plane.Project).ToList();
-        if (pts.Count == 0) return [];
-        double u0 = pts.Min(p => p.X), u1 = pts.Max(p => p.X), v0 = pts.Min(p => p.Y), v1 = pts.Max(p => p.Y);
-        return [new LinearPath(plane.PointAt(u0, v0), plane.PointAt(u1, v0), plane.PointAt(u1, v1), plane.PointAt(u0, v1), plane.PointAt(u0, v0))];
+        var c = Utility.GetCornersOnPlane(plane, BoxMin, BoxMax);
+        return [new LinearPath(c[0], c[1], c[2], c[3], c[0])];
     }
     public Solid ConvertToSolid() => new(Vertices, Faces.Length);
-    public Mesh ConvertToMesh() => new(Vertices);
 }
 
 public class Solid : Brep
 {
-    public Solid() { }
     public Solid(IEnumerable<Point3D> vertices, int faces = 6) : base(vertices, faces) { }
     protected override Entity Copy() => new Solid(Vertices, Faces.Length);
     public static new Solid CreateBox(double w, double d, double h) => new(Utility.GetBoundingBoxCorners(Point3D.Origin, new Point3D(w, d, h)));
     public static Solid[]? Difference(Solid a, Solid b, double tolerance = 0) => [(Solid)a.Clone()];
-    public static Solid[]? Union(Solid a, Solid b, double tolerance = 0) => [(Solid)a.Clone()];
     // Keeps the part on the side opposite to the plane normal (or the normal side when flipped): points past the plane are
     // moved onto it, which is exact for boxes cut square.
     public booleanFailureType CutBy(Plane plane, bool keepPositive = false)
@@ -134,7 +125,6 @@ public class Solid : Brep
 
 public class Mesh : Brep
 {
-    public Mesh() { }
     public Mesh(IEnumerable<Point3D> vertices) : base(vertices, 0) { }
     protected override Entity Copy() => new Mesh(Vertices);
 }
@@ -161,8 +151,6 @@ public abstract class Curve : PointsEntity, ICurve
 public class Line : Curve
 {
     public Line(Point3D start, Point3D end) : base([start, end]) { }
-    public Line(double x1, double y1, double x2, double y2) : this(new Point3D(x1, y1), new Point3D(x2, y2)) { }
-    public Point3D MidPoint => Point3D.MidPoint(StartPoint, EndPoint);
     public Vector3D Tangent { get { var v = EndPoint - StartPoint; v.Normalize(); return v; } }
     protected override Entity Copy() => new Line(StartPoint, EndPoint);
 }
@@ -181,7 +169,6 @@ public class Circle : Curve
     public double Radius { get; }
     public Circle(Plane plane, Point3D center, double radius) : base(Circle(plane, center, radius)) { Plane = plane; Center = center; Radius = radius; }
     public Circle(Plane plane, Point2D center, double radius) : this(plane, plane.PointAt(center), radius) { }
-    public Circle(Point3D center, double radius) : this(Plane.XY, center, radius) { }
     public override Point3D StartPoint => Vertices[0];
     public override Point3D EndPoint => Vertices[0];
     public override double Length() => 2 * Math.PI * Radius;
@@ -189,22 +176,12 @@ public class Circle : Curve
     protected override Entity Copy() => new Circle(Plane, Center, Radius);
 }
 
-public class Arc : Curve
-{
-    public Point3D Center { get; private set; }
-    public double Radius { get; }
-    public Arc(Plane plane, Point3D center, double radius, double startAngle, double endAngle)
-        : base(Enumerable.Range(0, 37).Select(i => startAngle + (endAngle - startAngle) * i / 36).Select(a => center + plane.AxisX * (radius * Math.Cos(a)) + plane.AxisY * (radius * Math.Sin(a))))
-    { Center = center; Radius = radius; }
-    private Arc(IEnumerable<Point3D> points, Point3D center, double radius) : base(points) { Center = center; Radius = radius; }
-    public override void TransformBy(Transformation t) { base.TransformBy(t); Center = t * Center; }
-    protected override Entity Copy() => new Arc(Vertices, Center, Radius);
-}
+// Fillets are not computed (see Curve.Fillet), so no arc is ever made: callers only name the type.
+public abstract class Arc : Curve { }
 
 public class CompositeCurve : Curve
 {
     public List<ICurve> CurveList { get; set; }
-    public CompositeCurve(params ICurve[] curves) : this((IEnumerable<ICurve>)curves) { }
     public CompositeCurve(IEnumerable<ICurve> curves) => CurveList = curves.ToList();
     protected internal override IEnumerable<Point3D> GetPoints(BlockKeyedCollection? blocks) => CurveList.OfType<Entity>().SelectMany(c => c.GetPoints(blocks));
     public override Point3D StartPoint => CurveList[0].StartPoint;
@@ -220,8 +197,7 @@ public class Region : PointsEntity
 {
     public List<ICurve> ContourList { get; } = [];
     public Plane Plane { get; private set; } = Plane.XY;
-    public Region(params ICurve[] contours) : this((IEnumerable<ICurve>)contours) { }
-    public Region(IEnumerable<ICurve> contours) : this(contours, Plane.XY) { }
+    public Region(params ICurve[] contours) : this(contours, Plane.XY) { }
     // Side faces an extrusion gets: one per straight segment, one per round curve.
     private int _sides;
     public Region(IEnumerable<ICurve> contours, Plane plane) : base(contours.OfType<Entity>().SelectMany(c => c.GetPoints(null)))
@@ -233,18 +209,11 @@ public class Region : PointsEntity
     }
     private Region(List<Point3D> points, Plane plane, int sides) : base(points) { Plane = (Plane)plane.Clone(); _sides = sides; }
     public static Region CreateRectangle(Plane plane, double w, double h) => new([plane.PointAt(0, 0), plane.PointAt(w, 0), plane.PointAt(w, h), plane.PointAt(0, h)], plane, 4);
-    public static Region CreateRectangle(double w, double h) => CreateRectangle(Plane.XY, w, h);
-    public static Region CreateRectangle(double x, double y, double w, double h) => new([new(x, y, 0), new(x + w, y, 0), new(x + w, y + h, 0), new(x, y + h, 0)], Plane.XY, 4);
     public static Region CreateCircle(Plane plane, double radius) => new(Circle(plane, plane.Origin, radius), plane, 1);
-    public static Region CreateCircle(Plane plane, Point2D center, double radius) => new(Circle(plane, plane.PointAt(center), radius), plane, 1);
-    public static Region CreateCircle(double radius) => CreateCircle(Plane.XY, radius);
     // Along the region's normal by the amount (negative goes the other way).
     public Solid ExtrudeAsSolid(double amount, double tolerance) => new(Extruded(Vertices, Plane.AxisZ * amount), _sides + 2);
     public Solid ExtrudeAsSolid(double dx, double dy, double dz, double tolerance) => new(Extruded(Vertices, new Vector3D(dx, dy, dz)), _sides + 2);
-    public Solid ExtrudeAsSolid(Vector3D v, double tolerance) => new(Extruded(Vertices, v), _sides + 2);
     public Brep ExtrudeAsBrep(double amount, double draftAngle = 0, double tolerance = 0) => new(Extruded(Vertices, Plane.AxisZ * amount), _sides + 2);
-    public Brep ExtrudeAsBrep(Vector3D v) => new(Extruded(Vertices, v), _sides + 2);
-    public Mesh ExtrudeAsMesh(double amount, double tolerance) => new(Extruded(Vertices, Plane.AxisZ * amount));
     public override void TransformBy(Transformation t) { base.TransformBy(t); Plane = (Plane)Plane.Clone(); Plane.TransformBy(t); }
     protected override Entity Copy() { var r = new Region(Vertices, Plane, _sides); r.ContourList.AddRange(ContourList); return r; }
 }

@@ -14,7 +14,6 @@ public class Point2D : ICloneable
     public Point2D() { }
     public Point2D(double x, double y) { X = x; Y = y; }
     public static Point2D Origin => new(0, 0);
-    public double DistanceTo(Point2D p) => Distance(this, p);
     public static double Distance(Point2D a, Point2D b) => Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y));
     public static Point2D MidPoint(Point2D a, Point2D b) => new((a.X + b.X) / 2, (a.Y + b.Y) / 2);
     public Vector2D AsVector => new(X, Y);
@@ -23,7 +22,6 @@ public class Point2D : ICloneable
     public virtual object Clone() => new Point2D(X, Y);
     public static Point2D operator +(Point2D a, Point2D b) => new(a.X + b.X, a.Y + b.Y);
     public static Vector2D operator -(Point2D a, Point2D b) => new(a.X - b.X, a.Y - b.Y);
-    public static Point2D operator *(Point2D a, double d) => new(a.X * d, a.Y * d);
     public static Point2D operator /(Point2D a, double d) => new(a.X / d, a.Y / d);
     public override bool Equals(object? obj) => obj is Point2D p && p.X == X && p.Y == Y;
     public override int GetHashCode() => HashCode.Combine(X, Y);
@@ -35,18 +33,10 @@ public class Vector2D : Point2D
     public Vector2D() { }
     public Vector2D(double x, double y) : base(x, y) { }
     public Vector2D(Point2D from, Point2D to) : base(to.X - from.X, to.Y - from.Y) { }
-    public static Vector2D AxisX => new(1, 0);
-    public static Vector2D AxisY => new(0, 1);
-    public double Length => Math.Sqrt(X * X + Y * Y);
-    public void Normalize() { var l = Length; if (l > 0) { X /= l; Y /= l; } }
     public override void TransformBy(Transformation t) { var v = t * new Vector3D(X, Y, 0); X = v.X; Y = v.Y; }
     public override object Clone() => new Vector2D(X, Y);
     public static Vector2D operator +(Vector2D a, Vector2D b) => new(a.X + b.X, a.Y + b.Y);
     public static Vector2D operator -(Vector2D a, Vector2D b) => new(a.X - b.X, a.Y - b.Y);
-    public static Vector2D operator -(Vector2D a) => new(-a.X, -a.Y);
-    public static Vector2D operator *(Vector2D a, double d) => new(a.X * d, a.Y * d);
-    public static Vector2D operator *(double d, Vector2D a) => a * d;
-    public static double operator *(Vector2D a, Vector2D b) => a.X * b.X + a.Y * b.Y;
 }
 
 public class Point3D : ICloneable
@@ -66,9 +56,6 @@ public class Point3D : ICloneable
     public static implicit operator Point2D(Point3D p) => new(p.X, p.Y);
     public static Point3D operator +(Point3D a, Point3D b) => new(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
     public static Vector3D operator -(Point3D a, Point3D b) => new(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-    public static Point3D operator -(Point3D a) => new(-a.X, -a.Y, -a.Z);
-    public static Point3D operator *(Point3D a, double d) => new(a.X * d, a.Y * d, a.Z * d);
-    public static Point3D operator *(double d, Point3D a) => a * d;
     public static Point3D operator /(Point3D a, double d) => new(a.X / d, a.Y / d, a.Z / d);
     public override bool Equals(object? obj) => obj is Point3D p && p.X == X && p.Y == Y && p.Z == Z;
     // Points and vectors compare by their coordinates.
@@ -90,7 +77,6 @@ public class Vector3D : Point3D
     public static Vector3D AxisMinusX => new(-1, 0, 0);
     public static Vector3D AxisMinusY => new(0, -1, 0);
     public static Vector3D AxisMinusZ => new(0, 0, -1);
-    public static Vector3D Zero => new(0, 0, 0);
     public Point3D AsPoint => new(X, Y, Z);
     public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
     public bool IsZero => Length < 1e-12;
@@ -98,17 +84,14 @@ public class Vector3D : Point3D
     public void Negate() { X = -X; Y = -Y; Z = -Z; }
     public static double Dot(Point3D a, Point3D b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
     public static Vector3D Cross(Vector3D a, Vector3D b) => new(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-    public static double AngleBetween(Vector3D a, Vector3D b) => Math.Acos(Math.Clamp(Dot(a, b) / (a.Length * b.Length), -1, 1));
     public static bool AreParallel(Vector3D a, Vector3D b, double tol = 1e-6) => Cross(a, b).Length <= tol * a.Length * b.Length;
     public static bool AreOpposite(Vector3D a, Vector3D b) => AreParallel(a, b) && Dot(a, b) < 0;
-    public static bool AreOrthogonal(Vector3D a, Vector3D b) => Math.Abs(Dot(a, b)) <= 1e-6 * a.Length * b.Length;
     public override object Clone() => new Vector3D(X, Y, Z);
     public static Vector3D operator +(Vector3D a, Vector3D b) => new(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
     public static Vector3D operator -(Vector3D a, Vector3D b) => new(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
     public static Vector3D operator -(Vector3D a) => new(-a.X, -a.Y, -a.Z);
     public static Vector3D operator *(Vector3D a, double d) => new(a.X * d, a.Y * d, a.Z * d);
     public static Vector3D operator *(double d, Vector3D a) => a * d;
-    public static Vector3D operator /(Vector3D a, double d) => new(a.X / d, a.Y / d, a.Z / d);
     public static double operator *(Vector3D a, Vector3D b) => Dot(a, b);
 }
 
@@ -126,7 +109,6 @@ public class Plane : ICloneable
     public Vector3D AxisX { get; private set; }
     public Vector3D AxisY { get; private set; }
     public Vector3D AxisZ { get; private set; }
-    public Plane() : this(Point3D.Origin, Vector3D.AxisX, Vector3D.AxisY) { }
     public Plane(Point3D origin, Vector3D xAxis, Vector3D yAxis)
     {
         Origin = (Point3D)origin.Clone();
@@ -143,14 +125,12 @@ public class Plane : ICloneable
         AxisX = Vector3D.Cross(helper, AxisZ); AxisX.Normalize();
         AxisY = Vector3D.Cross(AxisZ, AxisX);
     }
-    public Plane(Point3D p1, Point3D p2, Point3D p3) : this(p1, p2 - p1, p3 - p1) { }
     public static Plane XY => new(Point3D.Origin, Vector3D.AxisX, Vector3D.AxisY);
     public static Plane YX => new(Point3D.Origin, Vector3D.AxisY, Vector3D.AxisX);
     public static Plane XZ => new(Point3D.Origin, Vector3D.AxisX, Vector3D.AxisZ);
     public static Plane ZX => new(Point3D.Origin, Vector3D.AxisZ, Vector3D.AxisX);
     public static Plane YZ => new(Point3D.Origin, Vector3D.AxisY, Vector3D.AxisZ);
     public static Plane ZY => new(Point3D.Origin, Vector3D.AxisZ, Vector3D.AxisY);
-    public Vector3D Normal => AxisZ;
     public PlaneEquation Equation => new(AxisZ.X, AxisZ.Y, AxisZ.Z, -Vector3D.Dot(AxisZ, Origin.AsVector));
     public double DistanceTo(Point3D p) => Vector3D.Dot(AxisZ, p - Origin);
     public Point3D PointAt(double u, double v) => Origin + AxisX * u + AxisY * v;
@@ -208,7 +188,6 @@ public class Segment3D : ICloneable
     public Segment3D(Point3D p0, Point3D p1) { P0 = p0; P1 = p1; }
     public double Length => P0.DistanceTo(P1);
     public Point3D MidPoint => Point3D.MidPoint(P0, P1);
-    public Vector3D Direction { get { var v = P1 - P0; v.Normalize(); return v; } }
     // Slab test against an axis-aligned box; distance is from P0 to the first hit.
     public bool IntersectWith(Point3D min, Point3D max, out double distance)
     {
@@ -225,14 +204,6 @@ public class Segment3D : ICloneable
         return true;
     }
     public object Clone() => new Segment3D((Point3D)P0.Clone(), (Point3D)P1.Clone());
-}
-
-public class Segment2D
-{
-    public Point2D P0 { get; set; }
-    public Point2D P1 { get; set; }
-    public Segment2D(Point2D p0, Point2D p1) { P0 = p0; P1 = p1; }
-    public double Length => P0.DistanceTo(P1);
 }
 
 // Affine 4x4 matrix, row major; points are column vectors.
@@ -295,9 +266,6 @@ public class Transformation : ICloneable
         }
         Array.Copy(inv.Matrix, Matrix, 16);
     }
-    public Point3D Apply(Point3D p) => this * p;
-    public Vector3D Apply(Vector3D v) => this * v;
-    public Transformation Multiply(Transformation other) => this * other;
     public object Clone() => new Transformation(Matrix);
     public static Transformation operator *(Transformation a, Transformation b)
     {
@@ -344,12 +312,7 @@ public class Size2D
 {
     public double Width { get; set; }
     public double Height { get; set; }
-    public Size2D() { }
-    public Size2D(double width, double height) { Width = width; Height = height; }
-    public Size2D(Point2D min, Point2D max) : this(max.X - min.X, max.Y - min.Y) { }
-    public Size2D(Point3D min, Point3D max) : this(max.X - min.X, max.Y - min.Y) { }
-    public double X => Width;
-    public double Y => Height;
+    public Size2D(Point2D min, Point2D max) { Width = max.X - min.X; Height = max.Y - min.Y; }
 }
 
 public class Size3D
@@ -361,7 +324,6 @@ public class Size3D
     public Size3D(double x, double y, double z) { X = x; Y = y; Z = z; }
     public Size3D(Point3D min, Point3D max) : this(max.X - min.X, max.Y - min.Y, max.Z - min.Z) { }
     public double Max => Math.Max(X, Math.Max(Y, Z));
-    public double Min => Math.Min(X, Math.Min(Y, Z));
     public static explicit operator Point3D(Size3D s) => new(s.X, s.Y, s.Z);
     public double Diagonal => Math.Sqrt(X * X + Y * Y + Z * Z);
     public override string ToString() => $"{X}, {Y}, {Z}";
@@ -396,10 +358,7 @@ public static class Utility
     public static bool IsPointInside(Point3D p, Point3D min, Point3D max, double tol, bool onto) => onto
         ? p.X >= min.X - tol && p.X <= max.X + tol && p.Y >= min.Y - tol && p.Y <= max.Y + tol && p.Z >= min.Z - tol && p.Z <= max.Z + tol
         : p.X > min.X + tol && p.X < max.X - tol && p.Y > min.Y + tol && p.Y < max.Y - tol && p.Z > min.Z + tol && p.Z < max.Z - tol;
-    public static bool IsPointInsideOrOntoBBox2D(Point3D p, Point3D min, Point3D max) => p.X >= min.X && p.X <= max.X && p.Y >= min.Y && p.Y <= max.Y;
     public static bool IsPointInsideOrOntoBBox2D(Point2D p, Point2D min, Point2D max) => p.X >= min.X && p.X <= max.X && p.Y >= min.Y && p.Y <= max.Y;
-    public static bool DoOverlap(Point2D min1, Point2D max1, Point2D min2, Point2D max2) =>
-        min1.X <= max2.X && max1.X >= min2.X && min1.Y <= max2.Y && max1.Y >= min2.Y;
     public static bool DoOverlapOrTouchWithIntersectionBox(Point3D min1, Point3D max1, Point3D min2, Point3D max2, out Size3D size)
     {
         var hit = IntersectionBox(min1, max1, min2, max2, out var min, out var max);

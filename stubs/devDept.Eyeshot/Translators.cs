@@ -139,13 +139,14 @@ namespace devDept.Eyeshot.Translators
                 case BlockReference br: o["blockName"] = br.BlockName; o["matrix"] = new JArray(br.Transformation.Matrix.Cast<double>()); break;
                 case CompositeCurve cc: o["curves"] = new JArray(cc.CurveList.OfType<Entity>().Select(c => ToJson(c, s))); break;
                 case Circle c: o["points"] = Pts([c.Center, c.Plane.Origin, c.Plane.AxisX, c.Plane.AxisY]); o["radius"] = c.Radius; break;
-                case Region rg: o["points"] = Pts(rg.Vertices); o["plane"] = Pts([rg.Plane.Origin, rg.Plane.AxisX, rg.Plane.AxisY]); break;
-                case Text t: o["points"] = Pts(t.Vertices); o["plane"] = Pts([t.Plane.Origin, t.Plane.AxisX, t.Plane.AxisY]); o["text"] = t.TextString; o["height"] = t.Height; o["alignment"] = t.Alignment.ToString(); break;
-                case LinearDim d: o["points"] = Pts(d.Vertices); o["plane"] = Pts([d.Plane.Origin, d.Plane.AxisX, d.Plane.AxisY]); o["text"] = d.TextOverride; o["height"] = d.TextHeight; break;
+                case Region rg: o["points"] = Pts(rg.Vertices); o["plane"] = PlaneJson(rg.Plane); break;
+                case Text t: o["points"] = Pts(t.Vertices); o["plane"] = PlaneJson(t.Plane); o["text"] = t.TextString; o["height"] = t.Height; o["alignment"] = t.Alignment.ToString(); break;
+                case LinearDim d: o["points"] = Pts(d.Vertices); o["plane"] = PlaneJson(d.Plane); o["text"] = d.TextOverride; o["height"] = d.TextHeight; break;
                 case PointsEntity pe: o["points"] = Pts(pe.Vertices); break;
             }
             return o;
         }
+        private static JArray PlaneJson(Plane p) => Pts([p.Origin, p.AxisX, p.AxisY]);
         private static Plane PlaneOf(JToken? t) { var p = Pts(t); return new Plane(p[0], p[1].AsVector, p[2].AsVector); }
         private static Entity FromJson(JObject o, FileSerializer s)
         {
@@ -159,7 +160,7 @@ namespace devDept.Eyeshot.Translators
                 nameof(Text) => new Text(PlaneOf(o["plane"]), pts[0], (string?)o["text"] ?? "", (double)o["height"]!, Enum.Parse<Text.alignmentType>((string)o["alignment"]!)),
                 nameof(LinearDim) => new LinearDim(PlaneOf(o["plane"]), pts[0], pts[1], pts[2], (double)o["height"]!) { TextOverride = (string?)o["text"] },
                 nameof(Line) => new Line(pts[0], pts[1]),
-                nameof(LinearPath) or nameof(Arc) => new LinearPath(pts),
+                nameof(LinearPath) => new LinearPath(pts),
                 nameof(Brep) => new Brep(pts),
                 nameof(Solid) => new Solid(pts),
                 _ => new Mesh(pts),
@@ -200,7 +201,6 @@ namespace devDept.Eyeshot.Translators
 
     public class ReadFile : ReadFileAsync
     {
-        public ReadFile(string filePath, FileSerializer? serializer = null) : base(filePath, null, serializer) { }
         public ReadFile(Stream stream, FileSerializer serializer, bool dispose = true) : base(null, stream, serializer) { }
         public ReadFile(Stream stream, bool dispose, contentType content) : base(null, stream, new FileSerializer(content)) { }
     }
@@ -226,7 +226,6 @@ namespace devDept.Eyeshot.Translators
 
     public class WriteFile : WriteFileAsync
     {
-        public WriteFile(WriteFileParams p, string fileName, FileSerializer? serializer = null) : base(p, fileName, null, serializer) { }
         public WriteFile(WriteFileParams p, Stream stream, FileSerializer? serializer = null) : base(p, null, stream, serializer) { }
     }
 
