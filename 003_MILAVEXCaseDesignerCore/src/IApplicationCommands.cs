@@ -7,7 +7,6 @@ namespace MILAVEX.CaseDesigner.Core;
 /// </summary>
 public interface IApplicationCommands
 {
-    CompositeCommand NavigateCommand { get; }
     CompositeCommand NewFileCommand { get; }
     CompositeCommand CreateSnapshots { get; }
     CompositeCommand CreateExtrusionCuttingSnapshots { get; }

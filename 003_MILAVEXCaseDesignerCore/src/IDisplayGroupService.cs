@@ -6,14 +6,11 @@ namespace MILAVEX.CaseDesigner.Core;
 public interface IDisplayGroupService
 {
     string[] VisibleGroups { get; }
-    string[] HiddenGroups { get; }
-    bool DisplayGroupItemsSet { get; }
     void ShowToolbar();
     void HideToolbar();
     void SetGroups(IEnumerable<string> displayGroupNames);
     void AttachVM(Action<DisplayGroupEventArgs> handler);
     void SubScribeVm(IDisplayToolBarAware subscriber);
-    void UnsubScribeVm(IDisplayToolBarAware subscriber);
     void ShowDisplayGroup(string name);
     void HideDisplayGroup(string name);
 }

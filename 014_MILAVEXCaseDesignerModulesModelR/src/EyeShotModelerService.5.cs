@@ -257,16 +257,16 @@ public partial class EyeShotModelerService : IEyeShotModelerService
 
             // The component id and tag keep block names unique per drilling; the same tag twice on
             // one component would clash in the collection.
-            var name = $"{caseComponent.ComponentId}|#|{ModelerEntityType.DRILLING}_{dr.Tag}";
+            var name = $"{caseComponent.ComponentId}|#|{LayerNames.Drilling}_{dr.Tag}";
             var brep = GetDrillingAsBrep(dr);
             var block = new Block(name);
-            block.Entities.Add(brep, ModelerEntityType.DRILLING.ToString());
+            block.Entities.Add(brep, LayerNames.Drilling);
             blocks.Add(block);
 
             brDrillings.Add(new BlockReference(name)
             {
                 Visible = false,
-                LayerName = ModelerEntityType.DRILLING.ToString(),
+                LayerName = LayerNames.Drilling,
             });
         }
 
@@ -290,7 +290,7 @@ public partial class EyeShotModelerService : IEyeShotModelerService
         // rotated to its axis.
         var brDrilling = Brep.CreateCylinder(drilling.Diameter * 0.5, -20.0);
         brDrilling.EntityData = drilling;
-        brDrilling.LayerName = ModelerEntityType.DRILLING.ToString();
+        brDrilling.LayerName = LayerNames.Drilling;
         // A Z- or unrecognised axis leaves the cylinder unrotated.
         if (vec is not null)
             brDrilling.Rotate(devDept.Geometry.Utility.DegToRad(ang), vec);
@@ -310,7 +310,7 @@ public partial class EyeShotModelerService : IEyeShotModelerService
                     {
                         // Earlier derived region or solid entities are removed first, so repeated
                         // calls do not stack duplicates.
-                        blocks[bref.BlockName].Entities.RemoveAll(x => x.LayerName is nameof(ModelerEntityType.GEOMETRY_REGION) or nameof(ModelerEntityType.GEOMETRY_SOLID));
+                        blocks[bref.BlockName].Entities.RemoveAll(x => x.LayerName is LayerNames.GeometryRegion or LayerNames.GeometrySolid);
 
                         var entities = new List<Brep>();
                         // Clones are used so that Regen and conversion leave the block's source
@@ -326,7 +326,7 @@ public partial class EyeShotModelerService : IEyeShotModelerService
                                 // The region is the section of the brep through the YZ plane.
                                 var region = new Region(entity.Section(Plane.YZ, 1.0));
                                 region.Visible = false;
-                                region.LayerName = ModelerEntityType.GEOMETRY_REGION.ToString();
+                                region.LayerName = LayerNames.GeometryRegion;
                                 region.Color = entity.Color;
                                 region.ColorMethod = entity.ColorMethod;
 
@@ -337,7 +337,7 @@ public partial class EyeShotModelerService : IEyeShotModelerService
                             {
                                 entity.Regen(1.0);
                                 var solid = entity.ConvertToSolid();
-                                solid.LayerName = ModelerEntityType.GEOMETRY_SOLID.ToString();
+                                solid.LayerName = LayerNames.GeometrySolid;
                                 solid.Color = entity.Color;
                                 solid.ColorMethod = entity.ColorMethod;
                                 blocks[bref.BlockName].Entities.Add(solid);
@@ -352,7 +352,7 @@ public partial class EyeShotModelerService : IEyeShotModelerService
 
     private static Task<bool> HideDrillingToolshapeSnapLineEntities(Block block)
     {
-        var eList = block.Entities.Where(x => x.LayerName is nameof(ModelerEntityType.TOOLSHAPE) or nameof(ModelerEntityType.DRILLING) or nameof(ModelerEntityType.PARENT_SNAPPING)).ToList();
+        var eList = block.Entities.Where(x => x.LayerName is LayerNames.ToolShape or LayerNames.Drilling or LayerNames.ParentSnapping).ToList();
         eList.ForEach(x => x.Visible = false);
         return Task.FromResult(true);
     }

@@ -311,7 +311,7 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
             // Default means the component stays on the parent's origin, so no offset is applied.
             if(defaultParentFace == ParentFace.Default) return Transformation.CreateIdentity();
             
-            var parentEntities = _eyeShotModeler.ModelBlocks[parent.BlockName].Entities.Where(x => x.LayerName != EyeShotLayers.FASTENER).ToList();
+            var parentEntities = _eyeShotModeler.ModelBlocks[parent.BlockName].Entities.Where(x => x.LayerName != LayerNames.Fastener).ToList();
             
             // Entities without a computed box are regenerated so that the bounding box below
             // covers all of them. Fastener-layer entities are excluded from the size.

@@ -8,7 +8,6 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.Services
     /// </summary>
     public interface IReportStorageService : IReportStorage
     {
-        Report GetById(Guid id);
         Report GetByType(ReportType type);
         IEnumerable<Report> GetAll();
     }

@@ -573,11 +573,11 @@ public partial class ExtrusionService : EntityInteractableBase, IExtrusionServic
 
                 // Overlapping rack extrusions under the same parent get a flat chamfer, and those
                 // under different parents get a standing one.
-                var chamferingAction = extrusion.ParentReference() == overlappingExtrusion.ParentReference() ? ChamferAction.Flat : ChamferAction.Standing;
+                var chamferingAction = extrusion.ParentReference() == overlappingExtrusion.ParentReference() ? ChamferType.Flat : ChamferType.Standing;
 
                 switch (chamferingAction)
                 {
-                    case ChamferAction.Flat:
+                    case ChamferType.Flat:
                         var flatResult = ChamferFlat(extrusion, extrusionBlock, overlappingExtrusion, cancellationToken);
                         if (flatResult != null) blocksToUpdate[extrusion.BlockName] = flatResult;
                         break;

@@ -1,6 +1,0 @@
-namespace MILAVEX.CaseDesigner.Modules.ModelRenderer;
-
-public static class EyeShotLayers
-{
-    public const string FASTENER = LayerNames.Fastener;
-}
