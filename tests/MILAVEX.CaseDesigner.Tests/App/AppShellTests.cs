@@ -15,7 +15,7 @@ using MILAVEX.CaseDesigner.Modules.SettingsScreen;
 using MILAVEX.CaseDesigner.NetFramework;
 using MILAVEX.CaseDesigner.NetFramework.ViewModels;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
-using Prism.DryIoc;
+using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 using Prism.Ioc;
 using Prism.Modularity;
 
@@ -69,7 +69,7 @@ public class AppShellTests
         foreach (var module in AppModules)
             Try(module.Name, () => ((IModule)app.Container.Resolve(module)).RegisterTypes(app.Container));
 
-        var registered = (IDictionary)typeof(DryIocContainerExtension).GetField("_registrations", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(app.Container)!;
+        var registered = Member<IDictionary>(app.Container, "_registrations");
         foreach (var service in registered.Keys.Cast<Type>().ToList())
             Try(service.Name, () => app.Container.Resolve(service));
         foreach (var parameter in new[] { typeof(MainWindowViewModel), typeof(NetFramework.Core.Controls.LicenseActivationInputViewModel) }
@@ -146,8 +146,7 @@ public class AppShellTests
         Assert.Equal((1234.5, 12.25), (shell.CasePrice, shell.CaseWeight));
 
         // What CloseActiveDocument raises (the dispatcher hop it takes needs WPF).
-        var stateChanged = (EventHandler<DocumentStateChangedEventArgs>)documents.GetType()
-            .GetField(nameof(IDocumentManagerService.ActiveDocumentStateChanged), BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(documents)!;
+        var stateChanged = Member<EventHandler<DocumentStateChangedEventArgs>>(documents, nameof(IDocumentManagerService.ActiveDocumentStateChanged));
         stateChanged(documents, new DocumentStateChangedEventArgs(DocumentStateChangedReason.LastDocumentClosed, null!));
 
         Assert.Equal((0d, 0d, false), (shell.CasePrice, shell.CaseWeight, shell.HasActiveDocument));

@@ -25,7 +25,7 @@ public class ComponentManagementTests
             .RegisterSingleton<IComponentManager, ComponentManager>());
         await using (var db = app.Resolve<Func<CaseDesignerModel>>()())
         {
-            db.Categories.AddRange(Category(1, ComponentCategory.Panels), Category(2, ComponentCategory.Fasteners), Category(3, ComponentCategory.Undefined));
+            db.Categories.AddRange(TestRows.Category(1, ComponentCategory.Panels), TestRows.Category(2, ComponentCategory.Fasteners), TestRows.Category(3, ComponentCategory.Undefined));
             db.Binaries.AddRange(Asset(1), Asset(2));
             db.Components.AddRange(Component(1, "P-1", "cid-1", 1), Component(2, "RIVET", "cid-2", 2));
             await db.SaveChangesAsync();
@@ -37,13 +37,6 @@ public class ComponentManagementTests
         manager.LoadingFinished += (_, _) => loaded.TrySetResult();
         await Task.WhenAny(loaded.Task, Task.Delay(5000));
         return (app, manager);
-    }
-
-    private static Entities.Category Category(int id, ComponentCategory category)
-    {
-        var entity = Entities.Category.Create(id, sort: id);
-        (entity.Description, entity.EnumValue) = (category.ToString(), (int)category);
-        return entity;
     }
 
     private static Entities.Binary Asset(int id) => new(id, [(byte)id], "cd3d") { Description = "asset" };

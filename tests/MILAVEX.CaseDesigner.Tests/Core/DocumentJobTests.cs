@@ -2,35 +2,17 @@ using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.Dialogs;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
-using Entities = MILAVEX.CaseDesigner.Data.Entities;
 
 namespace MILAVEX.CaseDesigner.Tests.Core;
 
 [Collection(AppServices.Collection)]
 public class DocumentJobTests
 {
-    // A template whose component source takes the component code and sizes from its parameters.
-    internal static void SeedTemplate(AppServices app)
-    {
-        using var db = app.Resolve<CaseDesignerModel>();
-        db.Categories.Add(new Entities.Category(1, sort: 1) { Description = "Panels", EnumValue = 1 });
-        db.Categories.Add(new Entities.Category(2, sort: 2) { Description = "Latches", EnumValue = 3 });
-        db.Components.Add(new Entities.Component(1, "PNL-1", true, "comp-pnl-1", weight: 2, defaultbaseprice: 10) { CategoryId = 1, SubCategoryId = 1 });
-        db.Components.Add(new Entities.Component(2, "LAT-1", true, "comp-lat-1", weight: 0.5, defaultbaseprice: 4) { CategoryId = 2, SubCategoryId = 2 });
-        db.Templates.Add(new Entities.Template("Case")
-        {
-            Id = 1,
-            Parameters = """[{"Name":"Width","Value":400},{"Name":"Depth","Value":"F@Width / 2"},{"Name":"Panel","Value":"S@'PNL-1'"}]""",
-            Components = """[{"code":"S@Panel","UniqueReference":"front","ParentReference":"Front","Size":{"X":"F@Width","Y":"F@Depth","Z":3}},{"code":"LAT-1","UniqueReference":"latch","ParentReference":"front"}]""",
-        });
-        db.SaveChanges();
-    }
-
     [Fact]
     public async Task NewDocumentTakesCaseComponentsFromTemplateAndEvaluatedParameters()
     {
         var app = await AppServices.CreateAsync();
-        SeedTemplate(app);
+        TestRows.SeedTemplate(app);
         var documents = app.Resolve<IDocumentManagerService>();
 
         var result = await documents.NewDocumentAsync(1);
@@ -46,7 +28,7 @@ public class DocumentJobTests
     public async Task SavedDocumentOpensEqualAndUnreadableFileGivesLoadError()
     {
         var app = await AppServices.CreateAsync();
-        SeedTemplate(app);
+        TestRows.SeedTemplate(app);
         var documents = app.Resolve<IDocumentManagerService>();
         await documents.NewDocumentAsync(1);
         await documents.SetParameterValueAsync("Width", 500.0);
@@ -68,7 +50,7 @@ public class DocumentJobTests
     public async Task TemplateDefaultOverrideIsStoredForNewDocumentsAndRevertRemovesIt()
     {
         var app = await AppServices.CreateAsync();
-        SeedTemplate(app);
+        TestRows.SeedTemplate(app);
         var documents = app.Resolve<IDocumentManagerService>();
         await documents.NewDocumentAsync(1);
         await documents.SetParameterValueAsync("Width", 500.0);

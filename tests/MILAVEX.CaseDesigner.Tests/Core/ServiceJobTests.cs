@@ -56,7 +56,7 @@ public class ServiceJobTests
     public async Task PriceTagCarriesSumWithSettingsMarkupsAndWeight()
     {
         var app = await AppServices.CreateAsync();
-        DocumentJobTests.SeedTemplate(app);
+        TestRows.SeedTemplate(app);
         var pricing = Get<PriceCalculationSettings>(app);
         (pricing.MaterialPurchaseMarkup, pricing.MaterialMarkup, pricing.AssemblyBasePrice, pricing.GeneralMarkup) = (0.1, 0.5, 5, 0.1);
         var documents = app.Resolve<IDocumentManagerService>();

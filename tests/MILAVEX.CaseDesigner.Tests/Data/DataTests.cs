@@ -5,21 +5,13 @@ using MILAVEX.CaseDesigner.Core.Database;
 using MILAVEX.CaseDesigner.Data;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Data.Entities;
-using Prism.Logging;
+using MILAVEX.CaseDesigner.Tests.TestSupport;
 
 namespace MILAVEX.CaseDesigner.Tests.Data;
 
 public sealed class DataTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
-
-    private sealed class ListLogger : ILogger
-    {
-        public List<Exception> Reported { get; } = [];
-        public void Log(string message, IDictionary<string, string>? properties) { }
-        public void TrackEvent(string name, IDictionary<string, string>? properties) { }
-        public void Report(Exception ex, IDictionary<string, string>? properties) => Reported.Add(ex);
-    }
 
     private string Cs(string file, SqliteOpenMode mode = SqliteOpenMode.ReadWriteCreate) =>
         new SqliteConnectionStringBuilder { DataSource = Path.Combine(_folder, file), Mode = mode }.ToString();
@@ -51,7 +43,7 @@ public sealed class DataTests : IDisposable
     public async Task MigrateUserDbCreatesEveryTableAndSecondRunChangesNothing()
     {
         var cs = Cs("UserDb.db");
-        var logger = new ListLogger();
+        var logger = new TestLogger([]);
 
         await MigrateUserDb.RunAsync(cs, logger);
         var schema = Schema(cs);
@@ -69,7 +61,7 @@ public sealed class DataTests : IDisposable
     [Fact]
     public async Task MigrateUserDbLogsUnreachablePath()
     {
-        var logger = new ListLogger();
+        var logger = new TestLogger([]);
         var cs = new SqliteConnectionStringBuilder { DataSource = Path.Combine(_folder, "missing", "dir", "UserDb.db") }.ToString();
 
         await MigrateUserDb.RunAsync(cs, logger);
@@ -81,7 +73,7 @@ public sealed class DataTests : IDisposable
     public async Task EncryptedPropertiesAreStoredEncryptedAndReadBackPlain()
     {
         var cs = Cs("UserDb.db");
-        await MigrateUserDb.RunAsync(cs, new ListLogger());
+        await MigrateUserDb.RunAsync(cs, new TestLogger([]));
         byte[] content = [1, 2, 3, 4, 5];
         await using (var context = UserDb(cs))
         {

@@ -39,9 +39,9 @@ public class ModelRendererTests
         });
         using (var db = _app.Resolve<Func<CaseDesignerModel>>()())
         {
-            db.Categories.AddRange(Category(1, ComponentCategory.Panels), Category(2, ComponentCategory.Latches), Category(3, ComponentCategory.Fasteners),
-                Category(4, ComponentCategory.Padding), Category(5, ComponentCategory.CastorBoards), Category(6, ComponentCategory.Wheels),
-                Category(7, ComponentSubCategory.CastorBoardFull), Category(8, ComponentSubCategory.CastorPlaceHolder), Category(9, ComponentSubCategory.SurfaceCastor));
+            db.Categories.AddRange(TestRows.Category(1, ComponentCategory.Panels), TestRows.Category(2, ComponentCategory.Latches), TestRows.Category(3, ComponentCategory.Fasteners),
+                TestRows.Category(4, ComponentCategory.Padding), TestRows.Category(5, ComponentCategory.CastorBoards), TestRows.Category(6, ComponentCategory.Wheels),
+                TestRows.Category(7, ComponentSubCategory.CastorBoardFull), TestRows.Category(8, ComponentSubCategory.CastorPlaceHolder), TestRows.Category(9, ComponentSubCategory.SurfaceCastor));
             db.Binaries.AddRange(Asset(1, 100, 100, 3, true), Asset(2, 20, 10, 5), Asset(3, 2, 2, 6), Asset(4, 100, 100, 10, true), Asset(5, 60, 60, 20), Asset(6, 100, 100, 10, true));
             db.Components.AddRange(Component(1, "PNL-1", 1, 1, Operation3D.Scale, """{"Axis":"Y","Value":80}"""), Component(2, "PNL-2", 1, 1, Operation3D.Scale),
                 Component(3, "LAT-1", 2, 2), Component(4, "LAT-2", 2, 2, snap: """{"Axis":"Y","Value":5}"""),
@@ -66,13 +66,6 @@ public class ModelRendererTests
         Assert.Equal(LoadDocumentResult.Success, _documents.NewDocumentAsync(1).Result);
         _modeler = _app.Resolve<IEyeShotModeler>();
         _app.Resolve<ICaseAssemblyRenderService>().RenderModel(_documents.ActiveDocument!).Wait();
-    }
-
-    private static Entities.Category Category(int id, Enum value)
-    {
-        var entity = Entities.Category.Create(id, sort: id);
-        (entity.Description, entity.EnumValue) = (value.ToString(), Convert.ToInt32(value));
-        return entity;
     }
 
     private static Entities.Component Component(int id, string code, int categoryId, int assetId, Operation3D operation = Operation3D.None, string? snap = null, int? subCategoryId = null)
@@ -147,23 +140,17 @@ public class ModelRendererTests
         Assert.Contains(_documents.ActiveDocument!.AlteredTemplateComponents, x => x.UniqueReference == "P1" && x.ComponentId == "PNL-2");
     }
 
-    [Fact]
-    public async Task HardwareIsAddedOnTheClickedPanel()
+    [Theory]
+    [InlineData("LAT-1", 20)]
+    // PNL-1 snaps at local Y 80 and LAT-2 at its own Y 5, so that latch is moved to Y 75 on the panel.
+    [InlineData("LAT-2", 75)]
+    public async Task HardwareIsAddedOnTheClickedPanelAndSnapsOntoItsSnapPlane(string code, double y)
     {
-        var latch = await AddAsync("LAT-1", "P1", 100, 20);
+        var latch = await AddAsync(code, "P1", 100, 20);
 
         Assert.NotNull(latch);
         Assert.Equal("P1", latch.ParentReference());
-        Assert.Equal(Entity("P1").Transformation * new Point3D(100, 20, 3), ((BlockReference)latch).InsertionPoint);
-    }
-
-    [Fact]
-    public async Task AddedPartSnapsOntoItsParentsSnapPlane()
-    {
-        // PNL-1 snaps at local Y 80 and LAT-2 at its own Y 5, so the latch is moved to Y 75 on the panel.
-        var latch = (BlockReference)(await AddAsync("LAT-2", "P1", 100, 20))!;
-
-        Assert.Equal(Entity("P1").Transformation * new Point3D(100, 75, 3), latch.InsertionPoint);
+        Assert.Equal(Entity("P1").Transformation * new Point3D(100, y, 3), ((BlockReference)latch).InsertionPoint);
     }
 
     // Hiding is kept by the renderer control and is left out.

@@ -8,8 +8,7 @@ using MILAVEX.CaseDesigner.Modules.ReportsScreen.Views;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen.Menu;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen.Views;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
-using Prism.Ioc;
-using Prism.Regions;
+using static MILAVEX.CaseDesigner.Tests.Modules.ModuleTestData;
 
 namespace MILAVEX.CaseDesigner.Tests.Modules;
 
@@ -20,7 +19,7 @@ public class NavigationTests
     public async Task EachScreenIsReachedByItsIdAndAnUnknownIdIsRefused()
     {
         var regions = new RecordingRegionManager();
-        var app = await AppServices.CreateAsync(register: r => r.RegisterInstance<IRegionManager>(regions));
+        var app = await CreateAsync(regions);
         var navigation = app.Resolve<INavigationService>();
         // The ids and views the modules' OnInitialized hand to ModuleBase (which names the view types, so it cannot run without WPF).
         (StringId Id, string Content, string Palette)[] screens =

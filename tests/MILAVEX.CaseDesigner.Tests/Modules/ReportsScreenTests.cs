@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Text;
 using DevExpress.XtraReports.UI;
 using MILAVEX.CaseDesigner.Core;
@@ -11,6 +10,7 @@ using MILAVEX.CaseDesigner.Modules.ReportsScreen.Services;
 using MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels;
 using MILAVEX.CaseDesigner.Modules.ReportsScreen.Views;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
+using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 using Prism.Commands;
 using Prism.Modularity;
 using static MILAVEX.CaseDesigner.Tests.Modules.ModuleTestData;
@@ -79,9 +79,7 @@ public class ReportsScreenTests
         var preview = app.Resolve<ReportPreviewViewModel>();
 
         // OnNavigatedTo first lets WPF's dispatcher draw the loading state; the load it then starts is run here.
-        var load = (Task<bool>)typeof(ReportPreviewViewModel).GetMethod("LoadReport", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .Invoke(preview, [ReportType.Snapshots])!;
-        Assert.True(await load);
+        Assert.True(await Member<Task<bool>>(preview, "LoadReport", ReportType.Snapshots));
 
         var data = Assert.Single((List<DocumentReport>)preview.PreviewReport.DataSource!);
         Assert.Equal([1, 2, 3], data.FrontSnapShot);

@@ -6,6 +6,7 @@ using MILAVEX.CaseDesigner.Modules.SettingsScreen.Menu;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen.ViewModels;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen.Views;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
+using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 using Prism.Modularity;
 using static MILAVEX.CaseDesigner.Tests.Modules.ModuleTestData;
 
@@ -21,7 +22,7 @@ public class SettingsScreenTests
         app.Resolve<INavigationService>().AddNavigationItem(NavigationIds.NavSettings, nameof(SettingsScreenPaletteView), nameof(SettingsScreenMainView), true, false, (string?)null, (string?)null);
         // The palette's view model is internal to the module; the module registers it.
         var palette = app.Container.Resolve(typeof(SectionButton).Assembly.GetType("MILAVEX.CaseDesigner.Modules.SettingsScreen.Menu.SettingsScreenPaletteViewModel")!);
-        var buttons = ((IEnumerable<SectionButton>)palette.GetType().GetProperty("SectionButtons")!.GetValue(palette)!).ToList();
+        var buttons = Member<IEnumerable<SectionButton>>(palette, "SectionButtons").ToList();
         return (app, regions, buttons, app.Resolve<SettingsScreenMainViewModel>());
     }
 

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using ApiServer;
@@ -18,6 +17,7 @@ using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Data.Providers;
 using MILAVEX.CaseDesigner.Models;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
+using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 using Prism.Ioc;
 using LocalRow = MILAVEX.CaseDesigner.Data.Entities;
 using ServerRow = MILAVEX.CaseDesigner.Api.Data.Entities;
@@ -290,14 +290,6 @@ public sealed class SyncTests : IAsyncLifetime
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
         return await ready.Task.WaitAsync(TimeSpan.FromSeconds(60));
-    }
-
-    /// <summary>Reads a field or calls a method of the object, public or not.</summary>
-    private static T Member<T>(object target, string name, params object?[] args)
-    {
-        const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        var type = target.GetType();
-        return (T)(type.GetField(name, any)?.GetValue(target) ?? type.GetProperty(name, any)?.GetValue(target) ?? type.GetMethod(name, any)!.Invoke(target, args))!;
     }
 
     /// <summary>Logs in behind LicensedLoginDataProvider, which needs a valid licence (the licence stand-in refuses all).</summary>

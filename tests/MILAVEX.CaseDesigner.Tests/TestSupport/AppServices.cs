@@ -221,10 +221,11 @@ public sealed class AppServices
 [CollectionDefinition(AppServices.Collection, DisableParallelization = true)]
 public class AppServicesCollection;
 
-/// <summary>Logger that keeps what it is handed (messages and reported exceptions).</summary>
+/// <summary>Logger that keeps what it is handed (messages and reported exceptions) in <paramref name="logged"/>; the reported exceptions also in <see cref="Reported"/>.</summary>
 public sealed class TestLogger(List<string> logged) : ILocalOnlyLogger
 {
+    public List<Exception> Reported { get; } = [];
     public void Log(string message, IDictionary<string, string>? properties) { lock (logged) logged.Add(message); }
     public void TrackEvent(string name, IDictionary<string, string>? properties) { }
-    public void Report(Exception ex, IDictionary<string, string>? properties) { lock (logged) logged.Add(ex.ToString()); }
+    public void Report(Exception ex, IDictionary<string, string>? properties) { lock (logged) { logged.Add(ex.ToString()); Reported.Add(ex); } }
 }
