@@ -63,7 +63,7 @@ namespace MILAVEX.CaseDesigner.NetFramework
             // Migrations must finish before base.OnStartup, which registers types and resolves
             // services that read the user database.
             await DbManager.ExecuteUserDbMigrations(_logger);
-            await DbManager.ExecuteLocalDbMigrations(AppSettings.LocalDbPathOverride);
+            await DbManager.ExecuteLocalDbMigrations(AppSettings.LocalDbPathOverride, _logger);
 
             base.OnStartup(e);
         }
@@ -174,6 +174,8 @@ namespace MILAVEX.CaseDesigner.NetFramework
         protected override async void OnInitialized()
         {
             LoadModules();
+            // The modules' screens stay shut until a valid licence navigates to one (see the handler).
+            Container.Resolve<INavigationService>().DisableNavigation();
 
             await ExecuteDataUpdate(
                 syncUserData: false,

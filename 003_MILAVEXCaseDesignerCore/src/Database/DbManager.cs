@@ -83,14 +83,25 @@ public static class DbManager
   /// <summary>
   /// Creates the local application database if it is missing and applies its migrations, so that
   /// the ReadWrite connections of <see cref="GetLocalDbConnectionString"/> find a working schema.
+  /// Failures are logged, not thrown, as for the user database, so start-up goes on.
   /// </summary>
-  public static async Task ExecuteLocalDbMigrations(string? dbPath = null)
+  public static async Task ExecuteLocalDbMigrations(string? dbPath = null, ILogger? logger = null)
   {
     var builder = new SqliteConnectionStringBuilder(GetLocalDbConnectionString(dbPath)) { Mode = SqliteOpenMode.ReadWriteCreate };
     PathHelper.EnsureDirectoryExists(Path.GetDirectoryName(builder.DataSource)!);
     await using var context = new CaseDesignerModel(new DbContextOptionsBuilder<CaseDesignerModel>().UseSqlite(builder.ToString()).Options);
-    await context.Database.MigrateAsync();
-    CloseSqliteDbConnections();
+    try
+    {
+      await context.Database.MigrateAsync();
+    }
+    catch (Exception ex)
+    {
+      (logger ?? _logger)?.Log(ex);
+    }
+    finally
+    {
+      CloseSqliteDbConnections();
+    }
   }
 
   public static string GetUserDbConnectionString()

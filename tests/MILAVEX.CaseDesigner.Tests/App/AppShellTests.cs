@@ -14,6 +14,8 @@ using MILAVEX.CaseDesigner.Modules.ReportsScreen;
 using MILAVEX.CaseDesigner.Modules.SettingsScreen;
 using MILAVEX.CaseDesigner.NetFramework;
 using MILAVEX.CaseDesigner.NetFramework.ViewModels;
+using MILAVEX.CaseDesigner.Core.Toolbar.Controls;
+using MILAVEX.CaseDesigner.Tests.Modules;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
 using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 using Prism.Ioc;
@@ -101,6 +103,41 @@ public class AppShellTests
         Assert.False(string.IsNullOrEmpty(events[^1].Message));
         Assert.False(licensing.License.IsValid);
         Assert.False(shell.CurrentUserIsAdmin);
+    }
+
+    // A module adding its screens the way the app's modules do (ModuleBase), with view types that load here.
+    private sealed class Screens(INavigationService navigation) : ModuleBase(navigation)
+    {
+        protected override void OnInitialized(IContainerProvider containerProvider)
+        {
+            AddNavigationButton<object, object>(NavigationIds.NavHome);
+            AddNavigationButton<string, string>(NavigationIds.NavSettings);
+        }
+    }
+
+    [Fact]
+    public async Task ToolbarStaysShutUntilAValidLicenceNavigatesHome()
+    {
+        var regions = new RecordingRegionManager();
+        var app = await ModuleTestData.CreateAsync(regions);
+        var toolbar = app.Resolve<MainToolBarViewModel>();
+        var navigation = app.Resolve<INavigationService>();
+        IModule module = new Screens(navigation);
+        module.RegisterTypes(app.Container);
+        module.OnInitialized(app.Container);
+        Assert.All(toolbar.Buttons, b => Assert.True(b.IsEnabled));
+
+        // App.OnInitialized: modules loaded, navigation shut, then the licence (the stand-in refuses).
+        navigation.DisableNavigation();
+        app.Resolve<ILicensingService>().Validate();
+        Assert.Equal(2, toolbar.Buttons.Count);
+        Assert.All(toolbar.Buttons, b => Assert.False(b.IsEnabled));
+        Assert.Empty(regions.Requests);
+
+        // What the handler of a valid licence ends in (TryHandleOpenFile with no file).
+        navigation.NavigateTo(NavigationIds.NavHome);
+        Assert.All(toolbar.Buttons, b => Assert.True(b.IsEnabled));
+        Assert.Equal(("ContentRegion", "Object"), (regions.Requests[0].Region, regions.Requests[0].Source.Split('?')[0]));
     }
 
     [Fact]

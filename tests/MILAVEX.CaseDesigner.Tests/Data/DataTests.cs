@@ -70,6 +70,19 @@ public sealed class DataTests : IDisposable
     }
 
     [Fact]
+    public async Task LocalDbMigrationLogsADamagedFileAndReturns()
+    {
+        // As App.OnStartup calls it before base.OnStartup: a file that is no database is logged, not thrown.
+        var file = Path.Combine(_folder, "LocalDb.db");
+        File.WriteAllText(file, "not a database, but long enough to pass for a damaged header");
+        var logger = new TestLogger([]);
+
+        await DbManager.ExecuteLocalDbMigrations(file, logger);
+
+        Assert.Equal(26, Assert.IsType<SqliteException>(Assert.Single(logger.Reported)).SqliteErrorCode);
+    }
+
+    [Fact]
     public async Task EncryptedPropertiesAreStoredEncryptedAndReadBackPlain()
     {
         var cs = Cs("UserDb.db");
