@@ -110,8 +110,12 @@ public enum MenuItemType
     /// Height in rack units.
     /// </summary>
     RackUnitHeightInput,
-    LookupList,
-    SharedLookupList,
-    ComponentSearch,
-    UserComponentSearch
+    /// <summary>
+    /// Component grids as the palettes name them: aliases of <see cref="SelectGridInput"/>, the kind
+    /// component menus are built with. Declared after it, so the value's name stays SelectGridInput.
+    /// </summary>
+    LookupList = SelectGridInput,
+    SharedLookupList = SelectGridInput,
+    ComponentSearch = SelectGridInput,
+    UserComponentSearch = SelectGridInput
 }

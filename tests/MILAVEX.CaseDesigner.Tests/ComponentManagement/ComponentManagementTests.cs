@@ -1,12 +1,17 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Ganss.Excel;
 using Microsoft.EntityFrameworkCore;
 using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.DataTransfer;
+using MILAVEX.CaseDesigner.Core.Menu;
 using MILAVEX.CaseDesigner.Core.Settings;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Models;
 using MILAVEX.CaseDesigner.Modules.ComponentManagement;
+using MILAVEX.CaseDesigner.Modules.ComponentManagement.Menu;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
+using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 using Prism.Events;
 using Prism.Ioc;
 using Entities = MILAVEX.CaseDesigner.Data.Entities;
@@ -147,5 +152,21 @@ public class ComponentManagementTests
         Assert.False(await manager.SaveComponent([]));
         manager.ComponentStore.Code = "P-1";
         Assert.False(manager.ComponentStore.HasErrors);
+    }
+
+    [Fact]
+    public async Task PaletteFindsTheSavedComponentInTheComponentsMenu()
+    {
+        var (app, manager) = await CreateAsync();
+        await manager.LoadComponent(false, "cid-1");
+        Assert.True(await manager.SaveComponent([]));
+        var saved = manager.ComponentStore.ToEventArgs(ComponentChangedReason.Update);
+
+        // The palette's constructor builds WPF-synchronised collections: it is left out, and the lookup that
+        // decides between reselecting the saved component and logging its absence runs on the app's menu.
+        var palette = (ComponentManagerPaletteViewModel)RuntimeHelpers.GetUninitializedObject(typeof(ComponentManagerPaletteViewModel));
+        typeof(ComponentManagerPaletteViewModel).GetField("_currentMenu", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .SetValue(palette, await app.Resolve<IMenuService>().GetComponentsBasedMenuAsync());
+        Assert.Equal("cid-1", Member<ExtendedLookupOption?>(palette, "GetOptionFromList", saved)?.ComponentId);
     }
 }
