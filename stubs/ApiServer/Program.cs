@@ -1,10 +1,12 @@
 // Stand-in for the product's HTTP API server: small working replacement serving the routes 003's ApiClient calls,
 // with 013's contracts, on 007's CaseDesignerApiModel over SQLite. Listens on 127.0.0.1 only.
 // dotnet run --project stubs/ApiServer -- --port 5080 --db /tmp/api.db --apikey <key the app sends as X-LICENSE-API-KEY>
+//   [--seed seed.json: rows a new database starts with; dotnet run starts it in this folder]
 using System.Reflection;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Serialization;
 using ApiServer;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
@@ -34,7 +36,7 @@ var app = builder.Build();
 
 using (var db = new ServerModel(dbOptions))
 {
-    db.Database.EnsureCreated();
+    var created = db.Database.EnsureCreated();
     // The model declares triggers that stamp changed rows (SQL Server side); SQLite gets the same: next stamp of the table.
     foreach (var entity in db.Model.GetEntityTypes())
     foreach (var trigger in entity.GetDeclaredTriggers())
@@ -46,6 +48,14 @@ using (var db = new ServerModel(dbOptions))
             $"CREATE TRIGGER IF NOT EXISTS \"{name}OnUpdate\" AFTER UPDATE ON \"{table}\" WHEN NEW.LastModifiedStamp IS OLD.LastModifiedStamp BEGIN {stamp} END"];
         foreach (var sql in ddl) db.Database.ExecuteSqlRaw(sql);
     }
+    // --seed: a JSON object of ServerModel table names (Categories, AppVersions, …), each a list of rows as stored.
+    if (created && builder.Configuration["seed"] is { } seed)
+    {
+        foreach (var table in JsonDocument.Parse(File.ReadAllText(seed), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).RootElement.EnumerateObject())
+            db.AddRange((IEnumerable<object>)table.Value.Deserialize(typeof(List<>).MakeGenericType(
+                typeof(ServerModel).GetProperty(table.Name)!.PropertyType.GetGenericArguments()[0]))!);
+        db.SaveChanges();
+    }
 }
 
 // Sync reads send the API key header (ApiClient.EnsureAuthorizedWithApiKey); the rest needs the bearer token from login.
@@ -53,9 +63,9 @@ var byKey = app.MapGroup("").AddEndpointFilter(async (c, next) =>
     c.HttpContext.Request.Headers[ApiKeyHeader] == apiKey ? await next(c) : Results.Unauthorized());
 var byToken = app.MapGroup("").RequireAuthorization();
 
-app.MapPost("identity/login", (AuthorizeRequest r, HttpRequest request) =>
+// The client logs in before it sets its API key header, so login takes no key.
+app.MapPost("identity/login", (AuthorizeRequest r) =>
 {
-    if (request.Headers[ApiKeyHeader] != apiKey) return Results.Unauthorized();
     var claims = new[] { ("ActivationKey", r.ActivationKey), ("ComputerKey", r.ComputerKey) }
         .Where(c => !string.IsNullOrEmpty(c.Item2)).Select(c => new Claim(c.Item1, c.Item2));
     return Results.Ok(new TokenResponse(new JsonWebTokenHandler().CreateToken(new SecurityTokenDescriptor

@@ -52,8 +52,6 @@ public sealed class SyncTests : IAsyncLifetime
         _app = await AppServices.CreateAsync(url + "/", r => r
             .RegisterInstance<ILoginDataProvider>(new TestLoginData())
             .RegisterInstance(new AppUpdaterConfiguration { Branch = "beta" }));
-        // As the app's start-up sync does first: the client sends its API key from its first login on.
-        await _app.Resolve<IApiClient>().EnsureAuthorizedWithApiKey();
     }
 
     public Task DisposeAsync()
