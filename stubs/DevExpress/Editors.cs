@@ -18,7 +18,16 @@ namespace DevExpress.Xpf.Editors
         public object? EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
     }
 
-    public class SpinEdit : BaseEdit { }
+    public class SpinEdit : BaseEdit
+    {
+        public static readonly DependencyProperty MaskProperty =
+            DependencyProperty.Register(nameof(Mask), typeof(string), typeof(SpinEdit));
+        public static readonly DependencyProperty MaskUseAsDisplayFormatProperty =
+            DependencyProperty.Register(nameof(MaskUseAsDisplayFormat), typeof(bool), typeof(SpinEdit));
+
+        public string? Mask { get => (string?)GetValue(MaskProperty); set => SetValue(MaskProperty, value); }
+        public bool MaskUseAsDisplayFormat { get => (bool)GetValue(MaskUseAsDisplayFormatProperty); set => SetValue(MaskUseAsDisplayFormatProperty, value); }
+    }
 
     public delegate void DialogOpeningEventHandler(object sender, DialogOpeningEventArgs e);
 
