@@ -129,23 +129,26 @@ public class ServiceJobTests
     }
 
     [Fact]
-    public async Task OobeCopiesSampleFilesOnce()
+    public async Task OobeCopiesShippedSampleOnceAndItOpens()
     {
         var mru = new List<string>();
         var app = await AppServices.CreateAsync(register: r => r.RegisterInstance<IMruListService>(new TestMru(mru)));
-        var resources = Directory.CreateDirectory(Path.Combine(PathConstants.LocalApplicationFolderPath, "OobeResources")).FullName;
-        File.WriteAllText(Path.Combine(resources, "Sample.cdd"), "first");
-        var sample = Path.Combine(Get<GeneralSettings>(app).DefaultDocumentSaveFolder, "Samples", "Sample.cdd");
+        TestRows.SeedTemplate(app);
+        // 010's build puts OobeResources (the sample) beside the program and on into this output; the app reads it from its own folder.
+        var shipped = Assert.Single(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "OobeResources")));
+        var resource = Path.Combine(Directory.CreateDirectory(Path.Combine(PathConstants.LocalApplicationFolderPath, "OobeResources")).FullName, Path.GetFileName(shipped));
+        File.Copy(shipped, resource, true);
+        var sample = Path.Combine(Get<GeneralSettings>(app).DefaultDocumentSaveFolder, "Samples", Path.GetFileName(shipped));
         var oobe = app.Resolve<IOobeFeatures>();
 
         await oobe.Run();
-        File.WriteAllText(Path.Combine(resources, "Sample.cdd"), "second");
+        File.WriteAllText(resource, "second");
         await oobe.Run();
 
-        Assert.Equal("first", File.ReadAllText(sample));
         Assert.Equal([sample], mru);
         Assert.False(Get<OobeSettings>(app).OobeEnabled);
         Assert.Contains("\"OobeEnabled\": false", File.ReadAllText(PathConstants.UserSettingsFilePath));
+        Assert.Equal(LoadDocumentResult.Success, await app.Resolve<IDocumentManagerService>().OpenDocumentAsync(sample));
     }
 
     private static void AddPrice(AppServices app, string code, double price)
