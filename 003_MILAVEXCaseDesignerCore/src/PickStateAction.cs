@@ -17,7 +17,8 @@ public enum PickStateAction
     /// The move
     /// </summary>
     Move,
-    Add,
-    Brace,
-    InsertComponent
+    // Names 014's services read for the palette's pick and place.
+    Add = PickAndPlace,
+    Brace = PickAndPlace,
+    InsertComponent = PickAndPlace
 }

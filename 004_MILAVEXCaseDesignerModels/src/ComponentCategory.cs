@@ -40,12 +40,10 @@ public enum ComponentCategory
     MiscPanels,
     MODELING,
     Nature,
-    Pad,
     PanelFeature,
     PART,
     SHAPE,
     Template,
-    Wheels,
     // Names callers use for the categories above.
     None = Undefined,
     Panel = Panels,
@@ -55,5 +53,7 @@ public enum ComponentCategory
     Castorboard = CastorBoards,
     Caster = Castors,
     // 014's PanelService names the panels so.
-    PanelOrLayer = Panels
+    PanelOrLayer = Panels,
+    Pad = Padding,
+    Wheels = Castors
 }

@@ -86,11 +86,7 @@ public enum ComponentSubCategory
     CaseMiddleArea,
     Caster,
     CasterCavity,
-    CasterPlaceholder,
     CasterPlaceholderCavity,
-    CastorBoardCaster,
-    CastorBoardFull,
-    CastorBoardMountingPlate,
     ConstructionBlock,
     ConstructionBlockMagnetic,
     ExtrudedAngleKit,
@@ -153,5 +149,9 @@ public enum ComponentSubCategory
     VerticalAngleExtrusionsRightBackingPanel,
     // Names callers use for the subcategories above.
     None = Undefined,
-    AngleExtrusions = AngleExtrusion
+    AngleExtrusions = AngleExtrusion,
+    CasterPlaceholder = CastorPlaceHolder,
+    CastorBoardCaster = SurfaceCastor,
+    CastorBoardFull = CastorBoard,
+    CastorBoardMountingPlate = CastorMountingPlate
 }

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace MILAVEX.CaseDesigner.Models;
 
 /// <summary>
@@ -13,20 +15,23 @@ public enum Operation3D
     Scale_9Point,
     Trimm_X,
     Trimm_XY,
-    CreateLinear,
-    CreatePanel,
     Cutout,
     Louver,
-    // Names 014's callers use.
-    Extrusion,
-    Scale,
-    BaserackExtrusion,
-    Region,
-    Solid,
-    Y,
     Skip,
+    // Names callers use for the operations above. 014 scales Y only when the description of the
+    // value it reads contains a Y, so every name of Scale_XY describes itself as Scale_XY.
     Default = None,
     Trim_X = Trimm_X,
     Spaced3Point = Scale_3Point,
     Spaced9Point = Scale_9Point,
+    Y = Scale_Y,
+    // Extruded to length along X from the region the Region operation adds.
+    Extrusion = Scale_X,
+    Region = Scale_X,
+    CreateLinear = Scale_X,
+    [Description(nameof(Scale_XY))] Scale = Scale_XY,
+    [Description(nameof(Scale_XY))] CreatePanel = Scale_XY,
+    // Trimmed along X from the solids the Solid operation adds.
+    BaserackExtrusion = Trimm_X,
+    Solid = Trimm_X,
 }

@@ -7,7 +7,6 @@ public enum ParentFace
 {
     Inside = 0,
     Outside,
-    Top,
     // Names 014's callers use.
     Min,
     Front,
@@ -15,4 +14,7 @@ public enum ParentFace
     Default = Inside,
     Outter = Outside,
     BackFace = Back,
+    // Core's mapping gives components without a stored face the parent's top surface, which 014
+    // places them on: the outer face.
+    Top = Outside,
 }

@@ -55,7 +55,9 @@ public record ExtrusionCuttingCombination
             OppositeExtrusionId = oppositeExtrusion?.UniqueReference ?? string.Empty,
             OppositeExtrusionDescription = oppositeExtrusion?.Description ?? string.Empty,
             CuttingInfo = ExtrusionCuttingInfo.Create(mainExtrusion.Tag),
-            ViewsString = mainExtrusion.CaseView.ToString()
+            // The view's declared name: other names share the views' values, so ToString may
+            // give one of those.
+            ViewsString = typeof(CaseView).GetFields().First(x => x.IsLiteral && Equals(x.GetValue(null), mainExtrusion.CaseView)).Name
         };
 
     /// <summary>

@@ -37,6 +37,9 @@ public static class EyeshotDesignExtensions
             case CaseView.Isometric:
                 design.ActiveViewport.SetView(viewType.Iso);
                 break;
+            case CaseView.Trimetric:
+                design.ActiveViewport.SetView(viewType.Trimetric);
+                break;
             // None and Custom keep the current view direction, though the projection above has
             // already been changed.
             case CaseView.None:

@@ -67,7 +67,7 @@ public partial class QuickActionToolbar
     {
         foreach (var childButton in HardwareButtonContainer.FindVisualChildren<Button>())
         {
-            // EntitySource is read without a null check, so clearing it to null throws here.
+            // A cleared (null) EntitySource gives the buttons an empty entity name.
             childButton.CommandParameter = new EditEntityArgs(EntitySource.Name(), (EditEntityAction)childButton.Tag);
 
             // A command set in XAML is kept; only buttons without one fall back to the shared edit

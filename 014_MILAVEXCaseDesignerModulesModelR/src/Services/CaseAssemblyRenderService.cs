@@ -45,15 +45,15 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
             try
             {
                 // The views run in parallel on the thread pool; each walks only the components
-                // whose parent is that view's name, such as "Bottom" (Back is passed by name, as
-                // it shares its value with Rear). The catch only sees
+                // whose parent is that view's name, such as "Bottom" (passed by name, as the views
+                // share their values with other names, e.g. Back with Rear). The catch only sees
                 // exceptions thrown while starting the tasks, not failures inside them, which
                 // surface when the returned task is awaited.
-                return Task.WhenAll(Task.Run(() => RenderCaseViewAsync(CaseView.Case)),
-                    Task.Run(() => RenderCaseViewAsync(CaseView.Bottom)), Task.Run(() => RenderCaseViewAsync(CaseView.Top)),
-                    Task.Run(() => RenderCaseViewAsync(CaseView.Left)),
-                    Task.Run(() => RenderCaseViewAsync(CaseView.Front)), Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Back))),
-                    Task.Run(() => RenderCaseViewAsync(CaseView.Right)));
+                return Task.WhenAll(Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Case))),
+                    Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Bottom))), Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Top))),
+                    Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Left))),
+                    Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Front))), Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Back))),
+                    Task.Run(() => RenderChildComponentsAsync(nameof(CaseView.Right))));
             }
             catch (Exception ex)
             {
@@ -82,11 +82,6 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
                 RotationInZ = cc.Rotation,
                 VectorRotation = cc.VectorRotation
             });
-        }
-
-        private async Task RenderCaseViewAsync(CaseView view)
-        {
-            await RenderChildComponentsAsync(view.ToString());
         }
 
         /// <summary>

@@ -136,19 +136,20 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
             ViewOrientation = parentEntity.CaseComponent().CaseView,
         };
 
+        Entity castorBoard = null;
         switch (caseComponent.SubCategoryType)
         {
             case ComponentSubCategory.CastorBoardStripe:
-                await AddCastorBoardStripeAsync(entityArgs);
+                castorBoard = await AddCastorBoardStripeAsync(entityArgs);
                 RepositionCastorBoardStripes(parentId);
                 break;
 
             case ComponentSubCategory.CastorBoardFull:
-                await AddFullCastorBoardAsync(entityArgs);
+                castorBoard = await AddFullCastorBoardAsync(entityArgs);
                 break;
 
             case ComponentSubCategory.CastorBoardMountingPlate:
-                await AddAllCastorMountingPlates(entityArgs);
+                castorBoard = await AddAllCastorMountingPlates(entityArgs);
                 break;
         }
 
@@ -157,7 +158,7 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
         _castorService.SetCastorPlaceHoldersVisibility(false);
         _eyeshotModelerService.RefreshRenderer();
 
-        return null;
+        return castorBoard;
     }
 
     protected override async Task<bool> RemoveInternalAsync(Entity entity)
@@ -459,15 +460,16 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
     }
 
     /// <summary>
-    /// Places one plate at each corner of the usable area, tagged A to D. Each plate is turned a
-    /// further 90 degrees so its placeholder, offset 86,86 at 135 degrees, points inward.
+    /// Places one plate at each corner of the usable area, tagged A to D, and returns plate A.
+    /// Each plate is turned a further 90 degrees so its placeholder, offset 86,86 at 135 degrees,
+    /// points inward.
     /// </summary>
-    private async Task AddAllCastorMountingPlates(AddEntityArgs ae)
+    private async Task<Entity> AddAllCastorMountingPlates(AddEntityArgs ae)
     {
         var parent = ModelerEntities.GetEntityById(ae.ParentReference) as BlockReference;
         if (parent is null)
         {
-            return;
+            return null;
         }
         var castorBoardsBounding = GetCastorBoardBoundingBox(parent.Id());
 
@@ -500,6 +502,7 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
         var plateD = await _eyeshotModelerService.AddEntityAsync(ae);
         _eyeshotModelerService.SetAnchors(plateD.Id(), ComponentCategory.Panel);
         AddCastorPlatePlaceHolder(plateD.Id(), ae.Tag);
+        return plateA;
     }
 
     /// <summary>

@@ -1289,7 +1289,7 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
         }
 
         /// <summary>
-        /// In a brace pick the brace's allowed parents can be picked; otherwise every part on the materials page and every part
+        /// While a part is picked its allowed parents can be picked; otherwise every part on the materials page and every part
         /// but panels and extrusions on the others. Only parts of a visible view count.
         /// </summary>
         public async void SetSelectables(StringId? navigationItemId = null)

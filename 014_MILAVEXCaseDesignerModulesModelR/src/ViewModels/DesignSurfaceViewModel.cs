@@ -147,6 +147,7 @@ public partial class DesignSurfaceViewModel : ViewModelBase, IPickStateAware, ID
 		ResetUserHiddenEntitiesCommand = new DelegateCommand(ExecuteResetHiddenEntitiesCommand);
 		ToggleRendererScreenModeCommand = new ExtendedDelegateCommand(ExecuteToggleRendererScreenMode).ObservesCannotExecute(() => IsToggleScreenModeBusy);
 		RotateViewCommand = new DelegateCommand<string>(ExecuteRotateView);
+		ExitPickStateCommand = new DelegateCommand(_pickStateService.ExitPickState);
 
 		RegisterGlobalCommands(applicationCommands);
 		ConfigureEventHandlers();
@@ -714,6 +715,10 @@ public partial class DesignSurfaceViewModel : ViewModelBase, IPickStateAware, ID
 		_eyeShotRendererService.MouseDown += MouseButtonDownHandler;
 
 		_eyeShotRendererService.MouseUp += MouseButtonUpHandler;
+
+		// Clicks and keys change the selection the quick action toolbar follows.
+		_eyeShotRendererService.MouseUp += (_, _) => RaisePropertyChanged(nameof(SelectedEntity));
+		_eyeShotRendererService.KeyDown += (_, _) => RaisePropertyChanged(nameof(SelectedEntity));
 
 		_eyeShotRendererService.MouseMove += MouseMoveHandler;
 
@@ -1508,6 +1513,7 @@ public partial class DesignSurfaceViewModel : ViewModelBase, IPickStateAware, ID
 	private ScreenMode CurrentScreenMode => _eyeShotRendererService.ScreenMode;
 	public bool IsCurrentScreenModeEdit2D => CurrentScreenMode == ScreenMode.ScreenMode2D;
 	public bool AnyUserHiddenEntities => _eyeShotRendererService.AnyUserHiddenEntities;
+	public Entity? SelectedEntity => _eyeShotRendererService.SelectedEntity;
 	public string CurrentScreenModeImage => IsCurrentScreenModeEdit2D ? "ScreenMode2DDrawingImage" : "ScreenMode3DDrawingImage";
 	public string CurrentScreenModeImageToolTip => IsCurrentScreenModeEdit2D ? "Switch to 3D View Mode." : "Switch to 2D View Mode.";
 

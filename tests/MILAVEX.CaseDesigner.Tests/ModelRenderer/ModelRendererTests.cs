@@ -209,6 +209,38 @@ public class ModelRendererTests
         Assert.Equal((400, 306), (Math.Round(size.X), Math.Round(size.Y)));
     }
 
+    // Names the design surface's code reads stand for the values set elsewhere: a palette pick (PickAndPlace) is the click to
+    // place, the panels' scale (Scale_XY) sizes them in Y too, a board click is taken by the board service alone, a pad by the
+    // padding service, the placeholders and padding are found under their names, and the snapshots' Plan (Top) and Trimetric
+    // views turn the camera.
+    [Fact]
+    public async Task AddedNamesAreReadAsTheValuesTheyStandFor()
+    {
+        var pickState = _app.Resolve<IPickStateService>();
+        pickState.EnterPickState("CB-1");
+        Assert.Equal(PickStateAction.InsertComponent, pickState.CurrentState.Action);
+        // Left before the clicks: the services' pick handlers ask the renderer control, which is not here.
+        pickState.ExitPickState();
+
+        var board = await AddAsync("CB-1", "B1", 0, 0);
+        var pad = await AddAsync("PAD-1", "P1", 0, 0);
+
+        Assert.Same(board, Single("CB-1"));
+        // The bottom panel's board lies in X and Z, the front panel and its padding in X and Y.
+        Assert.Equal((400, 306), (Math.Round(board!.BoxSize.X), Math.Round(board.BoxSize.Z)));
+        Assert.Equal((400, 300, 400, 300), (Math.Round(Entity("P1").BoxSize.X), Math.Round(Entity("P1").BoxSize.Y), Math.Round(pad!.BoxSize.X), Math.Round(pad.BoxSize.Y)));
+        Assert.Equal(_modeler.ModelEntities.Where(x => x.ParentReference() == board.Id()).Ids(), _modeler.ModelEntities.BySubCategory(ComponentSubCategory.CasterPlaceholder).Ids());
+        Assert.Equal(1, _app.Resolve<IEyeShotModelerService>().RemoveAllEntities(ComponentCategory.Padding));
+        foreach (var (view, cameraView) in new[] { (CaseView.Plan, viewType.Top), (CaseView.Trimetric, viewType.Trimetric) })
+        {
+            var camera = new Viewport();
+            camera.SetView(cameraView);
+            Assert.Equal(camera.Camera.ViewNormal, new SnapshotDesign().SetViewOrientation(view).ActiveViewport.Camera.ViewNormal);
+        }
+    }
+
+    private sealed class SnapshotDesign : IDesign { public Viewport ActiveViewport { get; } = new(); }
+
     [Fact]
     public async Task MirroredViewAndEntityLandOnTheOppositePanel()
     {
