@@ -5,8 +5,9 @@ namespace MILAVEX.CaseDesigner.Core;
 /// </summary>
 public enum ComponentChangedReason
 {
-    Edit,
     Update,
     Remove,
-    StateChanged
+    StateChanged,
+    // 001's palette reads a saved component's change under this name: the Update that 015 publishes.
+    Edit = Update
 }

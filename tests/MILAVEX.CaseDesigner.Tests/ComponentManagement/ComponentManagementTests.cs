@@ -10,6 +10,7 @@ using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Models;
 using MILAVEX.CaseDesigner.Modules.ComponentManagement;
 using MILAVEX.CaseDesigner.Modules.ComponentManagement.Menu;
+using MILAVEX.CaseDesigner.Modules.AdditionalComponents.Menu;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
 using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 using Prism.Events;
@@ -155,18 +156,27 @@ public class ComponentManagementTests
     }
 
     [Fact]
-    public async Task PaletteFindsTheSavedComponentInTheComponentsMenu()
+    public async Task PalettesFindTheSavedComponentInTheComponentsMenu()
     {
         var (app, manager) = await CreateAsync();
+        var menu = await app.Resolve<IMenuService>().GetComponentsBasedMenuAsync();
         await manager.LoadComponent(false, "cid-1");
+        manager.ComponentStore.Description = "Renamed";
         Assert.True(await manager.SaveComponent([]));
         var saved = manager.ComponentStore.ToEventArgs(ComponentChangedReason.Update);
 
-        // The palette's constructor builds WPF-synchronised collections: it is left out, and the lookup that
-        // decides between reselecting the saved component and logging its absence runs on the app's menu.
-        var palette = (ComponentManagerPaletteViewModel)RuntimeHelpers.GetUninitializedObject(typeof(ComponentManagerPaletteViewModel));
-        typeof(ComponentManagerPaletteViewModel).GetField("_currentMenu", BindingFlags.Instance | BindingFlags.NonPublic)!
-            .SetValue(palette, await app.Resolve<IMenuService>().GetComponentsBasedMenuAsync());
-        Assert.Equal("cid-1", Member<ExtendedLookupOption?>(palette, "GetOptionFromList", saved)?.ComponentId);
+        // The palettes' constructors build WPF-synchronised collections: they are left out, and the lookups that
+        // decide between reselecting the saved component and logging its absence run on the app's menu.
+        T Palette<T>()
+        {
+            var palette = (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+            typeof(T).GetField("_currentMenu", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(palette, menu);
+            return palette;
+        }
+        var option = Member<ExtendedLookupOption?>(Palette<ComponentManagerPaletteViewModel>(), "GetOptionFromList", saved);
+        Assert.Equal("cid-1", option?.ComponentId);
+        // The additional components palette patches the option it shows when the change is an edit.
+        Member<object?>(Palette<AdditionalComponentsPaletteViewModel>(), "UpdateComponentData", saved);
+        Assert.Equal(saved.Title, option!.Title);
     }
 }
