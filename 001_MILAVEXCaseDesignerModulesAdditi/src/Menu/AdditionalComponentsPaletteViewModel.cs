@@ -92,7 +92,14 @@ namespace MILAVEX.CaseDesigner.Modules.AdditionalComponents.Menu
 			var option = GetOptionFromList(optionData);
             if (option == null)
             {
-				await LoadMenuAsync();
+				try
+				{
+					await LoadMenuAsync();
+				}
+				catch (Exception)
+				{
+					// Already logged by LoadMenuAsync.
+				}
 				return;
             }
 

@@ -89,7 +89,15 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Menu
             // in another section, so the whole menu is rebuilt and searched again.
             if (option == null || option.Category != optionData.Category || option.SubCategory != optionData.SubCategory)
             {
-                await LoadMenuAsync();
+                try
+                {
+                    await LoadMenuAsync();
+                }
+                catch (Exception)
+                {
+                    // Already logged by LoadMenuAsync.
+                    return;
+                }
                 option = GetOptionFromList(optionData);
             }
             // A state change only needs the reload above; the displayed fields and selection are
