@@ -21,6 +21,9 @@ public class AdditionalComponentsMainViewModel : ViewModelBase, IKeyboardShortcu
 
     readonly GeneralSettings _generalSettings;
 
+    private int _loadVersion;
+    private bool _isLoading;
+
     public ObservableCollectionEx<AdditionalComponentViewModel> AdditionalComponents { get; private set; }
 
     public DelegateCommand<string> AddComponentCommand => new(ExecuteAddComponentCommand);
@@ -158,8 +161,21 @@ public class AdditionalComponentsMainViewModel : ViewModelBase, IKeyboardShortcu
 
     private async Task LoadFromActiveDocument()
     {
+        var version = ++_loadVersion;
         var additionalComponentModels = _documentManagerService.ActiveDocument.AdditionalComponents.ToList();
-        AdditionalComponents.ReplaceAll(await ToAdditionalComponentAsync(additionalComponentModels));
+        var loadedComponents = await ToAdditionalComponentAsync(additionalComponentModels);
+        if (version != _loadVersion)
+            return;
+        _isLoading = true;
+        try
+        {
+            AdditionalComponents.ReplaceAll(loadedComponents);
+        }
+        finally
+        {
+            _isLoading = false;
+        }
+        RaisePropertyChanged(nameof(GrandTotal));
     }
 
     /// <summary>
@@ -252,10 +268,11 @@ public class AdditionalComponentsMainViewModel : ViewModelBase, IKeyboardShortcu
     /// </summary>
     private void UpdateDocument(string updateType)
     {
-        _documentManagerService.SetAdditionalComponents(AdditionalComponents
-            .Where(IsValidForSync)
-            .Select(am => am.GetModel())
-        );
+        if (!_isLoading)
+            _documentManagerService.SetAdditionalComponents(AdditionalComponents
+                .Where(IsValidForSync)
+                .Select(am => am.GetModel())
+            );
         RaisePropertyChanged(nameof(GrandTotal));
     }
 }
