@@ -89,6 +89,10 @@ internal class AppUpdaterService : IAppUpdaterService
                         {
                             UpdateState = UpdateState.Downloaded;
                         }
+                        else
+                        {
+                            UpdateState = UpdateState.DownloadFailed;
+                        }
                     }
                     else
                     {

@@ -54,6 +54,7 @@ public class LicenseActivationInputViewModel : ViewModelBase
                 _updaterService.CloseAppAndInstallUpdate();
                 return;
             case UpdateState.UpdateFailed:
+            case UpdateState.DownloadFailed:
             case UpdateState.IdleAndEverythingIsUpToDate:
             case UpdateState.UpdateFailedToCheck:
                 // async void, so an exception from the check is not observed by the caller.
@@ -123,6 +124,7 @@ public class LicenseActivationInputViewModel : ViewModelBase
                 HasWarning = true;
                 break;
             case UpdateState.UpdateFailed:
+            case UpdateState.DownloadFailed:
                 UpdateButtonText = "Check";
                 UpdateLabelText = "Failed to download update";
                 IsUpdateServiceBusy = false;
