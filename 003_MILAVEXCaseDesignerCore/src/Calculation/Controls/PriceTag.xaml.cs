@@ -84,6 +84,10 @@ public partial class PriceTag : UserControl, IComponentConnector
                 displayWeight = Units.UnitSets.Weight.ToImperial(Weight);
             }
         }
+        else if (!isMetric)
+        {
+            displayWeight = Units.UnitSets.Weight.ToImperial(Weight);
+        }
 
         PriceLabel.Text  = Price.ToString("C2", Culture.NumberFormat);
         WeightLabel.Text = displayWeight.ToString("0.00");
