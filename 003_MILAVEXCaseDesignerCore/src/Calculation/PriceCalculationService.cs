@@ -266,7 +266,7 @@ namespace MILAVEX.CaseDesigner.Core.Calculation
                 priceDetail.Price = Math.Round(priceDetail.Price, 2);
 
                 priceDetail.Quantity = priceDetail.CalculationUnit is Models.ComponentCalculationUnit.Length
-                    ? UnitSets.Length.ToImperial(priceDetail.Quantity * 100)
+                    ? UnitSets.RelativeLength.LengthBased.ToImperial(priceDetail.Quantity)
                     : UnitSets.Area.ToImperial(priceDetail.Quantity);
                 priceDetail.Quantity = Math.Round(priceDetail.Quantity, 2);
             }
