@@ -20,7 +20,7 @@ public class ColorTypeConverter : System.ComponentModel.TypeConverter
     /// </summary>
     public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) =>
         value is string str
-            ? Color.FromName(str)
+            ? ParseColor(str)
             : value is MediaColor mediaColor? Color.FromArgb(mediaColor.A, mediaColor.R, mediaColor.G, mediaColor.B)
             : value is System.Drawing.Color drawingColor
             ? MediaColor.FromArgb(drawingColor.A, drawingColor.R, drawingColor.G, drawingColor.B)
@@ -48,7 +48,7 @@ public class ColorTypeConverter : System.ComponentModel.TypeConverter
             {
                 return value switch
                 {
-                    string v => Color.FromName(v),
+                    string v => ParseColor(v),
                     MediaColor v => Color.FromArgb(v.A, v.R, v.G, v.B),
                     _ => throw new NotSupportedException()
                 };
@@ -67,6 +67,30 @@ public class ColorTypeConverter : System.ComponentModel.TypeConverter
 
         // Only a null destination type reaches the base implementation.
         return base.ConvertTo(context, culture, value, destinationType);
+    }
+
+    private static Color ParseColor(string str)
+    {
+        var text = str.Trim();
+        if (text.StartsWith("Color [", StringComparison.Ordinal) && text.EndsWith("]", StringComparison.Ordinal))
+        {
+            text = text.Substring(7, text.Length - 8);
+        }
+
+        if (text.StartsWith("A=", StringComparison.Ordinal))
+        {
+            var parts = text.Split(',');
+            int Channel(int i) => int.Parse(parts[i].Split('=')[1].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+            return Color.FromArgb(Channel(0), Channel(1), Channel(2), Channel(3));
+        }
+
+        if (text.StartsWith("#", StringComparison.Ordinal) || text.StartsWith("sc#", StringComparison.Ordinal))
+        {
+            var m = (MediaColor)System.Windows.Media.ColorConverter.ConvertFromString(text);
+            return Color.FromArgb(m.A, m.R, m.G, m.B);
+        }
+
+        return Color.FromName(text);
     }
 
     #endregion
