@@ -402,17 +402,17 @@ namespace MILAVEX.CaseDesigner.Core.Controls
 		private static void UnitSystemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			if (d is not HeaderedInputControlBase control || e.NewValue == e.OldValue || e.NewValue is not Units.UnitSystem) return;
-			// Unit is dereferenced without a null check, so changing the unit system while Unit is
-			// null reaches GetAbbreviation on null.
-			control.Suffix = control.Unit.GetAbbreviation(control.UnitSystem) ?? string.Empty;
+			// A null unit gives an empty suffix when the unit system changes.
+			control.Suffix = control.Unit?.GetAbbreviation(control.UnitSystem) ?? string.Empty;
 			control.OnUnitsChanged();
 		}
 
 		private static void UnitTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			if (d is not HeaderedInputControlBase control || e.NewValue == e.OldValue || e.NewValue is not RelativeUnitType unitType) return;
-			// UnitGroup is used without a null check here, unlike in UnitGroupChanged.
-			control.Unit = control.UnitGroup.GetByRelativeUnitType(unitType);
+			// A null group is ignored here, as in UnitGroupChanged.
+			if (control.UnitGroup is not IUnitGroup unitGroup) return;
+			control.Unit = unitGroup.GetByRelativeUnitType(unitType);
 		}
 
 		/// <summary>
@@ -429,7 +429,7 @@ namespace MILAVEX.CaseDesigner.Core.Controls
 			}
 			// IconName takes priority even when it is empty; Title is used only when IconName is
 			// null.
-			var iconKey = IconName ?? Title.Replace(" ", "");
+			var iconKey = IconName ?? Title?.Replace(" ", "");
 
 			// Looks only in application-level resources; when nothing is found there, it falls
 			// back to the text title.
