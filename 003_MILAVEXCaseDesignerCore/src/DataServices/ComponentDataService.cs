@@ -598,7 +598,7 @@ internal class ComponentDataService : ComponentDataServiceBase, IComponentDataSe
     {
         // The check uses the cache only. Before the cache is filled, every code is treated as
         // invalid.
-        return (code != null && _componentCache.ContainsKey(code)) && _componentCache[code].CategoryType == ComponentCategory.Fastener;
+        return code != null && _componentCache.Values.Any(x => (x.ComponentId == code || x.Code == code) && x.CategoryType == ComponentCategory.Fastener);
     }
 
     private Models.ComponentPropertyOverrides ToUserPropertyOverrides(ExportableComponent item)
