@@ -21,7 +21,7 @@ internal class DisplayGroupService : IDisplayGroupService
     /// </summary>
     private ObservableCollection<DisplayGroupItem> _displayGroups = new();
     /// <summary>
-    /// Names that were hidden when the toolbar was last shown or hidden, kept so they can be hidden
+    /// Names that were hidden when the toolbar was last hidden, kept so they can be hidden
     /// again later.
     /// </summary>
     private List<string> _storedHiddenDisplayItemGroups = new();
@@ -56,10 +56,9 @@ internal class DisplayGroupService : IDisplayGroupService
     /// <inheritdoc/>
     public void ShowToolbar()
     {
-        // Showing or hiding the toolbar resets every group to visible, so nothing stays hidden
-        // while the toolbar state changes.
+        // Showing the toolbar hides again the groups that were hidden when it was last hidden.
         _subscribers.ForEach(subscriber => subscriber.IsToolbarVisible = true);
-        SetAllDisplayGroupItemsVisible();
+        RestoreHiddenDisplayGroupItems();
     }
 
     /// <inheritdoc/>
