@@ -138,11 +138,12 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
         // waiting.
         await _assemblyCts.CancelAsync();
         _assemblyCts = new CancellationTokenSource();
+        var acquired = false;
         try
         {
-            // If this wait is cancelled, the finally block still releases the semaphore even
-            // though it was never acquired, which raises its count above one.
+            // If this wait is cancelled, the semaphore was never acquired and is not released.
             await _assemblySemaphore.WaitAsync(_assemblyCts.Token);
+            acquired = true;
             // With no parameters the component source cannot be evaluated, so the current
             // component list is kept as it is.
             if (documentWrapper.Parameters is { } parameters && parameters.Any())
@@ -167,7 +168,10 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
         }
         finally
         {
-            _assemblySemaphore.Release();
+            if (acquired)
+            {
+                _assemblySemaphore.Release();
+            }
         }
     }
 
@@ -301,9 +305,9 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
     public async Task SetParameterValueAsync<T>(string parameterName, T value, bool force = false)
     {
         if (_activeDocumentWrapper is null) return;
-        // Waits on the assembly token, so a new assembly that cancels this token also stops
-        // parameter changes that are still queued behind the semaphore.
-        await _paramChangeSemaphore.WaitAsync(_assemblyCts.Token);
+        // Waits without a token, so parameter changes queued behind the semaphore are still
+        // applied when a new assembly starts.
+        await _paramChangeSemaphore.WaitAsync();
         try
         {
             //find param with name parameterName
@@ -833,7 +837,7 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
         {
             _logger.Log(e);
         }
-        return true;
+        return false;
     }
 
     public async Task<bool> RevertToDefaultTemplate()
