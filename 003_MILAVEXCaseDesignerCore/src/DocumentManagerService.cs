@@ -567,7 +567,7 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
     }
 
     /// <summary>
-    /// A document counts as current only when it is clean, has a path, and the file's last access
+    /// A document counts as current only when it is clean, has a path, and the file's last write
     /// time matches the time it was last saved.
     /// </summary>
     private static bool DocumentDoesNotNeedToBeReloaded(DocumentWrapper? document) => 
@@ -575,7 +575,7 @@ internal sealed class DocumentManagerService : BindableBase, IDocumentManagerSer
         document is not null &&
         !document.HasUnsavedChanges &&
         document.FilePath is not null &&
-        File.GetLastAccessTimeUtc(document.FilePath) == document.LastSavedTimeUtc;
+        File.GetLastWriteTimeUtc(document.FilePath) == document.LastSavedTimeUtc;
 
     public async Task<LoadDocumentResult> OpenDocumentAsync(string? fileName = null)
     {

@@ -46,7 +46,7 @@ internal class DocumentWrapper : Document
             Version = fileDocument.Version,
             Thumbnail = fileDocument.Thumbnail,
             Name = fileDocument.Name,
-            LastSavedTimeUtc = File.GetLastAccessTimeUtc(filePath),
+            LastSavedTimeUtc = File.GetLastWriteTimeUtc(filePath),
             AlteredTemplateComponents = fileDocument.AlteredTemplateComponents,
             AdditionalComponents = fileDocument.AdditionalComponents
         };
