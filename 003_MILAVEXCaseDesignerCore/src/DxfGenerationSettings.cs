@@ -41,14 +41,13 @@ namespace MILAVEX.CaseDesigner.Core
 		public DxfLayers DxfLayers { get; } = new();
 
 		/// <summary>
-		/// Used by Json.NET; the system layers are not added here, so after load only the layers
-		/// merged in through UserDxfLayers exist. The event hook is still needed for those items to
-		/// raise change notifications.
+		/// Used by Json.NET; the system layers are added by the default constructor and the saved
+		/// layers are then merged in, so both raise change notifications.
 		/// </summary>
 		[JsonConstructor]
-		private DxfGenerationSettings(DxfLayers userDxfLayers)
+		private DxfGenerationSettings(DxfLayers userDxfLayers) : this()
 		{
-			DxfLayers.CollectionChanged += DxfLayers_CollectionChanged;
+			if (userDxfLayers != null) this.DxfLayers.AddOrUpdate(userDxfLayers);
 		}
 
 		/// <summary>
