@@ -128,7 +128,7 @@ namespace MILAVEX.CaseDesigner.Core
                     var intEval = Evaluate<int>(expression);
                     var intResult = intEval.ToString(culture);
                     result = intResult ?? "";
-                    resultValue = intResult;
+                    resultValue = intEval;
                     break;
                 case 'G':
                     var guidResultValue = Evaluate<Guid>(expression);
