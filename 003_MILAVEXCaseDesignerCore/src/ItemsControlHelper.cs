@@ -39,7 +39,7 @@ namespace MILAVEX.CaseDesigner.Core
             {
                 // Case-insensitive substring match on the item's ToString() text, e.g. "riv"
                 // matches "Rivet M4".
-                return obj.ToString().Contains(GetSearchText(itemsControl), StringComparison.OrdinalIgnoreCase);
+                return obj.ToString().Contains(GetSearchText(itemsControl) ?? string.Empty, StringComparison.OrdinalIgnoreCase);
             };
         }
         public static readonly DependencyProperty SearchTextProperty = DependencyProperty.RegisterAttached("SearchText", typeof(string), typeof(ItemsControlHelper), new PropertyMetadata(null, OnSearchTextChanged));
