@@ -25,7 +25,7 @@ public static partial class CommonExtensions
     /// </summary>
     public static bool IsUsable<T>(this T? value) where T : struct
     {
-        return value != null && !EqualityComparer<T?>.Default.Equals(value, default(T?));
+        return value != null && !EqualityComparer<T>.Default.Equals(value.Value, default(T));
     }
 
     public static bool IsNotUsable<T>(this T? value) where T : struct
