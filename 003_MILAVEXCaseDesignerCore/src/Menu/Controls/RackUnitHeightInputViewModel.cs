@@ -102,7 +102,7 @@ public class RackUnitHeightInputViewModel : InputViewModelBase<double>
         SetErrors(nameof(Text), [ValidateMinMax(parsedMmValue)]);
         // Invalid text leaves the stored value unchanged while the typed text stays visible with
         // its error.
-        Value = HasErrors ? _value : parsedMmValue!.Value;
+        if (!HasErrors) Value = parsedMmValue!.Value;
     }
 
     private static void TryParseNormalizedDouble(string input, out double? result)
