@@ -23,7 +23,7 @@ public class SearchGroupViewModel : ViewModelBase, IPickStateAware
     /// <summary>
     /// Sync root for cross-thread updates.
     /// </summary>
-    private readonly SynchronizationContext _syncRoot = new();
+    private readonly SynchronizationContext _syncRoot = SynchronizationContext.Current ?? new SynchronizationContext();
 
     /// <summary>
     /// Collection of searchable items to filter by.
@@ -64,6 +64,8 @@ public class SearchGroupViewModel : ViewModelBase, IPickStateAware
         menuSectionViewModels.CollectionChanged += InternalReset;
         //setup debounce timer
         SetupDebouncedFill(menuSectionViewModels, 300);
+        //fill once for sections already present
+        _debounceTimer.Start();
         //setup the pick state service
         ConfigurePickState();
     }
@@ -87,25 +89,31 @@ public class SearchGroupViewModel : ViewModelBase, IPickStateAware
     /// <param name="state">Enumerable readonly menu item viewmodels.</param>
     private void Fill(object? state)
     {
-        // Old options are disposed before the list is rebuilt so none are kept alive twice.
-        DisposeAndClearCollections();
-        
         // An empty section collection leaves the search list empty.
-        if (state is ObservableCollection<MenuSectionViewModel> { Count: > 0 } menuSections)
+        var options = state is ObservableCollection<MenuSectionViewModel> { Count: > 0 } menuSections
+            ? GetAllExtendedOptions(menuSections).ToList()
+            : new List<ExtendedLookupOption>();
+
+        // Old options are disposed before the list is rebuilt, but those still owned by a menu
+        // item are only cleared and added again.
+        DisposeAndClearCollections(options);
+
+        if (options.Count > 0)
         {
             //get all of the searchable objects
-            SearchableItems.AddRange(GetAllExtendedOptions(menuSections));
+            SearchableItems.AddRange(options);
         }
     }
     
     /// <summary>
-    /// Disposes and clears all the menu items.
+    /// Disposes the menu items that are not kept, and clears all of them.
     /// </summary>
-    private void DisposeAndClearCollections()
+    private void DisposeAndClearCollections(IEnumerable<ExtendedLookupOption> kept)
     {
+        var keptOptions = new HashSet<ExtendedLookupOption>(kept, ReferenceEqualityComparer.Instance);
         lock (_lock)
         {
-            foreach (var option in SearchableItems)
+            foreach (var option in SearchableItems.Where(x => !keptOptions.Contains(x)))
             {
                 option.Dispose();
             }
