@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace MILAVEX.CaseDesigner.Core.Menu;
 
 /// <summary>
-/// Sections compare equal by context and title alone; the hash also includes the item count, so
-/// equal sections with different item counts hash differently.
+/// Sections compare equal by context and title alone; the hash uses the same two fields, so
+/// equal sections hash alike whatever their item counts.
 /// </summary>
 public sealed class MenuSection : IEquatable<MenuSection>
 {
@@ -37,7 +37,7 @@ public sealed class MenuSection : IEquatable<MenuSection>
 
     public override int GetHashCode()
     {
-        return HashCode.Combine(DisplayContext, Title, MenuItems.Count);
+        return HashCode.Combine(DisplayContext, Title);
     }
 
     public static bool operator ==(MenuSection left, MenuSection right)
