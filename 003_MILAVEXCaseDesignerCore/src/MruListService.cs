@@ -38,7 +38,7 @@ namespace MILAVEX.CaseDesigner.Core
 
 
         /// <summary>
-        /// Merges paths straight into the file without touching the in-memory list; duplicates
+        /// Merges paths into the file and reloads the in-memory list from the result; duplicates
         /// compare case-sensitively here.
         /// </summary>
         public async Task AddOrUpdateMruFile(params string[] filePaths)
@@ -57,6 +57,8 @@ namespace MILAVEX.CaseDesigner.Core
             }
 
             await WritePathsToFile(allPaths);
+            await FillMru(allPaths);
+            _isLoadedAtLeaseOnce = true;
         }
 
         private async Task AddOrUpdate(string filePath, byte[] thumbnail)
