@@ -253,11 +253,16 @@ namespace MILAVEX.CaseDesigner.Core
                 return;
             }
             
+            // Get the current menu and update section collection
+            var menu = await this.GetMenuSectionsAsync(document);
+            if (this.DocumentManagerService.ActiveDocument?.Id != document.Id)
+            {
+                return;
+            }
+
             // Clear existing menu sections and dispose their resources
             this.ClearAndDisposeMenuSections();
-
-            // Get the current menu and update section collection
-            this.CurrentMenu = await this.GetMenuSectionsAsync(document);
+            this.CurrentMenu = menu;
             
             // Create new MenuSectionViewModels for each MenuSection
             // The menu items are already set up in each MenuSection from the MenuService
@@ -398,7 +403,7 @@ namespace MILAVEX.CaseDesigner.Core
             // Title, Thunb(Image), etc
             foreach (var vm in viewModels)
             {
-                var option = vm.LookupItems.FirstOrDefault(o => o.Id.Equals(savedArgs.Id));
+                var option = vm.LookupItems.FirstOrDefault(o => o.Id.Equals(savedArgs.Id) && o.IsUserComponent == savedArgs.IsUserComponent);
                 // Inactive components are not patched here. Patching only changes options already
                 // present and never adds missing ones.
                 if (savedArgs.Active && option != null)
