@@ -228,9 +228,8 @@ namespace MILAVEX.CaseDesigner.Core.Units
         {
             RoundToMixedFraction(number, precision, out var whole, out var numerator, out var denominator);
             var output = $"{whole}";
-            // Zero or negative whole parts print the fraction alone. Because of this, -1.5 loses
-            // its whole part and prints "1/2".
-            if (whole > 0)
+            // A zero whole part prints the fraction alone, keeping the sign of a negative value.
+            if (whole != 0)
             {
                 if (numerator > 0)
                 {
@@ -241,7 +240,7 @@ namespace MILAVEX.CaseDesigner.Core.Units
             {
                 if (numerator > 0)
                 {
-                    output = $"{numerator}/{denominator}";
+                    output = $"{(number < 0 ? "-" : "")}{numerator}/{denominator}";
                 }
             }
             return output;
@@ -286,7 +285,7 @@ namespace MILAVEX.CaseDesigner.Core.Units
             // becomes 3.
             if (wholeFraction == accuracy)
             {
-                whole++;
+                whole += input < 0 ? -1 : 1;
                 numerator = 0;
                 denominator = 1;
                 return;
