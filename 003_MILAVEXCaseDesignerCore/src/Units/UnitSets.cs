@@ -26,8 +26,8 @@ public static class UnitSets
 
     public static IUnitGroup RelativeWeight { get; } = new UnitGroup(
             Unit.CreateSingular("kg", "lbs", LbsConversionFactor, nameof(RelativeWeight)),
-            Unit.CreateRelativeLength("kg/m", "lbs/ft", LbsConversionFactor*FtConversionFactor, nameof(RelativeWeight)),
-            Unit.CreateRelativeArea("kg/m²", "lbs/ft²", LbsConversionFactor*Ft2ConversionFactor, nameof(RelativeWeight)));
+            Unit.CreateRelativeLength("kg/m", "lbs/ft", LbsConversionFactor/FtConversionFactor, nameof(RelativeWeight)),
+            Unit.CreateRelativeArea("kg/m²", "lbs/ft²", LbsConversionFactor/Ft2ConversionFactor, nameof(RelativeWeight)));
 
     public static IUnitGroup RelativeLength { get; } = new UnitGroup(
             Unit.CreateSingular("mm", "in", InConversionFactor, nameof(RelativeLength)),
@@ -40,14 +40,14 @@ public static class UnitSets
     public static IUnit Weight => RelativeWeight.Single;
 
     public static IUnitGroup RelativeDuration { get; } = new UnitGroup(Unit.CreateSingular("min", "min", 1, nameof(RelativeDuration)),
-            Unit.CreateRelativeLength("min/m", "min/ft", FtConversionFactor, nameof(RelativeDuration)),
-            Unit.CreateRelativeArea("min/m²", "min/ft²", Ft2ConversionFactor, nameof(RelativeDuration)));
+            Unit.CreateRelativeLength("min/m", "min/ft", 1.0 / FtConversionFactor, nameof(RelativeDuration)),
+            Unit.CreateRelativeArea("min/m²", "min/ft²", 1.0 / Ft2ConversionFactor, nameof(RelativeDuration)));
 
     public static IUnit Duration => RelativeDuration.Single;
 
     public static IUnitGroup RelativeAmount { get; } = new UnitGroup(Unit.CreateSingular("pcs", "pcs", 1, nameof(RelativeAmount)),
-            Unit.CreateRelativeLength("pcs/m", "pcs/ft", FtConversionFactor, nameof(RelativeAmount)),
-            Unit.CreateRelativeArea("pcs/m²", "pcs/ft²", Ft2ConversionFactor, nameof(RelativeAmount)));
+            Unit.CreateRelativeLength("pcs/m", "pcs/ft", 1.0 / FtConversionFactor, nameof(RelativeAmount)),
+            Unit.CreateRelativeArea("pcs/m²", "pcs/ft²", 1.0 / Ft2ConversionFactor, nameof(RelativeAmount)));
 
     public static IUnit Amount => RelativeAmount.Single;
 
