@@ -20,7 +20,7 @@ public class AlteredTemplateComponent
     ///     полученных из компонентов с сервера, которые могут
     ///     содержать удаленные поля. Эти поля не нужны и затираются при сериализации.
     /// </summary>
-    [JsonExtensionData]
+    [JsonExtensionData(WriteData = false)]
     private readonly Dictionary<string, JToken> _additionalData = [];
 
     public AlteredTemplateComponent() { }
