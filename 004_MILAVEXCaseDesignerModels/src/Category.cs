@@ -26,6 +26,10 @@ public record Category
     /// Parameter names match the properties so Newtonsoft binds JSON fields to them by name.
     /// </summary>
     [JsonConstructor]
+    private Category(int Id, string Description, int EnumValue, int? ParentCategoryId, bool? AdminOnly, int? Sort)
+        : this(Id, Description, EnumValue, ParentCategoryId, AdminOnly ?? false, Sort ?? 0)
+    {
+    }
     public Category(int Id, string Description, int EnumValue, int? ParentCategoryId, bool AdminOnly, int Sort)
     {
         this.Id = Id;
