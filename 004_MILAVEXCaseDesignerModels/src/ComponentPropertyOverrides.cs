@@ -29,10 +29,10 @@ public class ComponentPropertyOverrides
 	public double? AssemblyTime { get; init; }
 
 	/// <summary>
-	/// This defaults to true rather than null, so AnyValuesSet on a new instance returns true
-	/// unless the caller sets it to null explicitly.
+	/// This defaults to null like the other values, so AnyValuesSet on a new instance returns false
+	/// unless the caller sets it explicitly.
 	/// </summary>
-	public bool? ShowInSelectionLists { get; init; } = true;
+	public bool? ShowInSelectionLists { get; init; }
 
 	public ToolShape? ToolShape { get; set; }
 
