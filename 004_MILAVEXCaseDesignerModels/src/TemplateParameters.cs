@@ -31,7 +31,7 @@ public class TemplateParameters: ITemplateParameters
     set => throw new NotSupportedException("The internal parameter collection is not meant to be modified by index directly.");
   }
 
-  void ICollection<ITemplateParameter>.Add(ITemplateParameter item) => _templateParameters.Add(item);
+  void ICollection<ITemplateParameter>.Add(ITemplateParameter item) => AddOrUpdate(item);
 
   IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
