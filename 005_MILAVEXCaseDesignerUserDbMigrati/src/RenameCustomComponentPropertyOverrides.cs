@@ -10,13 +10,7 @@ namespace MILAVEX.CaseDesigner.UserDbMigrations
         /// <inheritdoc />
         protected override void Up(MigrationBuilder migrationBuilder)
         {
-            // Dropping before creating discards every stored override row; nothing is copied into
-            // the new table, so a database migrated up starts with no overrides.
-            migrationBuilder.DropTable(
-                name: "CustomComponentPropertyOverrides",
-                schema: "dbo");
-
-            // Columns match the dropped table one for one; only the table, key and index names
+            // Columns match the earlier table one for one; only the table, key and index names
             // change. Every override value is nullable, while ComponentId is required.
             migrationBuilder.CreateTable(
                 name: "ComponentPropertyOverrides",
@@ -48,16 +42,20 @@ namespace MILAVEX.CaseDesigner.UserDbMigrations
                 schema: "dbo",
                 table: "ComponentPropertyOverrides",
                 column: "ComponentId");
+
+            // Stored override rows are copied into the new table before the earlier one is dropped.
+            migrationBuilder.Sql(
+                "INSERT INTO ComponentPropertyOverrides (Id, AssemblyTime, BasePrice, BasePriceSurcharge, ComponentId, MachiningTime, NumberOfRivets, ShowInSelectionLists, WastePercentage) " +
+                "SELECT Id, AssemblyTime, BasePrice, BasePriceSurcharge, ComponentId, MachiningTime, NumberOfRivets, ShowInSelectionLists, WastePercentage FROM CustomComponentPropertyOverrides;");
+
+            migrationBuilder.DropTable(
+                name: "CustomComponentPropertyOverrides",
+                schema: "dbo");
         }
 
         /// <inheritdoc />
         protected override void Down(MigrationBuilder migrationBuilder)
         {
-            // Undoing also loses data: rows in the renamed table are dropped, and the restored
-            // table comes back empty.
-            migrationBuilder.DropTable(
-                name: "ComponentPropertyOverrides",
-                schema: "dbo");
 
             // Rebuilds the earlier table with the same column set as Up, so Up and Down can be
             // applied repeatedly without the schema drifting.
@@ -87,6 +85,15 @@ namespace MILAVEX.CaseDesigner.UserDbMigrations
                 schema: "dbo",
                 table: "CustomComponentPropertyOverrides",
                 column: "ComponentId");
+
+            // Rows in the renamed table are copied back before it is dropped.
+            migrationBuilder.Sql(
+                "INSERT INTO CustomComponentPropertyOverrides (Id, AssemblyTime, BasePrice, BasePriceSurcharge, ComponentId, MachiningTime, NumberOfRivets, ShowInSelectionLists, WastePercentage) " +
+                "SELECT Id, AssemblyTime, BasePrice, BasePriceSurcharge, ComponentId, MachiningTime, NumberOfRivets, ShowInSelectionLists, WastePercentage FROM ComponentPropertyOverrides;");
+
+            migrationBuilder.DropTable(
+                name: "ComponentPropertyOverrides",
+                schema: "dbo");
         }
     }
 }
