@@ -47,7 +47,20 @@ public class SettingsScreenMainViewModel : ViewModelBase
         // Sort value.
         _allSettings = new(allSettings.OrderBy(x => x.Sort));
 
-        SaveSettingsCommand = new DelegateCommand(SaveSettingsCommandHandler, CanSaveSettings);
+        var saveCommand = new DelegateCommand(SaveSettingsCommandHandler, CanSaveSettings);
+        SaveSettingsCommand = saveCommand;
+        foreach (var settings in _allSettings)
+        {
+            settings.PropertyChanged += (_, e) =>
+            {
+                // DxfGenerationSettings refreshes Error only when its indexer is read, which the
+                // property grid does after this handler; read it first so CanSaveSettings sees
+                // the current Error rather than the previous one.
+                if (!string.IsNullOrEmpty(e.PropertyName))
+                    _ = settings[e.PropertyName];
+                saveCommand.RaiseCanExecuteChanged();
+            };
+        }
         RevertSettingsCommand = new DelegateCommand(RevertSettings);
     }
 
