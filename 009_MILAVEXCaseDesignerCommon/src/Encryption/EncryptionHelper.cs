@@ -48,7 +48,7 @@ public static class EncryptionHelper
         }
         catch (Exception)
         {
-            return dataToEncrypt;
+            throw;
         }
     }
 
@@ -60,7 +60,7 @@ public static class EncryptionHelper
         }
         catch (Exception)
         {
-            return dataToEncrypt;
+            throw;
         }
     }
 
