@@ -81,7 +81,7 @@ public class DocumentReport
     public IEnumerable<DocumentReportHardware> Extrusions =>
         _activeDocument.CaseComponents
             .Where(x => x.CategoryType == ComponentCategory.Extrusion && !IsExtrusionCutted(x.UniqueReference))
-            .DistinctBy(m => new { m.ComponentId, m.Size.X })
+            .Aggregate(new List<CaseComponent>(), (list, m) => { if (!list.Any(g => g.ComponentId == m.ComponentId && Math.Abs(g.Size.X - m.Size.X) < DoubleConsideredEqualToleranceValue)) list.Add(m); return list; })
             .OrderBy(c => c.Code)
             .Select(g =>
                 new DocumentReportHardware
@@ -100,7 +100,7 @@ public class DocumentReport
     public IEnumerable<DocumentReportHardware> Panels =>
         _activeDocument.CaseComponents
             .Where(x => x.CategoryType == ComponentCategory.Panel)
-            .DistinctBy(m => new { m.ComponentId, m.Size.X, m.Size.Y })
+            .Aggregate(new List<CaseComponent>(), (list, m) => { if (!list.Any(g => g.ComponentId == m.ComponentId && Math.Abs(g.Size.X - m.Size.X) < DoubleConsideredEqualToleranceValue && Math.Abs(g.Size.Y - m.Size.Y) < DoubleConsideredEqualToleranceValue)) list.Add(m); return list; })
             .OrderBy(c => c.Code)
             .Select(g =>
                 new DocumentReportHardware
@@ -116,7 +116,7 @@ public class DocumentReport
     public IEnumerable<DocumentReportHardware> Padding =>
         _activeDocument.CaseComponents
             .Where(x => x.CategoryType == ComponentCategory.Padding)
-            .DistinctBy(m => new { m.ComponentId, m.Size.X, m.Size.Y })
+            .Aggregate(new List<CaseComponent>(), (list, m) => { if (!list.Any(g => g.ComponentId == m.ComponentId && Math.Abs(g.Size.X - m.Size.X) < DoubleConsideredEqualToleranceValue && Math.Abs(g.Size.Y - m.Size.Y) < DoubleConsideredEqualToleranceValue)) list.Add(m); return list; })
             .OrderBy(c => c.Code)
             .Select(g =>
                 new DocumentReportHardware
