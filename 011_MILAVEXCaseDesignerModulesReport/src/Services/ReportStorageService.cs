@@ -68,7 +68,7 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.Services
             xtraReport.Name = report.Name;
 
             // The report type is kept in Tag so that Save can cast it back to ReportType. A report
-            // without this Tag would fail that cast.
+            // without this Tag is saved with the default ReportType.
             xtraReport.Tag = report.Type;
             return xtraReport;
         }
@@ -103,7 +103,7 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.Services
             {
                 Name = reportTitle,
                 Layout = GetBuffer(report),
-                Type = (ReportType)report.Tag
+                Type = report.Tag is ReportType reportType ? reportType : default
             };
 
             // A usable id means the report already exists, so saveAs is forced off and the
