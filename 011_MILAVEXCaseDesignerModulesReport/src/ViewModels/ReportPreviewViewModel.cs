@@ -239,8 +239,8 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.ViewModels
 
         private string? ShowFileSaveDialog(FileFilters fileTypes, string? path = null)
         {
-            // The default file name comes from the active document, so a document must be open.
-            var result = _systemDialogService.ShowSaveFileDialog(path ?? PathConstants.UserDocumentPath, _documentManagerService.ActiveDocument.Name, fileTypes);
+            // The default file name comes from the active document, if one is open.
+            var result = _systemDialogService.ShowSaveFileDialog(path ?? PathConstants.UserDocumentPath, _documentManagerService.ActiveDocument?.Name ?? string.Empty, fileTypes);
             if (result.ButtonResult != Prism.Services.Dialogs.ButtonResult.OK)
                 return null;
 
