@@ -531,14 +531,14 @@ public class DxfGenerationService : IDxfGenerationService
 			// include space between the view
 			var cubeBoundingBox = _document.Entities.BoundingBox();
 			// Each view is shifted past the current cube edge with a 10 unit gap. Back is offset
-			// from the cube's width rather than its right edge.
+			// from the cube's right edge, beside the right view.
 			Vector3D translationVector = viewOrientation switch
 			{
 				CaseView.Left   => new Vector3D( -dxfEntitiesBb.Size.X * 0.5 + cubeBoundingBox.BoxMin.X - 10, 0 ),
 				CaseView.Right  => new Vector3D( dxfEntitiesBb.Size.X * 0.5  + cubeBoundingBox.BoxMax.X + 10, 0 ),
 				CaseView.Bottom => new Vector3D( 0,                          -dxfEntitiesBb.Size.Y * 0.5 + cubeBoundingBox.BoxMin.Y - 10 ),
 				CaseView.Top    => new Vector3D( 0,                          dxfEntitiesBb.Size.Y * 0.5 + cubeBoundingBox.BoxMax.Y + 10 ),
-				CaseView.Back   => new Vector3D( (dxfEntitiesBb.Size.X + cubeBoundingBox.Size.X) * 0.5 + 10, 0 ),
+				CaseView.Back   => new Vector3D( dxfEntitiesBb.Size.X * 0.5  + cubeBoundingBox.BoxMax.X + 10, 0 ),
 				_               => new Vector3D( 0, 0 )
 			};
 			
