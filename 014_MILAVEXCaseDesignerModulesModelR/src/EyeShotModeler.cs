@@ -124,7 +124,7 @@ public class EyeShotModeler : IEyeShotModeler, IEyeShotModel {
                 // then replaced at its index and queued as an Update.
                 if (_designDocument.Blocks.TryAdd(block)) _unRefreshedBlockNames.Enqueue(new(block.Name, CrudActionType.Add));
                 else {
-                    var index = _designDocument.Blocks.IndexOf(block);
+                    var index = _designDocument.Blocks.IndexOf(_designDocument.Blocks[block.Name]);
                     _designDocument.Blocks[index] = block;
                     _unRefreshedBlockNames.Enqueue(new(block.Name, CrudActionType.Update));
                 }
@@ -312,7 +312,7 @@ public class EyeShotModeler : IEyeShotModeler, IEyeShotModel {
         lock (_lock) {
             // RemoveAll may remove several entities per name, so the count can exceed the number
             // of names.
-            foreach (var name in entityNames) { count += _designDocument.Entities.RemoveAll(x => x.Name() == name); }
+            foreach (var name in entityNames) { count += _designDocument.Entities.RemoveAll(x => x.Id() == name); }
             // Every requested name is queued as removed, whether or not anything matched it.
             PushToUnsynchronizedEntityNames(entityNames, CrudActionType.Remove);
         }
