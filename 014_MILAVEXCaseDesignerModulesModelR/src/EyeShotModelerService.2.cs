@@ -151,7 +151,10 @@ public partial class EyeShotModelerService : IEyeShotModelerService
 
         var toolshape = entity.ExplodeDeep(_eyeShotModeler.ModelBlocks)
             .OfType<Solid>()
-            .FirstOrDefault();
+            .FirstOrDefault(x => x.LayerName == "TOOLSHAPE");
+
+        if (toolshape == null)
+            return false;
 
         // The tool shape counts as outside when either corner of its box lies outside the entity's
         // box.
