@@ -178,7 +178,7 @@ public partial class EyeShotModelerService : IEyeShotModelerService
             var entityBoundingBoxMin = entityBoundingBox.BoxMin;
             var entityBoundingBoxMax = entityBoundingBox.BoxMax;
 
-            double xDistance = 0;
+            double xDistance = entityPoint.X;
             var horizontalAnchor = entity.Anchors()!.Value.HorizontalAnchor;
             if (horizontalAnchor.Orientation != HorizontalOrientation.None)
             {
@@ -189,7 +189,7 @@ public partial class EyeShotModelerService : IEyeShotModelerService
                     : entityBoundingBoxMax.X - horizontalAnchor.Distance;
             }
 
-            double yDistance = 0;
+            double yDistance = entityPoint.Y;
             var verticalAnchor = entity.Anchors()!.Value!.VerticalAnchor;
             if (verticalAnchor.Orientation != VerticalOrientation.None)
             {
@@ -198,8 +198,8 @@ public partial class EyeShotModelerService : IEyeShotModelerService
                     : entityBoundingBoxMax.Y - verticalAnchor.Distance;
             }
 
-            // An axis with no anchor targets 0 in the parent's local frame rather than keeping the
-            // current coordinate; Z is always kept.
+            // An axis with no anchor keeps the current coordinate in the parent's local frame; Z is
+            // always kept.
             var targetPoint = new Point3D(xDistance, yDistance, entityPoint.Z);
             var moveVector = new Vector3D(entityPoint, targetPoint);
             // The local move is turned back into world space before moving, because MoveEntity
