@@ -117,7 +117,8 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
             /**
              * In this method we need to find the transformation of entity with respect to the parent.
              * However, since Eyeshot does not directly provide a method to calculate the rotation 
-             * between two transformations directly, we need to find the rotation between the y-axis of child and the parent.
+             * between two transformations directly, we need to find the rotation between the y-axis of child and the parent,
+             * or between their x-axes when the y-axes are aligned.
              * 
              * This is done using the method GetVectorRotationBetweenVectors, which calculates 
              * the rotation between two vectors using Cross and Dot product.
@@ -137,6 +138,25 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
                     out DevDeptGeometry.Vector3D rotationVector, out double angle))
             {
                 entity.CaseComponent().VectorRotation = new VectorRotation(rotationVector, angle);
+            }
+            else if (GetVectorRotationBetweenVectors(entity.Direction(DevDeptGeometry.Vector3D.AxisX),
+                         parentEntity.Direction(DevDeptGeometry.Vector3D.AxisX), out rotationVector, out angle))
+            {
+                // The Y axes agree, so the turn is about that shared axis; for a half turn the
+                // perpendicular picked from the X axes need not be it.
+                if (angle == 180)
+                {
+                    rotationVector = (DevDeptGeometry.Vector3D)parentDirection.Clone();
+                    rotationVector.Normalize();
+                    rotationVector = rotationVector.PositiveZero();
+                }
+
+                entity.CaseComponent().VectorRotation = new VectorRotation(rotationVector, angle);
+            }
+            else
+            {
+                // Aligned with the parent again: no rotation, as the rotate methods store it.
+                entity.CaseComponent().VectorRotation = null;
             }
         }
 
