@@ -356,7 +356,7 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
 					foreach (var solid in solids.ToList())
 					{
 						// Solids whose half-width already fits inside the shifted limit are not
-						// cut and not added; only solids that need trimming end up in the result.
+						// cut and are added as they are; other solids are trimmed first.
 						if (!(xMax + shiftOffset > solid.BoxSize.X * 0.5))
 						{
 
@@ -364,12 +364,12 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
 							yzXmax.Translate(xMax + shiftOffset, 0, 0);
 							// Each retry moves the cutting plane a further i*0.01 inward from the
 							// last position, so offsets accumulate (0, 0.01, 0.03, 0.06, 0.1); the
-							// loop stops early only on entitiesNotResultingFromIntersection.
+							// loop stops early on success or entitiesNotResultingFromIntersection.
 							for (var i = 0; i < 5; i++)
 							{
 								yzXmax.Translate(-i * .01, 0, 0);
 								var yzResult = solid.CutBy(yzXmax, true);
-								if (yzResult == booleanFailureType.entitiesNotResultingFromIntersection)
+								if (yzResult == booleanFailureType.Succeed || yzResult == booleanFailureType.entitiesNotResultingFromIntersection)
 								{
 									break;
 								}
@@ -383,12 +383,16 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
 							{
 								zyXmin.Translate(i * .01, 0, 0);
 								var zyResult = solid.CutBy(zyXmin, true);
-								if (zyResult == booleanFailureType.entitiesNotResultingFromIntersection)
+								if (zyResult == booleanFailureType.Succeed || zyResult == booleanFailureType.entitiesNotResultingFromIntersection)
 								{
 									break;
 								}
 							}
 
+							processedEntities.Add(solid);
+						}
+						else
+						{
 							processedEntities.Add(solid);
 						}
 					}
