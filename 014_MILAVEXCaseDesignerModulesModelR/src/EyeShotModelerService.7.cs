@@ -379,9 +379,9 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
                 entityTransformation *= Transformation.CreateTranslation(args.InsertionPointOnParent.AsVector);
             }
 
-            if (args.InsertionPointOnView != null)
+            if (args.InsertionPointOnView != null && parentEntity != null)
             {
-                // Needs a parent entity. With a view-based parent this is null and throws.
+                // Needs a parent entity, so it is skipped for a view-based parent.
                 Point2D parentCenter = parentEntity.Center2D();
                 Point2D parentInsertionPoint = parentEntity.InsertionPoint2D();
 
