@@ -440,6 +440,6 @@ public partial class EyeShotModelerService : IEyeShotModelerService
 
         // A fastener that came from the settings follows the current default, so a changed default
         // rivet is picked up when the entity is rebuilt.
-        if (caseComponent.FastenerFromSettings && caseComponent.FastenerComponent.Code != _defaultFastener.Code) caseComponent.FastenerComponent = (Component)_defaultFastener;
+        if (caseComponent.FastenerFromSettings && _defaultFastener is not null && caseComponent.FastenerComponent?.Code != _defaultFastener.Code) caseComponent.FastenerComponent = (Component)_defaultFastener;
     }
 }
