@@ -75,6 +75,17 @@ public sealed class EyeShotRenderer : Design, IEyeShotRenderer, IEyeShotModel
         _currentViewType = viewType;
         base.SetView(viewType, zoomFit, animate);
     }
+
+    private void SetTrackedView(viewType view)
+    {
+        if (_currentViewType != viewType.TopLeftFront)
+        {
+            _previousViewType = _currentViewType;
+        }
+
+        _currentViewType = view;
+        base.SetView(view);
+    }
     public void SetViewOrientation(CaseView viewOrientation, bool zoomFit, bool animate)
     {
         SetView(GetViewOrientation(viewOrientation), zoomFit, animate);
@@ -105,7 +116,7 @@ public sealed class EyeShotRenderer : Design, IEyeShotRenderer, IEyeShotModel
     {
         get => GetCaseView(_currentViewType);
         set =>
-            SetView(GetViewOrientation(value));
+            SetTrackedView(GetViewOrientation(value));
     }
 
     public projectionType ProjectionMode
@@ -257,7 +268,7 @@ public sealed class EyeShotRenderer : Design, IEyeShotRenderer, IEyeShotModel
     System.Windows.Point IEyeShotRenderer.GetMousePosition(System.Windows.Input.MouseEventArgs mouseEventArgs) =>
         GetMousePosition(mouseEventArgs);
 
-    void IEyeShotRenderer.SetView(viewType viewType) => SetView(viewType);
+    void IEyeShotRenderer.SetView(viewType viewType) => SetTrackedView(viewType);
 
     void IEyeShotRenderer.CopyToClipboardRaster(Size size) => CopyToClipboardRaster(size);
 
