@@ -970,7 +970,7 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
             catch (Exception ex)
             {
 				//EyeShot zoom fit doesn't handle zoom to small for some reason.
-				_logger.Log(ex, ("Message", "ZoomFit failed"));
+				_logger?.Log(ex, ("Message", "ZoomFit failed"));
 			}
         }
 
@@ -1075,7 +1075,7 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer
                 // place.
                 if (!Blocks.TryAdd(block.CloneWithEntityData()))
                 {
-                    Blocks[Blocks.IndexOf(block)] = block.CloneWithEntityData();
+                    Blocks[Blocks.IndexOf(Blocks[block.Name])] = block.CloneWithEntityData();
                 }
             }
 
