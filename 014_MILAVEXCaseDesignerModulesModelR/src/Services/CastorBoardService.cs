@@ -480,28 +480,28 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
         var plateA =  await _eyeshotModelerService.AddEntityAsync(ae);
         // Anchoring each plate to the panel keeps it in its corner when the case is resized.
         _eyeshotModelerService.SetAnchors(plateA.Id(), ComponentCategory.Panel);
-        AddCastorPlatePlaceHolder(plateA.Id(), ae.Tag);
+        await AddCastorPlatePlaceHolder(plateA.Id(), ae.Tag);
 
         ae.Tag = "B";
         ae.InsertionPointOnView = castorBoardsBounding.LowerRight;
         ae.RotationInZ = 90;
         var plateB = await _eyeshotModelerService.AddEntityAsync(ae);
         _eyeshotModelerService.SetAnchors(plateB.Id(), ComponentCategory.Panel);
-        AddCastorPlatePlaceHolder(plateB.Id(), ae.Tag);
+        await AddCastorPlatePlaceHolder(plateB.Id(), ae.Tag);
 
         ae.Tag = "C";
         ae.InsertionPointOnView = castorBoardsBounding.UpperRight;
         ae.RotationInZ = 180;
         var plateC = await _eyeshotModelerService.AddEntityAsync(ae);
         _eyeshotModelerService.SetAnchors(plateC.Id(), ComponentCategory.Panel);
-        AddCastorPlatePlaceHolder(plateC.Id(), ae.Tag);
+        await AddCastorPlatePlaceHolder(plateC.Id(), ae.Tag);
 
         ae.Tag = "D";
         ae.InsertionPointOnView = castorBoardsBounding.UpperLeft;
         ae.RotationInZ = 270;
         var plateD = await _eyeshotModelerService.AddEntityAsync(ae);
         _eyeshotModelerService.SetAnchors(plateD.Id(), ComponentCategory.Panel);
-        AddCastorPlatePlaceHolder(plateD.Id(), ae.Tag);
+        await AddCastorPlatePlaceHolder(plateD.Id(), ae.Tag);
         return plateA;
     }
 
@@ -642,7 +642,7 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
         return (stripeOrientation != Orientation.Horizontal || castorBoardsBounding.Height >= neededSpace) && (stripeOrientation != Orientation.Vertical || castorBoardsBounding.Width >= neededSpace);
     }
 
-    private void AddCastorPlatePlaceHolder(string castorPlateId, string tag)
+    private Task<Entity> AddCastorPlatePlaceHolder(string castorPlateId, string tag)
     {
         var addArgs = new AddEntityArgs
         {
@@ -651,9 +651,9 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
             RotationInZ = 135,
             Tag = tag
         };
-        // The placeholder is added without being awaited, so it may appear after the caller has
-        // continued.
-        _castorService.AddWheelPlaceHolderAsync(addArgs).SafeFireAndForget();
+        // Plates placed as a set wait for their placeholders, so castors restored on them find
+        // them; a preset's plate does not wait.
+        return _castorService.AddWheelPlaceHolderAsync(addArgs);
     }
 
     #region CastorBoards reset (Store & Restore) when size changes
@@ -752,6 +752,13 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
                 RepositionCastorBoardStripes(parentId);
 
                 await RestoreStripes(storedCastorBoards, rotationAngle);
+            }
+            break;
+
+            case ComponentSubCategory.CastorBoardMountingPlate:
+            {
+                await AddAllCastorMountingPlates(entityArgs);
+                await RestoreStripes(storedCastorBoards);
             }
             break;
         }
@@ -991,7 +998,7 @@ public class CastorBoardService : EntityInteractableBase, ICastorBoardService, I
                         // tag, rather than as a set of four.
                         addedEntity = await _eyeshotModelerService.AddEntityAsync(args);
                         _eyeshotModelerService.ApplyAnchors(addedEntity.Id());
-                        AddCastorPlatePlaceHolder(addedEntity.Id(), item.Tag);
+                        AddCastorPlatePlaceHolder(addedEntity.Id(), item.Tag).SafeFireAndForget();
                         break;
                 }
 
