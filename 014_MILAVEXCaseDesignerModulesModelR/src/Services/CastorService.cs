@@ -214,9 +214,9 @@ public class CastorService : EntityInteractableBase, ICastorService
         
         var newCastorId = newCastor.Id();
 
-        // The flag records whether this mirror crosses the edit view's plane. The opposite view is
-        // cut only when the raised entities are aligned again.
-        _executeMirrorViewBooleanOperation = _editView.AsPlane() == mirrorOption.MirrorPlane;
+        // The flag records whether any mirror since the last alignment crosses the edit view's plane.
+        // The opposite view is cut only when the raised entities are aligned again.
+        _executeMirrorViewBooleanOperation |= _editView.AsPlane() == mirrorOption.MirrorPlane;
 
         AddAllreadyAddedOffset(newCastor);
 

@@ -277,7 +277,7 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
             var newEntityId = newEntity.Id();
             // Records whether the mirror plane is the edit view's plane; the opposite view's
             // extrusions are then also cut when leaving 2D.
-            _executeMirrorViewBooleanOperation = _editView.AsPlane() == mirrorOption.MirrorPlane;
+            _executeMirrorViewBooleanOperation |= _editView.AsPlane() == mirrorOption.MirrorPlane;
             AddAllreadyAddedOffset(newEntity);
             await SnapEntityByParentSnapping(newEntityId);
 
