@@ -241,7 +241,7 @@ public static class EyeShotImportExportHelper
                     var negativeBrep = GetDrillingAsBrep(drilling);
                     var diffResult = Brep.Difference(block!, negativeBrep);
 
-                    if (diffResult == null)
+                    if (diffResult is not { Length: > 0 })
                     {
                         continue;
                     }

@@ -322,13 +322,16 @@ public partial class ExtrusionService : EntityInteractableBase, IExtrusionServic
         if (extrusionCutResult.Last().Side == HorizontalOrientation.Right) cutResults.Add(new ExtrusionResultAfterCut(currentSolidToSplit, HorizontalOrientation.Left));
         if (cutResults.Count == 0) return;
 
-        // The lambda is async void per item, so this line does not wait for the new pieces to be
-        // added before the original is hidden below.
-        cutResults.ForEach(async result => await AddNewExtrusion(originalExtrusion, result));
-        _eyeshotModelerService.SetVisibility(originalExtrusion.Id(), false);
-        // The original stays in the model on this layer rather than being removed, so
-        // RestoreOriginalExtrusion can bring it back with its id unchanged.
-        _eyeshotModelerService.SetLayerName(originalExtrusion.Id(), "TEMP_ENTITY_FOR_RENDERING");
+        // The new pieces are added first, and the original is hidden only once all of them exist.
+        async Task AddPiecesThenHideOriginal()
+        {
+            foreach (var result in cutResults) await AddNewExtrusion(originalExtrusion, result);
+            _eyeshotModelerService.SetVisibility(originalExtrusion.Id(), false);
+            // The original stays in the model on this layer rather than being removed, so
+            // RestoreOriginalExtrusion can bring it back with its id unchanged.
+            _eyeshotModelerService.SetLayerName(originalExtrusion.Id(), "TEMP_ENTITY_FOR_RENDERING");
+        }
+        AddPiecesThenHideOriginal().SafeFireAndForget(ex => _logger.Log(ex));
     }
 
     private BlockReference? RestoreOriginalExtrusion(string extrusionId, bool? visible = null)
@@ -628,10 +631,10 @@ public partial class ExtrusionService : EntityInteractableBase, IExtrusionServic
             if (!currentRackExtrusionVisibility) _eyeshotModelerService.SetVisibility(rackExtrusion.UniqueReference, false);
         }
 
-        // Chamfering runs in the background, so the offset below may be applied before the
-        // chamfers are done.
-        ChamferRackExtrusions(); //Chamfering the extrusions to get proper gookster. No CancellationToken passed.
+        // The offset is applied first, so the chamfering in the background reads the final
+        // positions.
         ApplyRackExtrusionPanelOffset();
+        ChamferRackExtrusions(); //Chamfering the extrusions to get proper gookster. No CancellationToken passed.
     }
 
     private async Task AddRackExtrusion(CaseComponent caseComponent)
@@ -914,9 +917,9 @@ public partial class ExtrusionService : EntityInteractableBase, IExtrusionServic
                 // tool shape is subtracted from the result so far.
                 cutSolid ??= ((Solid) extrusion.ExplodeDeep(ModelerBlocks).First(x => x is Solid)).CloneWithEntityData();
                 var result = Solid.Difference(cutSolid, resultSolid);
-                // The result is kept only if the difference gives at most one solid. An empty
-                // result would fail at index 0, and results in several pieces are skipped.
-                if (result is { Length: <= 1 })
+                // The result is kept only if the difference gives exactly one solid. Empty
+                // results and results in several pieces are skipped.
+                if (result is { Length: 1 })
                 {
                     cutSolid = result[0];
                     //Hide the original extrusion...
