@@ -325,7 +325,10 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
                 var bracedCornerRemoved = _removedBracesByBracedCorners.FirstOrDefault(x => x.CornerId == entity.Id());
 
                 if (bracedCornerRemoved is not null)
+                {
                     await RestoreBrace(bracedCornerRemoved.Brace);
+                    _removedBracesByBracedCorners.Remove(bracedCornerRemoved);
+                }
             }
 
             // Template components keep their id and are replaced in place; user parts are removed
@@ -727,10 +730,12 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
                         var currentCornerRotation = corner.RotationAngle();
                         var shouldFlipRotationAngle = currentCornerRotation == 90 || currentCornerRotation == 270;
 
-                        if (shouldFlipRotationAngle)
-                            rotationAngle *= -1;
+                        var hingedRotationAngle = rotationAngle;
 
-                        var rotation = Transformation.CreateRotation(Utility.DegToRad(rotationAngle), cornerRotationVector, corner.InsertionPoint);
+                        if (shouldFlipRotationAngle)
+                            hingedRotationAngle *= -1;
+
+                        var rotation = Transformation.CreateRotation(Utility.DegToRad(hingedRotationAngle), cornerRotationVector, corner.InsertionPoint);
                         corner.TransformBy(rotation);
                     }
                 }
@@ -809,12 +814,12 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
         }
 
         /// <summary>
-        /// The record of hidden braces is rebuilt on each call. A brace is removed when it crosses
+        /// Records for corners no longer in the model are dropped on each call. A brace is removed when it crosses
         /// a braced corner and its Y axis equals the corner's -Z axis.
         /// </summary>
         public void HideOverlappingBraceForBracedCorners()
         {
-            _removedBracesByBracedCorners.Clear();
+            _removedBracesByBracedCorners.RemoveAll(x => ModelerEntities.ById(x.CornerId) is null);
 
             if (!_constructionSettings.AutoHideBracesForOverlappingBracedCorners)
                 return;
@@ -830,6 +835,8 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Services
 
                 // A copy with its entity data is kept so the brace can be rebuilt by RestoreBrace.
                 var brace = braceToRemove.CloneWithEntityData<BlockReference>();
+                // A brace hidden again, e.g. after a reassembly, replaces the older record for its corner.
+                _removedBracesByBracedCorners.RemoveAll(x => x.CornerId == braceCorner.Id());
                 _removedBracesByBracedCorners.Add(new RemovedBrace(braceCorner.Id(), brace));
                 _eyeshotModelerService.RemoveEntity(braceToRemove.Id());
             }
