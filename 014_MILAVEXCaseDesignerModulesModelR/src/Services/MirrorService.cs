@@ -284,11 +284,9 @@ public class MirrorService : IMirrorService
 
                     if (Vector3D.AreParallel(entity.Direction(Vector3D.AxisY), plane.Equation))
                     {
-                        var signForMirrorPanelEntityThickness = Math.Sign((mirroredInsertionPoint - entity.InsertionPoint()).AsVector * plane.Equation);
-
-                        sourceOffset *= signForMirrorPanelEntityThickness;
-
-                        var transationVector = plane.Equation * sourceOffset;
+                        // The copy keeps the source's orientation, so it is shifted by twice the insertion point's
+                        // offset from the centre along the plane normal, whichever side of the plane it lies on.
+                        var transationVector = plane.Equation * ((entity.InsertionPoint() - entity.Center()).AsVector * plane.Equation * 2);
 
                         // for Horizontal Panels
                         // move mirrored insertionpoint by source offset
@@ -409,7 +407,7 @@ public class MirrorService : IMirrorService
 
                 if (parentInsertionPointOffset != 0)
                 {
-                    plane.Translate(plane.Equation * parentInsertionPointOffset);
+                    plane.Translate(new Vector3D(plane.Origin, Point3D.Origin + plane.Equation * parentInsertionPointOffset));
 
                     transformation = Transformation.CreateReflection(plane);
                     // The parent-centred point here is a straight reflection of the insertion
