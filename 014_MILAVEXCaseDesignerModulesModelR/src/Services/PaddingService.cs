@@ -525,8 +525,16 @@ public class PaddingService : EntityInteractableBase, IPaddingService
                 break;
         }
         _hiddenPanels.Clear();
+        if (filterString.Length == 0)
+        {
+            return;
+        }
 
-        var parent = ModelerEntities.FirstOrDefault(x => x.Id().Contains(filterString) && x.Visible).Id();
+        var parent = ModelerEntities.FirstOrDefault(x => x.Id().Contains(filterString) && x.Visible)?.Id();
+        if (parent == null)
+        {
+            return;
+        }
         _hiddenPanels.AddRange(GetChildIds(parent));
         _eyeshotModelerService.SetVisibility(_hiddenPanels, false);
         _eyeshotModelerService.RefreshRenderer();
