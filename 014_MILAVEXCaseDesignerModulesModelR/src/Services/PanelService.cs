@@ -240,9 +240,9 @@ public class PanelService(
               if (brepA != null)
               {
                 var result = Brep.Difference(brepA, toolshapeBrep);
-                // A difference that splits the panel into several solids is dropped, keeping the
-                // previous solid for that key; only zero or one result is accepted.
-                if (result is { Length: <= 1 })
+                // A difference that splits the panel into several solids or leaves none is dropped,
+                // keeping the previous solid for that key; only a single result is accepted.
+                if (result is { Length: 1 })
                 {
                   // Because the key is reused, later tool shapes keep cutting this accumulated
                   // result.
