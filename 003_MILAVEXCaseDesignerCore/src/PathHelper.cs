@@ -9,7 +9,7 @@ public static class PathHelper
 {
     public static void EnsureDirectoryExists(string path)
     {
-        if (Directory.Exists(path))
+        if (string.IsNullOrEmpty(path) || Directory.Exists(path))
         {
             return;
         }

@@ -91,9 +91,10 @@ public class SnapshotService : ISnapshotService
 
     public byte[] CreateCameraSnapshotToFile(Quaternion cameraRotation, string filePath)
     {
-        // With a bare file name, GetDirectoryName returns an empty string. The null fallback only
-        // covers a root path.
-        Directory.CreateDirectory(Path.GetDirectoryName(filePath) ?? string.Empty);
+        // With a bare file name, GetDirectoryName returns an empty string, and for a root path it
+        // returns null; in both cases there is no directory to create.
+        var directory = Path.GetDirectoryName(filePath);
+        if (!string.IsNullOrEmpty(directory)) Directory.CreateDirectory(directory);
 
         var result = Array.Empty<byte>();
 
