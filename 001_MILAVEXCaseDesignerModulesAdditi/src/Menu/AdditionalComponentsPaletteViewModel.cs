@@ -90,7 +90,7 @@ namespace MILAVEX.CaseDesigner.Modules.AdditionalComponents.Menu
 		private async void UpdateComponentData(ComponentSavedEventArgs optionData)
 		{
 			var option = GetOptionFromList(optionData);
-            if (option == null)
+            if (option == null || optionData.ChangedReason == ComponentChangedReason.Remove)
             {
 				try
 				{

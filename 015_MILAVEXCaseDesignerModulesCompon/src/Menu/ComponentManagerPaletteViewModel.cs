@@ -87,7 +87,8 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Menu
 
             // A missing option or a changed category or subcategory means the option now belongs
             // in another section, so the whole menu is rebuilt and searched again.
-            if (option == null || option.Category != optionData.Category || option.SubCategory != optionData.SubCategory)
+            if (option == null || optionData.ChangedReason == ComponentChangedReason.Remove
+                || option.Category != optionData.Category || option.SubCategory != optionData.SubCategory)
             {
                 try
                 {
@@ -100,9 +101,9 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Menu
                 }
                 option = GetOptionFromList(optionData);
             }
-            // A state change only needs the reload above; the displayed fields and selection are
-            // left alone.
-            if (optionData.ChangedReason == ComponentChangedReason.StateChanged)
+            // A state change or a removal only needs the reload above; the displayed fields and
+            // selection are left alone.
+            if (optionData.ChangedReason is ComponentChangedReason.StateChanged or ComponentChangedReason.Remove)
             {
                 return;
             }

@@ -548,6 +548,7 @@ public class ComponentManagerMainViewModel : ViewModelBase, IKeyboardShortcutAwa
                 return;
             }
 
+            var removedArgs = CurrentComponent.ToEventArgs(ComponentChangedReason.Remove);
             var ok = await _componentManager.RemoveUserComponent();
 
             if (ok)
@@ -556,7 +557,6 @@ public class ComponentManagerMainViewModel : ViewModelBase, IKeyboardShortcutAwa
                 // manager confirms the removal.
                 _designerService.ClearAsset();
 
-                var removedArgs = CurrentComponent.ToEventArgs(ComponentChangedReason.Remove);
                 _componentChangedEvent.Publish(removedArgs);
             }
         }
@@ -904,7 +904,7 @@ public class ComponentManagerMainViewModel : ViewModelBase, IKeyboardShortcutAwa
             // The shortcut publishes for admins and saves for other users. It applies only while
             // this screen is active and saving is allowed.
             case SaveShortcutEvent _ when (CanExecuteSaveComponent && IsDisplayContextCurrentlyActive):
-                await (CurrentUserIsAdmin
+                await (CurrentUserIsAdmin && CanExecutePublishComponent
                     ? DoSave(_componentManager.PublishComponent, true)
                     : DoSave(_componentManager.SaveComponent, false));
 
