@@ -37,6 +37,9 @@ public class ComponentDesigner : Design
       Viewports[0].Rotate.Center = Point3D.Origin;
       Viewports[0].Zoom.ZoomStyle = zoomStyleType.Center;
 
+      // Apply the bound projection, which may have arrived before the camera existed.
+      ActiveViewport.Camera.ProjectionMode = ProjectionMode;
+
       this.AttachDesignerService();
    }
 
@@ -73,8 +76,8 @@ public class ComponentDesigner : Design
       // Eyeshot may not be ready yet during early binding/init.
       try
       {
-         // Any exception while reading the camera counts as not ready, and the change is dropped
-         // rather than retried.
+         // Any exception while reading the camera counts as not ready, and the change is left for
+         // the Loaded handler to apply.
          if (designer.ActiveViewport?.Camera == null)
             return;
       }
