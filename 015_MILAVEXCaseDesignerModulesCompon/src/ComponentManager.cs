@@ -356,9 +356,9 @@ public sealed class ComponentManager : IComponentManager
             if (updateComponent != null)
             {
                updateComponent.FastenerComponent = _componentStore.FastenerComponent;
-               // The store is replaced without SetComponentStore, so no validation rules are
-               // added, OriginalComponentCode is unchanged and no change event fires.
-               _componentStore = new ComponentStore(updateComponent, _componentStore.IsAdmin);
+               // The store is replaced through SetComponentStore, so validation rules are
+               // added, OriginalComponentCode is updated and the change event fires.
+               SetComponentStore(new ComponentStore(updateComponent, _componentStore.IsAdmin));
             }
          }
          else
