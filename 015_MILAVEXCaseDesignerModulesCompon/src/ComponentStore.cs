@@ -354,8 +354,8 @@ public partial class ComponentStore : BindableBase, INotifyDataErrorInfo
 
     /// <summary>
     /// Numeric overrides count only when greater than zero, so an override of 0 reads as no
-    /// override. For ShowInSelectionLists the result is true when the custom flag is null or false,
-    /// and false only when it is true.
+    /// override. For ShowInSelectionLists the result is true when the custom flag is set, whether
+    /// true or false, and false only when it is null.
     /// </summary>
     public bool HasUserOverridesFor(string propertyName) =>
         propertyName switch
@@ -369,7 +369,7 @@ public partial class ComponentStore : BindableBase, INotifyDataErrorInfo
             nameof(AssemblyTime) => _component.CustomAssemblyTime is > 0,
             nameof(BasePrice) => _component.CustomBasePrice is > 0,
             nameof(BasePriceSurcharge) => _component.CustomBasePriceSurcharge is > 0,
-            nameof(ShowInSelectionLists) => !(_component.CustomShowInSelectionLists ?? false),
+            nameof(ShowInSelectionLists) => _component.CustomShowInSelectionLists != null,
             nameof(FastenerComponent) => _component.CustomFastenerComponent != null,
 
             _ => false
