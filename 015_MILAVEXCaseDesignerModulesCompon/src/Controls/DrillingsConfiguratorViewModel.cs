@@ -215,7 +215,7 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls
                 RaisePropertyChanged(nameof(HasUserOverride));
             }
 
-            if (propertyName == nameof(CurrentUserIsAdmin))
+            if (propertyName == nameof(CurrentUserIsAdmin) || string.IsNullOrEmpty(propertyName))
             {
                 RaisePropertyChanged(nameof(PickStateEnabled));
             }
@@ -298,10 +298,11 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls
 
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    // The event's old item is not used; the view is told to remove whatever
-                    // drilling is selected, so deletes must happen while the removed drilling is
-                    // still SelectedDrilling.
-                    DesignerService.RemoveDrilling(SelectedDrilling!);
+                    // The view is told to remove the drilling carried as the event's old item.
+                    if (e.OldItems != null && e.OldItems[0] is Drilling removedDrilling)
+                    {
+                        DesignerService.RemoveDrilling(removedDrilling);
+                    }
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     DesignerService.RemoveDrillings();
