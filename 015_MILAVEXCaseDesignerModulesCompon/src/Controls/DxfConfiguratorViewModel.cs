@@ -66,7 +66,7 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls
             CurrentComponent.CustomDrillingLayer = DefaultDrillingLayer.Id == _dxfSettings.DefaultDrillingLayerId ? null : DefaultDrillingLayer.Id;
             CurrentComponent.CustomRoutingLayer = DefaultRoutingLayer.Id == _dxfSettings.DefaultRoutingLayerId ? null : DefaultRoutingLayer.Id;
             CurrentComponent.CustomToolShapeLayer = DefaultToolShapeLayer.Id == _dxfSettings.DefaultToolshapeLayerId? null : DefaultToolShapeLayer.Id;
-            CurrentComponent.ExecuteDrillings = ExecuteDrillings;
+            CurrentComponent.ExecuteDrillings = _executeDrillings;
         }
 
         /// <summary>
