@@ -205,19 +205,22 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls
             // Clearing each flag after its axis is applied also runs InvokePickFaceCallback; once
             // all flags are off it stops pick mode again, and StopPickFace tolerates being called
             // twice.
-            if (_pickFaceX || force)
+            var pickX = _pickFaceX;
+            var pickY = _pickFaceY;
+            var pickZ = _pickFaceZ;
+            if (pickX || force)
             {
                 XValue += point3D.X;
                 PickFaceX = false;
             }
 
-            if (_pickFaceY || force)
+            if (pickY || force)
             {
                 YValue += point3D.Y;
                 PickFaceY = false;
             }
 
-            if (_pickFaceZ || force)
+            if (pickZ || force)
             {
                 ZValue += point3D.Z;
                 PickFaceZ = false;
