@@ -76,13 +76,14 @@ namespace MILAVEX.CaseDesigner.Modules.ComponentManagement.Controls
         }
 
         /// <summary>
-        /// The component is reverted first so that the offset read back afterwards is the restored
-        /// one; the axis is not reread here.
+        /// The component is reverted first so that the offset and axis read back afterwards are the
+        /// restored ones.
         /// </summary>
         private void RevertParentSnappingCommandHandler()
         {
             CurrentComponent.RevertParentSnapping();
             Value = CurrentComponent.ParentSnapping?.Value;
+            Axis = CurrentComponent.ParentSnapping?.Axis ?? Models.Axis.Y;
         }
 
         /// <summary>
