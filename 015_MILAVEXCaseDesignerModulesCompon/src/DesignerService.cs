@@ -159,7 +159,8 @@ public class DesignerService : IDesignerService
         var modelExtents = Model.Entities.Where(x => x.LayerName
             is not "TOOLSHAPE"
             and not "DRILLING"
-            and not "PARENT_SNAPPING")
+            and not "PARENT_SNAPPING"
+            and not "DIMENSION_LINE")
             .BoundingBox();
 
         var value = 0.0;
@@ -255,7 +256,8 @@ public class DesignerService : IDesignerService
         // reported size. Snapping planes are not excluded here.
         var entityList = Model.Entities.Where(x => x.LayerName is not "TOOLSHAPE"
                                                           and not "TOOLSHAPE_REGION"
-                                                          and not "DRILLING")
+                                                          and not "DRILLING"
+                                                          and not "DIMENSION_LINE")
             .ToList();
         pointList.AddRange(entityList.Select(x => x.BoxMin));
         pointList.AddRange(entityList.Select(x => x.BoxMax));
@@ -766,6 +768,11 @@ public class DesignerService : IDesignerService
 
     public void SetToolShapeVisibility(bool value)
     {
+        if (ToolShapeEntities.IsNotUsable())
+        {
+            return;
+        }
+
         // The hidden region is skipped so it stays invisible.
         foreach (var entity in ToolShapeEntities.Where(x => x is not Region))
         {
@@ -1007,6 +1014,11 @@ public class DesignerService : IDesignerService
 
     private void UpdateModelOutsideDimensions()
     {
+        if (Model == null)
+        {
+            return;
+        }
+
         Model.Entities.RemoveAll(x => x is LinearDim);
 
         if (!_showDimensions)
