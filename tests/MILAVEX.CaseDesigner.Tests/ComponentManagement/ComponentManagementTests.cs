@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using Ganss.Excel;
 using Microsoft.EntityFrameworkCore;
 using MILAVEX.CaseDesigner.Core;
+using MILAVEX.CaseDesigner.Core.DataServices;
 using MILAVEX.CaseDesigner.Core.DataTransfer;
 using MILAVEX.CaseDesigner.Core.Menu;
 using MILAVEX.CaseDesigner.Core.Settings;
@@ -178,5 +179,48 @@ public class ComponentManagementTests
         // The additional components palette patches the option it shows when the change is an edit.
         Member<object?>(Palette<AdditionalComponentsPaletteViewModel>(), "UpdateComponentData", saved);
         Assert.Equal(saved.Title, option!.Title);
+    }
+
+    [Fact]
+    public async Task FastenerOverrideGivenByCodeIsStored()
+    {
+        var (app, _) = await CreateAsync();
+        var data = app.Resolve<IComponentDataService>();
+        await data.InitilizeComponentCache();
+
+        await data.SaveComponentPropertyOverridesAsync(new MILAVEX.CaseDesigner.Models.ComponentPropertyOverrides { ComponentId = "cid-1", FastenerCode = "RIVET" });
+
+        await using var userDb = app.Resolve<Func<UserDataModel>>()();
+        Assert.Equal("RIVET", (await userDb.ComponentPropertyOverrides.SingleAsync()).FastenerCode);
+    }
+
+    [Fact]
+    public async Task AdminCannotGiveASavedUserComponentACodeAnotherComponentHas()
+    {
+        var (_, manager) = await CreateAsync();
+        await manager.LoadLookupData();
+        manager.NewComponent(false);
+        var store = manager.ComponentStore;
+        (store.Code, store.Description, store.ComponentId) = ("usr 1", "User panel", "USR1_0A");
+        Assert.True(await manager.SaveComponent([7]));
+        await manager.LoadComponent(true, "USR1_0A");
+        Assert.True(await manager.SaveComponent([7]));
+
+        manager.ComponentStore.Code = "rivet";
+
+        Assert.Equal(["Code already exists"], manager.ComponentStore.GetErrors("Code").Cast<string>());
+        Assert.False(await manager.SaveComponent([7]));
+    }
+
+    [Fact]
+    public async Task ShowInSelectionListsIsAUserOverrideOnlyOnceTheUserChangesIt()
+    {
+        var (_, manager) = await CreateAsync();
+        await manager.LoadComponent(false, "cid-1");
+        var store = manager.ComponentStore;
+
+        Assert.False(store.HasUserOverridesFor(nameof(ComponentStore.ShowInSelectionLists)));
+        store.ShowInSelectionLists = !store.ShowInSelectionLists;
+        Assert.True(store.HasUserOverridesFor(nameof(ComponentStore.ShowInSelectionLists)));
     }
 }

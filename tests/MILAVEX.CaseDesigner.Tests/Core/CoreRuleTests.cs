@@ -1,6 +1,9 @@
 using MILAVEX.CaseDesigner.Core;
+using MILAVEX.CaseDesigner.Core.Menu;
+using MILAVEX.CaseDesigner.Core.Menu.Controls;
 using MILAVEX.CaseDesigner.Core.Units;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
+using Prism.Ioc;
 using Size = MILAVEX.CaseDesigner.Models.Size;
 
 namespace MILAVEX.CaseDesigner.Tests.Core;
@@ -47,5 +50,51 @@ public class CoreRuleTests
         Assert.Equal(new Size(10, 1, 0), size.FromMetric(UnitSystem.Imperial));
         Assert.Equal(size, size.FromMetric(UnitSystem.Imperial).AsMetric(UnitSystem.Imperial));
         Assert.Equal(["in", "mm"], [UnitSets.Length.GetAbbreviation(UnitSystem.US), UnitSets.Length.GetAbbreviation(UnitSystem.SI)]);
+        Assert.Equal(0.672, UnitSets.RelativeWeight.LengthBased.ToImperial(1));   // kg/m -> lbs/ft (was 7.233)
+        Assert.Equal(0.205, UnitSets.RelativeWeight.AreaBased.ToImperial(1));     // kg/m² -> lbs/ft² (was 23.73)
+        Assert.Equal(3.048, UnitSets.RelativeAmount.LengthBased.ToImperial(10));  // pcs/m -> pcs/ft (was 32.808)
+    }
+
+    [Fact]
+    public async Task IntegerParameterIsATypedValueThatLaterExpressionsCanUse()
+    {
+        var evaluator = AppServices.Create().Resolve<IExpressionEvaluator>();
+        var parameters = """[{"Name":"Width","Value":400},{"Name":"Half","Value":"I@Width / 2"},{"Name":"Twice","Value":"F@Half * 2"}]""".ToParameters();
+
+        var result = await evaluator.EvaluateParametersAsync(parameters);
+
+        Assert.IsType<int>(result.Single(p => p.Name == "Half").Value);
+        Assert.Equal(["Half=200", "Twice=400", "Width=400"], result.Select(p => $"{p.Name}={p.Value}").Order());
+    }
+
+    [Fact]
+    public void RackUnitHeightKeepsTypedOutOfRangeTextWithItsError()
+    {
+        // ViewModelBase asks for the keyboard shortcut service, whose scan stops at WPF types.
+        AppServices.Create(register: r => r.RegisterInstance<IKeyboardShortcutService>(new NoKeyboardShortcuts()));
+        var vm = new RackUnitHeightInputViewModel(new RackUnitHeightMenuItem { Title = "Height", MinValue = 40, MaxValue = 200, MinRangeValue = 1, MaxRangeValue = 4 });
+        vm.Value = 88.9;
+
+        vm.Text = "500";
+
+        Assert.Equal(("500", 88.9, true), (vm.Text, vm.Value, vm.HasErrors));
+    }
+
+    [Fact]
+    public void NegativeImperialFractionsKeepSignAndWholePart()
+    {
+        Assert.Equal(["-1 1/2", "-2", "-1/2", "2 1/2"], new[] { -1.5, -1.9, -0.5, 2.5 }.Select(v => v.ToFractions()));
+    }
+
+    [Fact]
+    public void LegacyKeysAreNotWrittenBackSoAnEditedComponentIdSurvivesReload()
+    {
+        var components = """[{"UniqueReference":"R1","Code":"OLD-ID"}]""".ToEditedTemplateComponents();
+        Assert.Equal("OLD-ID", components.Single().ComponentId);
+
+        components.Single().ComponentId = "NEW-ID";
+        var reloaded = components.ToJsonString().ToEditedTemplateComponents();
+
+        Assert.Equal("NEW-ID", reloaded.Single().ComponentId);
     }
 }

@@ -2,6 +2,7 @@ using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.Dialogs;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
+using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 
 namespace MILAVEX.CaseDesigner.Tests.Core;
 
@@ -67,6 +68,45 @@ public class DocumentJobTests
         Assert.Empty(app.Resolve<UserDataModel>().TemplateOverrides);
         Assert.Equal(LoadDocumentResult.Success, await documents.NewDocumentAsync(1));
         Assert.Equal(400, documents.ActiveDocument!.CaseComponents[0].Size.X);
+    }
+
+    [Fact]
+    public async Task CancelledAssemblyWaitDoesNotReleaseTheAssemblyLock()
+    {
+        var app = await AppServices.CreateAsync();
+        TestRows.SeedTemplate(app);
+        var documents = app.Resolve<IDocumentManagerService>();
+        await documents.NewDocumentAsync(1);
+        var assemblyLock = Member<SemaphoreSlim>(documents, "_assemblySemaphore");
+
+        await assemblyLock.WaitAsync();           // an assembly is running
+        var waiting = documents.ForceAssemble();  // queued behind it
+        var latest = documents.ForceAssemble();   // cancels the queued one
+        await waiting;
+        assemblyLock.Release();                   // the running assembly ends
+        await latest;
+
+        Assert.Equal(1, assemblyLock.CurrentCount);
+    }
+
+    [Fact]
+    public async Task OpenedDocumentTakesTheFilesWriteTimeAndReopeningItOnlyActivatesIt()
+    {
+        var app = await AppServices.CreateAsync();
+        TestRows.SeedTemplate(app);
+        var documents = app.Resolve<IDocumentManagerService>();
+        await documents.NewDocumentAsync(1);
+        var file = Path.Combine(app.Folder, "case.cdd");
+        app.Dialogs.NextFileName = file;
+        Assert.True(documents.SaveActiveDocument());
+        Assert.True(documents.CloseActiveDocument());
+        var saved = new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        File.SetLastWriteTimeUtc(file, saved);
+        File.SetLastAccessTimeUtc(file, DateTime.UtcNow); // read after it was saved
+
+        Assert.Equal(LoadDocumentResult.Success, await documents.OpenDocumentAsync(file));
+        Assert.Equal(saved, Member<DateTime>(documents.ActiveDocument!, "LastSavedTimeUtc"));
+        Assert.Equal(LoadDocumentResult.DocumentAlreadyOpen, await documents.OpenDocumentAsync(file));
     }
 
     private static string Json(IDocument document) =>

@@ -6,7 +6,9 @@ using MILAVEX.CaseDesigner.Core.DataTransfer;
 using MILAVEX.CaseDesigner.Core.Features.OOBE;
 using MILAVEX.CaseDesigner.Core.Settings;
 using MILAVEX.CaseDesigner.Data.Context;
+using MILAVEX.CaseDesigner.Models;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
+using static MILAVEX.CaseDesigner.Tests.TestSupport.TestReflection;
 using Prism.Ioc;
 using Entities = MILAVEX.CaseDesigner.Data.Entities;
 
@@ -149,6 +151,33 @@ public class ServiceJobTests
         Assert.False(Get<OobeSettings>(app).OobeEnabled);
         Assert.Contains("\"OobeEnabled\": false", File.ReadAllText(PathConstants.UserSettingsFilePath));
         Assert.Equal(LoadDocumentResult.Success, await app.Resolve<IDocumentManagerService>().OpenDocumentAsync(sample));
+    }
+
+    [Fact]
+    public async Task ImperialCalculationGivesLengthQuantitiesInFeet()
+    {
+        var app = await AppServices.CreateAsync();
+        Get<GeneralSettings>(app).UnitSystem = MILAVEX.CaseDesigner.Core.Units.UnitSystem.Imperial;
+        var detail = new PriceCalculationDetail { CalculationUnit = ComponentCalculationUnit.Length, Quantity = 2.5, Price = 10 };
+
+        Member<List<PriceCalculationDetail>>(app.Resolve<IPriceCalculationService>(), "RecalculatePricesByUnitSystem", new List<PriceCalculationDetail> { detail });
+
+        Assert.Equal(8.2, detail.Quantity); // 2.5 m in ft, the unit the row is labelled with
+    }
+
+    [Fact]
+    public void GroupsHiddenBeforeTheToolbarIsHiddenAreHiddenAgainWhenItIsShown()
+    {
+        var app = AppServices.Create();
+        var groups = app.Resolve<IDisplayGroupService>();
+        groups.SetGroups(["A", "B", "C"]);
+        groups.HideDisplayGroup("B");
+
+        groups.HideToolbar();
+        Assert.Equal(["C", "B", "A"], groups.VisibleGroups);
+        groups.ShowToolbar();
+
+        Assert.Equal(["C", "A"], groups.VisibleGroups);
     }
 
     private static void AddPrice(AppServices app, string code, double price)

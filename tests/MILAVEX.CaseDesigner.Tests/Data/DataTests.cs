@@ -1,5 +1,7 @@
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 using MILAVEX.CaseDesigner.Common.Encryption;
 using MILAVEX.CaseDesigner.Core.Database;
 using MILAVEX.CaseDesigner.Data;
@@ -137,6 +139,22 @@ public sealed class DataTests : IDisposable
             Assert.Equal(("C-100", 1.5, true, "[{\"x\":1}]", 2), (read.Code, read.Weight, read.Active, read.Drillings, read.Category.Sort));
             Assert.Equal(new byte[] { 9, 8, 7 }, read.Asset3D.Content);
         }
+    }
+
+    [Fact]
+    public async Task RenameMigrationKeepsStoredOverrideRowsUpAndDown()
+    {
+        var cs = Cs("UserDb.db");
+        await using var context = UserDb(cs);
+        var migrator = context.GetService<IMigrator>();
+        await migrator.MigrateAsync("20231110140421_Initial");
+        await context.Database.ExecuteSqlRawAsync("INSERT INTO CustomComponentPropertyOverrides (Id, ComponentId, BasePrice, ShowInSelectionLists) VALUES (7, 42, 9.5, 0), (9, 43, NULL, 1)");
+        const string rows = "SELECT Id || ':' || ComponentId || ':' || IFNULL(BasePrice, '') || ':' || ShowInSelectionLists FROM {0} ORDER BY Id";
+
+        await migrator.MigrateAsync("20231206160829_RenameCustomComponentPropertyOverrides");
+        Assert.Equal(["7:42:9.5:0", "9:43::1"], Query(cs, string.Format(rows, "ComponentPropertyOverrides")));
+        await migrator.MigrateAsync("20231110140421_Initial");
+        Assert.Equal(["7:42:9.5:0", "9:43::1"], Query(cs, string.Format(rows, "CustomComponentPropertyOverrides")));
     }
 
     public void Dispose()

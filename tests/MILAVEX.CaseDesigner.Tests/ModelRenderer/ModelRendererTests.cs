@@ -5,6 +5,7 @@ using devDept.Geometry;
 using devDept.Serialization;
 using MILAVEX.CaseDesigner.Core;
 using MILAVEX.CaseDesigner.Core.EyeShot;
+using MILAVEX.CaseDesigner.Core.Settings;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Models;
 using MILAVEX.CaseDesigner.Modules.ModelRenderer;
@@ -41,14 +42,15 @@ public class ModelRendererTests
         {
             db.Categories.AddRange(TestRows.Category(1, ComponentCategory.Panels), TestRows.Category(2, ComponentCategory.Latches), TestRows.Category(3, ComponentCategory.Fasteners),
                 TestRows.Category(4, ComponentCategory.Padding), TestRows.Category(5, ComponentCategory.CastorBoards), TestRows.Category(6, ComponentCategory.Wheels),
-                TestRows.Category(7, ComponentSubCategory.CastorBoardFull), TestRows.Category(8, ComponentSubCategory.CastorPlaceHolder), TestRows.Category(9, ComponentSubCategory.SurfaceCastor));
+                TestRows.Category(7, ComponentSubCategory.CastorBoardFull), TestRows.Category(8, ComponentSubCategory.CastorPlaceHolder), TestRows.Category(9, ComponentSubCategory.SurfaceCastor),
+                TestRows.Category(10, ComponentSubCategory.CastorBoardMountingPlate));
             db.Binaries.AddRange(Asset(1, 100, 100, 3, true), Asset(2, 20, 10, 5), Asset(3, 2, 2, 6), Asset(4, 100, 100, 10, true), Asset(5, 60, 60, 20), Asset(6, 100, 100, 10, true));
             db.Components.AddRange(Component(1, "PNL-1", 1, 1, Operation3D.Scale, """{"Axis":"Y","Value":80}"""), Component(2, "PNL-2", 1, 1, Operation3D.Scale),
                 Component(3, "LAT-1", 2, 2), Component(4, "LAT-2", 2, 2, snap: """{"Axis":"Y","Value":5}"""),
                 // The default rivet (ConstructionSettings.DefaultRivetCode) that components fall back to.
                 Component(5, "SG-91510GE", 3, 3), Component(6, "PAD-1", 4, 6, Operation3D.Scale), Component(7, "PAD-2", 4, 6, Operation3D.Scale),
                 Component(8, "CB-1", 5, 4, Operation3D.Scale, subCategoryId: 7), Component(9, "WPH2_6C6D925D35654BAFA098D23FDB7EC687", 6, 5, subCategoryId: 8),
-                Component(10, "CST-1", 6, 5, subCategoryId: 9));
+                Component(10, "CST-1", 6, 5, subCategoryId: 9), Component(11, "MP-1", 5, 5, subCategoryId: 10));
             db.Templates.Add(new Entities.Template("Case")
             {
                 Id = 1,
@@ -286,5 +288,96 @@ public class ModelRendererTests
         var read = new ReadSTEP(file);
         read.DoWork();
         Assert.Equal(4, read.Entities.Length);
+    }
+
+    [Fact]
+    public void EveryEntityIsRemovedByTheIdsThePredicateFinds()
+    {
+        // An entity without component data (Id "", Name null), as the design surface clears the modeler.
+        _modeler.AddOrUpdateEntity(new Line(Point3D.Origin, new Point3D(10, 0, 0)));
+
+        Assert.Equal(5, _app.Resolve<IEyeShotModelerService>().RemoveEntities(_ => true));
+        Assert.Empty(_modeler.ModelEntities);
+    }
+
+    [Fact]
+    public void EntityTurnedAboutItsOwnYAxisKeepsThatTurnAgainstItsParent()
+    {
+        var modeling = _app.Resolve<IEyeShotModelerService>();
+        var axis = Entity("L1").Direction(Vector3D.AxisY)!;
+
+        modeling.TransformEntity("L1", Transformation.CreateRotation(Utility.DegToRad(90), axis, Entity("L1").InsertionPoint));
+        Assert.Equal(90, Entity("L1").CaseComponent()!.VectorRotation!.Value.Angle, 3);
+
+        // Turned back, it is aligned with its parent again.
+        modeling.TransformEntity("L1", Transformation.CreateRotation(Utility.DegToRad(-90), axis, Entity("L1").InsertionPoint));
+        Assert.Null(Entity("L1").CaseComponent()!.VectorRotation);
+    }
+
+    [Fact]
+    public void EntityHalfTurnedAboutItsOwnYAxisTurnsAboutThatAxis()
+    {
+        var modeling = _app.Resolve<IEyeShotModelerService>();
+        var axis = Entity("L1").Direction(Vector3D.AxisY)!;
+
+        modeling.TransformEntity("L1", Transformation.CreateRotation(Utility.DegToRad(180), axis, Entity("L1").InsertionPoint));
+
+        var rotation = Entity("L1").CaseComponent()!.VectorRotation!.Value;
+        Assert.Equal(180, rotation.Angle, 3);
+        Assert.Equal(1, Math.Abs(rotation.Vector3D * axis), 3);
+    }
+
+    [Fact]
+    public async Task TrimmedComponentKeepsASolidShorterThanItsLength()
+    {
+        using (var db = _app.Resolve<Func<CaseDesignerModel>>()())
+        {
+            // A 20 wide solid on a component 100 long (trimmed along X): nothing to cut, kept as it is.
+            db.Binaries.Add(Asset(7, 20, 10, 5, true));
+            db.Components.Add(Component(12, "RCK-1", 2, 7, Operation3D.Trim_X));
+            db.SaveChanges();
+        }
+
+        var rack = (BlockReference)(await AddAsync("RCK-1", "P1", 100, 20))!;
+
+        var solid = Assert.Single(_modeler.ModelBlocks[rack.BlockName].Entities.OfType<Solid>());
+        Assert.Equal(20, solid.BoxSize.X, 3);
+    }
+
+    [Fact]
+    public async Task HardwareIsAddedWhenTheDefaultRivetCodeMatchesNoComponent()
+    {
+        // The settings name a default rivet that is not in the database: the default fastener is then null.
+        _app.Resolve<IEnumerable<ISettings>>().GetByTypeOrDefault<ConstructionSettings>().DefaultRivetCode = "NO-RIVET";
+        await _app.Resolve<IEyeShotModelerService>().UpdateDefaultFastener();
+
+        var latch = await AddAsync("LAT-1", "P1", 100, 20);
+
+        Assert.NotNull(latch);
+        Assert.Equal("P1", latch.ParentReference());
+    }
+
+    [Fact]
+    public async Task RotatedMountingPlatesAreRebuiltOnTheirPanel()
+    {
+        var boards = Interactable<ICastorBoardService>();
+        await boards.AddAsync("MP-1", "B1", new Point2D(0, 0));
+        var plate = _modeler.ModelEntities.First(x => x.ComponentId() == "MP-1");
+
+        Assert.True(await boards.RotateAsync(plate.Id(), 90));
+
+        // Without the mend all four plates are removed and none is re-added.
+        Assert.Equal(4, _modeler.ModelEntities.Count(x => x.ComponentId() == "MP-1" && x.ParentReference() == "B1"));
+    }
+
+    [Fact]
+    public void SideViewHidesNoPanelsForPadding()
+    {
+        var visible = _modeler.ModelEntities.Where(x => x.Visible).Ids();
+
+        _app.Resolve<IPaddingService>().HidePanelsForView(CaseView.Left, 1);
+
+        // Without the mend the empty filter matches the first entity, and it and its children are hidden.
+        Assert.Equal(visible, _modeler.ModelEntities.Where(x => x.Visible).Ids());
     }
 }

@@ -62,4 +62,21 @@ public class CaseComponentMergersTests
         c.FillCustomPropertiesFromOverrides(new ComponentPropertyOverrides(), null!);
         Assert.Equal("STD", c.Code);
     }
+
+    [Fact]
+    public void CategoryWithNullAdminOnlyAndSortReadsAsFalseAndZero()
+    {
+        var category = Newtonsoft.Json.JsonConvert.DeserializeObject<Category>(
+            """{"id":4,"description":"Panels","enumValue":1,"parentCategoryId":null,"adminOnly":null,"sort":null}""")!;
+        Assert.Equal((4, false, 0), (category.Id, category.AdminOnly, category.Sort));
+    }
+
+    [Fact]
+    public void EmptyOverridesSetNothingAndLeaveTheSelectionListFlagUnset()
+    {
+        Assert.False(new ComponentPropertyOverrides().AnyValuesSet());
+        var c = new CaseComponent { CustomShowInSelectionLists = false };
+        c.FillCustomPropertiesFromOverrides(new ComponentPropertyOverrides(), null!);
+        Assert.Null(c.CustomShowInSelectionLists);
+    }
 }

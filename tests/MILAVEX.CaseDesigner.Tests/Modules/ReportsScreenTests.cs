@@ -88,4 +88,53 @@ public class ReportsScreenTests
         preview.PreviewReport.ExportToPdf(file);
         Assert.Contains("FrontSnapShot: 3 bytes", File.ReadAllLines(file));
     }
+
+    [Fact]
+    public async Task PanelsAndExtrusionsWhoseSizesDifferByRoundingShareOneRow()
+    {
+        var (app, _) = await CreateScreenAsync();
+        SeedCatalogue(app);
+        var documents = app.Resolve<IDocumentManagerService>();
+        await documents.NewDocumentAsync(1);
+        var components = documents.ActiveDocument!.CaseComponents;
+        components.Clear();
+        var panels = new Category(1, "Panels", (int)ComponentCategory.Panels, null, false, 1);
+        var extrusions = new Category(3, "Extrusions", (int)ComponentCategory.Extrusions, null, false, 2);
+        components.Add(new CaseComponent { ComponentId = "cid-1", Code = "P-1", Category = panels, Size = new Size(400, 300, 9) });
+        components.Add(new CaseComponent { ComponentId = "cid-1", Code = "P-1", Category = panels, Size = new Size(400.000001, 300, 9) });
+        components.Add(new CaseComponent { ComponentId = "cid-2", Code = "R-1", Category = extrusions, Size = new Size(500, 20, 20) });
+        components.Add(new CaseComponent { ComponentId = "cid-2", Code = "R-1", Category = extrusions, Size = new Size(500.000001, 20, 20) });
+
+        var report = new DocumentReport(documents.ActiveDocument, MILAVEX.CaseDesigner.Core.Units.UnitSystem.Metric);
+
+        Assert.Equal(2, Assert.Single(report.Panels).Amount);
+        Assert.Equal(2, Assert.Single(report.Extrusions).Amount);
+    }
+
+    private sealed class DesignerReport(XtraReport report) : DevExpress.Xpf.Reports.UserDesigner.IReportProvider
+    {
+        public XtraReport GetReport() => report;
+    }
+
+    [Fact]
+    public async Task ANewDesignerReportWithoutTagGetsToTheSaveCall()
+    {
+        var (app, ids) = await CreateScreenAsync();
+        var storage = app.Resolve<IReportStorageService>();
+
+        // No API server runs here, so the save gets as far as the API call and reports its failure.
+        var error = Assert.Throws<Exception>(() => storage.Save(ids[0].ToString(), new DesignerReport(storage.CreateNew()), false, "New layout", null!));
+        Assert.Equal("Could not save report, please check the logs", error.Message);
+    }
+
+    [Fact]
+    public async Task DxfExportWithNoOpenDocumentAsksForAFile()
+    {
+        var (app, _) = await CreateScreenAsync();
+        var preview = app.Resolve<ReportPreviewViewModel>();
+        Assert.Null(app.Resolve<IDocumentManagerService>().ActiveDocument);
+
+        preview.ExportDxfCommand.Execute(); // the test dialog answers Cancel, so nothing is exported
+        Assert.Empty(app.Dialogs.Shown);
+    }
 }

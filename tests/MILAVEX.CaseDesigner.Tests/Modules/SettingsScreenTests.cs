@@ -86,4 +86,22 @@ public class SettingsScreenTests
         Assert.Equal(["Settings exported successfully."], app.Dialogs.Shown);
         Assert.True(new FileInfo(app.Dialogs.NextFileName).Length > 0);
     }
+
+    [Fact]
+    public async Task SaveFollowsADxfLayerNameErrorWhileTheScreenIsOpen()
+    {
+        var (_, regions, buttons, main) = await CreateScreenAsync();
+        buttons[3].SelectSectionCommand.Execute();
+        var (_, _, parameters) = regions.Requests.Last(r => r.Region == "ContentRegion");
+        RecordingRegionManager.Arrive(main, parameters);
+        var layer = main.Settings.OfType<DxfGenerationSettings>().Single().DxfLayers.First();
+        var raised = 0;
+        main.SaveSettingsCommand.CanExecuteChanged += (_, _) => raised++;
+
+        layer.Name = "ab"; // layer names need at least three characters
+        Assert.True(raised > 0);
+        Assert.False(main.SaveSettingsCommand.CanExecute(null));
+        layer.Name = "ROUTING-2";
+        Assert.True(main.SaveSettingsCommand.CanExecute(null));
+    }
 }
