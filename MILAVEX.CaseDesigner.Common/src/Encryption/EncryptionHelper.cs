@@ -41,27 +41,13 @@ public static class EncryptionHelper
             return null;
         }
 
-        try
-        {
-            var res = Encrypt(Encoding.UTF8.GetBytes(dataToEncrypt));
-            return res is not null ? Convert.ToBase64String(res) : dataToEncrypt;
-        }
-        catch (Exception)
-        {
-            throw;
-        }
+        var res = Encrypt(Encoding.UTF8.GetBytes(dataToEncrypt));
+        return res is not null ? Convert.ToBase64String(res) : dataToEncrypt;
     }
 
     public static byte[]? EncryptBinary(byte[] dataToEncrypt)
     {
-        try
-        {
-            return Encrypt(dataToEncrypt);
-        }
-        catch (Exception)
-        {
-            throw;
-        }
+        return Encrypt(dataToEncrypt);
     }
 
     private static byte[]? Encrypt(byte[]? dataToEncrypt)
