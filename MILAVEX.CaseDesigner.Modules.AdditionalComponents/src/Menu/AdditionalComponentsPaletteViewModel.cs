@@ -84,7 +84,7 @@ namespace MILAVEX.CaseDesigner.Modules.AdditionalComponents.Menu
 		}
 
 		/// <summary>
-		/// An unknown component id or ownership means the menu is stale, so the whole menu is
+		/// An unknown component id or ownership, or a removal, means the menu is stale, so the whole menu is
 		/// reloaded instead of patched; a null event also lands here and triggers a reload.
 		/// </summary>
 		private async void UpdateComponentData(ComponentSavedEventArgs optionData)
