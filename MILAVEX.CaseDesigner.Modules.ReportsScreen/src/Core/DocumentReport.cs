@@ -81,7 +81,7 @@ public class DocumentReport
     public IEnumerable<DocumentReportHardware> Extrusions =>
         _activeDocument.CaseComponents
             .Where(x => x.CategoryType == ComponentCategory.Extrusion && !IsExtrusionCutted(x.UniqueReference))
-            .Aggregate(new List<CaseComponent>(), (list, m) => { if (!list.Any(g => g.ComponentId == m.ComponentId && Math.Abs(g.Size.X - m.Size.X) < DoubleConsideredEqualToleranceValue)) list.Add(m); return list; })
+            .Aggregate(new List<CaseComponent>(), (list, m) => KeepFirstOfEach(list, m, HasSameLength))
             .OrderBy(c => c.Code)
             .Select(g =>
                 new DocumentReportHardware
@@ -89,7 +89,7 @@ public class DocumentReport
                     CaseComponent = g,
                     Dimension = GetDimensionByCalculationFactorAndUnitSystem(g),
                     Amount = _activeDocument.CaseComponents.Count(x =>
-                        x.ComponentId == g.ComponentId && !IsExtrusionCutted(x.UniqueReference) && Math.Abs(x.Size.X - g.Size.X) < DoubleConsideredEqualToleranceValue)
+                        HasSameLength(x, g) && !IsExtrusionCutted(x.UniqueReference))
                 }
             );
 
@@ -100,7 +100,7 @@ public class DocumentReport
     public IEnumerable<DocumentReportHardware> Panels =>
         _activeDocument.CaseComponents
             .Where(x => x.CategoryType == ComponentCategory.Panel)
-            .Aggregate(new List<CaseComponent>(), (list, m) => { if (!list.Any(g => g.ComponentId == m.ComponentId && Math.Abs(g.Size.X - m.Size.X) < DoubleConsideredEqualToleranceValue && Math.Abs(g.Size.Y - m.Size.Y) < DoubleConsideredEqualToleranceValue)) list.Add(m); return list; })
+            .Aggregate(new List<CaseComponent>(), (list, m) => KeepFirstOfEach(list, m, HasSameSize))
             .OrderBy(c => c.Code)
             .Select(g =>
                 new DocumentReportHardware
@@ -108,7 +108,7 @@ public class DocumentReport
                     CaseComponent = g,
                     Dimension = GetDimensionByCalculationFactorAndUnitSystem(g),
                     Amount = _activeDocument.CaseComponents.Count(x =>
-                        x.ComponentId == g.ComponentId && Math.Abs(x.Size.X - g.Size.X) < DoubleConsideredEqualToleranceValue && Math.Abs(x.Size.Y - g.Size.Y) < DoubleConsideredEqualToleranceValue)
+                        HasSameSize(x, g))
                 }
             );
 
@@ -116,7 +116,7 @@ public class DocumentReport
     public IEnumerable<DocumentReportHardware> Padding =>
         _activeDocument.CaseComponents
             .Where(x => x.CategoryType == ComponentCategory.Padding)
-            .Aggregate(new List<CaseComponent>(), (list, m) => { if (!list.Any(g => g.ComponentId == m.ComponentId && Math.Abs(g.Size.X - m.Size.X) < DoubleConsideredEqualToleranceValue && Math.Abs(g.Size.Y - m.Size.Y) < DoubleConsideredEqualToleranceValue)) list.Add(m); return list; })
+            .Aggregate(new List<CaseComponent>(), (list, m) => KeepFirstOfEach(list, m, HasSameSize))
             .OrderBy(c => c.Code)
             .Select(g =>
                 new DocumentReportHardware
@@ -124,9 +124,29 @@ public class DocumentReport
                     CaseComponent = g,
                     Dimension = GetDimensionByCalculationFactorAndUnitSystem(g),
                     Amount = _activeDocument.CaseComponents.Count(x =>
-                        x.ComponentId == g.ComponentId && Math.Abs(x.Size.X - g.Size.X) < DoubleConsideredEqualToleranceValue && Math.Abs(x.Size.Y - g.Size.Y) < DoubleConsideredEqualToleranceValue)
+                        HasSameSize(x, g))
                 }
     );
+
+    /// <summary>
+    /// Same component and length within DoubleConsideredEqualToleranceValue, so lengths that differ
+    /// only by rounding count as one.
+    /// </summary>
+    private static bool HasSameLength(CaseComponent a, CaseComponent b) =>
+        a.ComponentId == b.ComponentId && Math.Abs(a.Size.X - b.Size.X) < DoubleConsideredEqualToleranceValue;
+
+    private static bool HasSameSize(CaseComponent a, CaseComponent b) =>
+        HasSameLength(a, b) && Math.Abs(a.Size.Y - b.Size.Y) < DoubleConsideredEqualToleranceValue;
+
+    /// <summary>
+    /// Adds the component unless one the comparison holds equal is already listed, so each row is
+    /// the first of its group.
+    /// </summary>
+    private static List<CaseComponent> KeepFirstOfEach(List<CaseComponent> list, CaseComponent component, Func<CaseComponent, CaseComponent, bool> isSame)
+    {
+        if (!list.Any(g => isSame(g, component))) list.Add(component);
+        return list;
+    }
 
     /// <summary>
     /// Each view getter throws if Snapshots is unset or lacks that view, so every view must be
