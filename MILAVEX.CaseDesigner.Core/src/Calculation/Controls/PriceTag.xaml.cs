@@ -78,13 +78,10 @@ public partial class PriceTag : UserControl, IComponentConnector
         if (UnitSystem.HasValue)
         {
             weightUnit = Units.UnitSets.Weight.GetAbbreviation(UnitSystem.Value);
-
-            if (UnitSystem.Value == Units.UnitSystem.Imperial)
-            {
-                displayWeight = Units.UnitSets.Weight.ToImperial(Weight);
-            }
         }
-        else if (!isMetric)
+
+        // Without a unit system the culture's region decides, as it does for the unit label.
+        if (UnitSystem.HasValue ? UnitSystem.Value == Units.UnitSystem.Imperial : !isMetric)
         {
             displayWeight = Units.UnitSets.Weight.ToImperial(Weight);
         }
