@@ -65,6 +65,18 @@ public sealed class EyeShotRenderer : Design, IEyeShotRenderer, IEyeShotModel
 
     public void SetView(viewType viewType, bool zoomFit, bool animate)
     {
+        TrackView(viewType);
+        base.SetView(viewType, zoomFit, animate);
+    }
+
+    private void SetTrackedView(viewType view)
+    {
+        TrackView(view);
+        base.SetView(view);
+    }
+
+    private void TrackView(viewType view)
+    {
         // TopLeftFront is the startup view and is never recorded as the previous view, so
         // PreviousViewOrientation keeps the last non-default orientation.
         if (_currentViewType != viewType.TopLeftFront)
@@ -72,19 +84,7 @@ public sealed class EyeShotRenderer : Design, IEyeShotRenderer, IEyeShotModel
             _previousViewType = _currentViewType;
         }
 
-        _currentViewType = viewType;
-        base.SetView(viewType, zoomFit, animate);
-    }
-
-    private void SetTrackedView(viewType view)
-    {
-        if (_currentViewType != viewType.TopLeftFront)
-        {
-            _previousViewType = _currentViewType;
-        }
-
         _currentViewType = view;
-        base.SetView(view);
     }
     public void SetViewOrientation(CaseView viewOrientation, bool zoomFit, bool animate)
     {
