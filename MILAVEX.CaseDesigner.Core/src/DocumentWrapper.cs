@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using MILAVEX.CaseDesigner.Models;
 
 namespace MILAVEX.CaseDesigner.Core;
@@ -66,7 +67,7 @@ internal class DocumentWrapper : Document
 
         DocumentWrapper doc = new DocumentWrapper(template)
         {
-            CaseComponents = savedDocument.CaseComponents,
+            CaseComponents = new ObservableCollection<CaseComponent>(savedDocument.CaseComponents),
             Version = savedDocument.Version,
             Thumbnail = savedDocument.Thumbnail,
             AlteredTemplateComponents = new HashSet<AlteredTemplateComponent>(savedDocument.AlteredTemplateComponents),

@@ -1,4 +1,5 @@
 using MILAVEX.CaseDesigner.Core;
+using MILAVEX.CaseDesigner.Core.DataServices;
 using MILAVEX.CaseDesigner.Core.Dialogs;
 using MILAVEX.CaseDesigner.Data.Context;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
@@ -68,6 +69,25 @@ public class DocumentJobTests
         Assert.Empty(app.Resolve<UserDataModel>().TemplateOverrides);
         Assert.Equal(LoadDocumentResult.Success, await documents.NewDocumentAsync(1));
         Assert.Equal(400, documents.ActiveDocument!.CaseComponents[0].Size.X);
+    }
+
+    [Fact]
+    public async Task DocumentStartedFromAnOverrideLeavesTheOverridesComponentsAlone()
+    {
+        var app = await AppServices.CreateAsync();
+        TestRows.SeedTemplate(app);
+        var documents = app.Resolve<IDocumentManagerService>();
+        await documents.NewDocumentAsync(1);
+        Assert.True(await documents.SaveAsNewTemplateAsync());
+        var templates = app.Resolve<ITemplateDataService>();
+        var templateOverride = (await templates.GetTemplateOverrideAsync(1))!;
+
+        // DocumentWrapper is internal: its factory as NewDocumentAsync calls it for a template with an override.
+        var createAsNew = typeof(IDocument).Assembly.GetType("MILAVEX.CaseDesigner.Core.DocumentWrapper")!.GetMethod("CreateDocumentAsNew")!;
+        var document = (IDocument)createAsNew.Invoke(null, [(await templates.GetAsync(1))!, templateOverride])!;
+        document.CaseComponents.Clear();
+
+        Assert.Equal(2, templateOverride.CaseDesignerFile.Document.CaseComponents.Count);
     }
 
     [Fact]
