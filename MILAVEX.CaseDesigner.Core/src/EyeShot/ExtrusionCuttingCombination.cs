@@ -61,9 +61,10 @@ public record ExtrusionCuttingCombination
         };
 
     /// <summary>
-    /// Raised by the owning collection each time an equal combination is found.
+    /// Raised by the owning collection, by the pieces it counts, each time an equal combination
+    /// is found.
     /// </summary>
-    public void IncreaseAmount() => Amount++;
+    public void IncreaseAmount(int amount) => Amount += amount;
 
     /// <summary>
     /// Views are kept as newline-separated text; a view already present is not added twice. The

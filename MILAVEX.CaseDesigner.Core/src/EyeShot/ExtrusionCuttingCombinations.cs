@@ -109,7 +109,7 @@ public record ExtrusionCuttingCombinations
 
         if (current is not null)
         {
-            current.IncreaseAmount();
+            current.IncreaseAmount(combination.Amount);
             current.UpdateViews(combination.ViewsString);
         }
         else

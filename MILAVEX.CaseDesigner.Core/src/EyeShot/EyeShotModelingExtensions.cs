@@ -208,18 +208,18 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
         /// </summary>
         public static Vector3D NormalizePositive(this Vector3D input)
         {
-            // This mutates the caller's vector (Normalize in place) and then forces every negative
-            // component to 1, so the result is not unit length once any component is replaced.
+            // This mutates the caller's vector (Normalize in place), which the callers rely on, and
+            // then flips every negative component, so the result stays unit length.
             input.Normalize();
 
             if (input.X < 0.0)
-                input.X = 1;
+                input.X = -input.X;
 
             if (input.Y < 0.0)
-                input.Y = 1;
+                input.Y = -input.Y;
 
             if (input.Z < 0.0)
-                input.Z = 1;
+                input.Z = -input.Z;
 
             return input;
         }
@@ -961,9 +961,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
         public static BlockKeyedCollection CloneWithEntityData(this IEnumerable<Block>? input)
         {
-            // Skip(1) drops the first block of the collection; the remaining blocks are cloned
-            // whole, without the per-entity clone used by the single-block overload.
-            return input.IsNotUsable() ? new BlockKeyedCollection() : new BlockKeyedCollection(input.Skip(1).Select(b => (Block)b.Clone()));
+            // Every block is cloned with the single-block overload, so its entities copy EntityData.
+            return input.IsNotUsable() ? new BlockKeyedCollection() : new BlockKeyedCollection(input.Select(b => b.CloneWithEntityData()));
         }
 
 
@@ -980,9 +979,8 @@ namespace MILAVEX.CaseDesigner.Core.EyeShot
 
         public static IEnumerable<Entity> GetUserAddedEntitiesByView(this IReadOnlyList<Entity>? input, CaseView caseView)
         {
-            // Entities without component data throw at the first check, because the ! only
-            // silences the compiler.
-            return !input.IsNullOrEmpty() ? input.Where(x => x.CaseComponent()!.IsTemplateComponent == false && x.CaseComponent()?.CaseView == caseView) : [];
+            // Entities without component data are left out.
+            return !input.IsNullOrEmpty() ? input.Where(x => x.CaseComponent()?.IsTemplateComponent == false && x.CaseComponent()?.CaseView == caseView) : [];
         }
 
 

@@ -1,9 +1,14 @@
+using devDept.Eyeshot;
+using devDept.Eyeshot.Entities;
+using devDept.Geometry;
 using MILAVEX.CaseDesigner.Core;
+using MILAVEX.CaseDesigner.Core.EyeShot;
 using MILAVEX.CaseDesigner.Core.Menu;
 using MILAVEX.CaseDesigner.Core.Menu.Controls;
 using MILAVEX.CaseDesigner.Core.Units;
 using MILAVEX.CaseDesigner.Tests.TestSupport;
 using Prism.Ioc;
+using MILAVEX.CaseDesigner.Models;
 using Size = MILAVEX.CaseDesigner.Models.Size;
 
 namespace MILAVEX.CaseDesigner.Tests.Core;
@@ -96,5 +101,34 @@ public class CoreRuleTests
         var reloaded = components.ToJsonString().ToEditedTemplateComponents();
 
         Assert.Equal("NEW-ID", reloaded.Single().ComponentId);
+    }
+
+    private static BlockReference Extrusion(string id, ComponentSubCategory subCategory, CaseView view = CaseView.Front) =>
+        new("EXT") { EntityData = new CaseComponent { UniqueReference = id, ComponentId = "EXT-1", CaseView = view, SubCategory = new Category(1) { EnumValue = (int)subCategory } } };
+
+    [Fact]
+    public void PiecesCountedInOneSubCategoryAllReachTheMergedCount()
+    {
+        var entities = new EntityList { Extrusion("E1", ComponentSubCategory.P_mainExtrusion), Extrusion("C1", ComponentSubCategory.Q_extrusionCap), Extrusion("C2", ComponentSubCategory.Q_extrusionCap) };
+
+        var combinations = new ExtrusionCuttingCombinations().CreateFromEntities(entities, "");
+
+        Assert.Equal(3, combinations.Items.Single().Amount);
+    }
+
+    [Fact]
+    public void EntityHelpersKeepEveryInputAndDirectionsStayUnitLength()
+    {
+        var direction = new Vector3D(3, -4, 0).NormalizePositive();
+        Assert.Equal((0.6, 0.8, 0.0), (direction.X, direction.Y, direction.Z));
+
+        var blocks = new[] { new Block("A"), new Block("B") };
+        blocks[0].Entities.Add(Extrusion("E1", ComponentSubCategory.P_mainExtrusion));
+        var clones = blocks.CloneWithEntityData();
+        Assert.Equal(["A", "B"], clones.Select(b => b.Name));
+        Assert.NotSame(blocks[0].Entities[0].EntityData, clones["A"].Entities[0].EntityData);
+
+        IReadOnlyList<Entity> entities = [new Line(Point3D.Origin, new Point3D(10, 0, 0)), Extrusion("E2", ComponentSubCategory.P_mainExtrusion, CaseView.Top)];
+        Assert.Equal(["E2"], entities.GetUserAddedEntitiesByView(CaseView.Top).Select(e => e.Id()));
     }
 }
