@@ -26,12 +26,6 @@ public partial class EyeShotModelerService : IEyeShotModelerService
 
         // Get current parent
         var parentEntity = ModelerEntities.GetEntityById(entity.ParentReference());
-        // An entity with no resolvable current parent is left alone, since the rotation correction
-        // below needs the old parent's angle.
-        if (parentEntity is null)
-        {
-            return null;
-        }
 
         // Find best parent
         var bestParent = entity.FindClosestParent(
@@ -48,8 +42,9 @@ public partial class EyeShotModelerService : IEyeShotModelerService
         {
             entity.CaseComponent().ParentReference = bestParent.Id();
 
-            // Correct rotation angle
-            var rotationChange =
+            // Correct rotation angle; an entity with no resolvable current parent has no old angle
+            // to correct from, so it keeps its rotation.
+            var rotationChange = parentEntity is not null &&
                 Math.Abs(bestParent.RotationAngle() - parentEntity.RotationAngle())
                 > MaxFloatDifferenceValue;
             if (rotationChange)

@@ -275,6 +275,16 @@ public class ModelRendererTests
     }
 
     [Fact]
+    public void EntityWhoseParentIsGoneIsAnchoredOnTheClosestParent()
+    {
+        Entity("L1").CaseComponent()!.ParentReference = "removed panel";
+
+        // As the castor board service anchors its plates on panels.
+        Assert.True(_app.Resolve<IEyeShotModelerService>().SetAnchors("L1", ComponentCategory.Panel));
+        Assert.Equal("P1", Entity("L1").ParentReference());
+    }
+
+    [Fact]
     public void StepExportWritesTheDocumentsComponents()
     {
         // The renderer's document as the design surface fills it from the modeler.
