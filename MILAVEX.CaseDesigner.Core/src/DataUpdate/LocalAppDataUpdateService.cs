@@ -139,9 +139,9 @@ namespace MILAVEX.CaseDesigner.Core.DataUpdate
                     var apiBinary = await _apiClient.GetBinaryByIdAsync(apiBinaryId);
                     if (apiBinary == null)
                     {
-                        // A missing binary ends this step early: ids after it are not processed
-                        // and nothing in this step is saved, yet the overall update still goes on.
-                        return;
+                        // A missing binary fails the step, so the whole update is rolled back and
+                        // tried again in full on the next run.
+                        throw new InvalidOperationException($"The server returned no binary for id {apiBinaryId}.");
 
                     }
                     updatedEntity = _mapper.Map<MILAVEX.CaseDesigner.Data.Entities.Binary>(apiBinary);
