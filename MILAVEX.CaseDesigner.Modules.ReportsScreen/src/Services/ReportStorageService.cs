@@ -128,12 +128,12 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.Services
             }
 
             reportToSave.Name = reportTitle;
+            // A report saved as new gets its id here, so the designer keeps it for later saves.
+            reportToSave.Id = Guid.NewGuid();
 
             SaveReportAndUpdateToLocal(reportToSave);
 
-            // On Save As the id is always null or unusable here, so this returns that same value
-            // rather than an id for the new record.
-            return reportId;
+            return reportToSave.Id.ToString();
         }
 
         private void SaveReportAndUpdateToLocal(Report report)

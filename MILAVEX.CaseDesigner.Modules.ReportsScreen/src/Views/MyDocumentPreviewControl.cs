@@ -24,7 +24,7 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.Views
         }
 
         /// <summary>
-        /// Only DOCX and XLSX are accepted here, and PDF throws.
+        /// Only PDF, DOCX and XLSX are accepted here.
         /// </summary>
         private static MyExportOptionsVm GetExportOptionsVm(ExportFormat? format, string reportName)
         {
@@ -33,6 +33,7 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.Views
                 return format switch
                 {
 
+                    ExportFormat.Pdf => MyExportOptionsVm.CreatePdfVM(reportName ?? "PdfReport"),
                     ExportFormat.Docx => MyExportOptionsVm.CreateDocxVM(reportName ?? "DocxReport"),
                     ExportFormat.Xlsx => MyExportOptionsVm.CreateXlsxVM(reportName ?? "XlsxReport"),
                     _ => throw new ArgumentException($"Export format '{format}' is not supported"),
@@ -71,6 +72,13 @@ namespace MILAVEX.CaseDesigner.Modules.ReportsScreen.Views
             DocxExportOptions options = new DocxExportOptions();
             options.DocumentOptions.Author = "IT's ME";
             vm.ExportOptions.Assign(options);
+            return vm;
+        }
+
+        public static MyExportOptionsVm CreatePdfVM(string name)
+        {
+            MyExportOptionsVm vm = CreateDefaultVm(name, ExportFormat.Pdf);
+            vm.ExportOptions.Assign(new PdfExportOptions());
             return vm;
         }
 
