@@ -27,9 +27,11 @@ namespace MILAVEX.CaseDesigner.Modules.ModelRenderer.Core.Dialogs
 			this.Loaded += HardwareSelectionPopup_Loaded;
 		}
 
-		private void HardwareSelectionPopup_Loaded(object sender, RoutedEventArgs e)
+		private async void HardwareSelectionPopup_Loaded(object sender, RoutedEventArgs e)
 		{
 			SetCommandDataOnButtons();
+			// The replacement items may still be loading; WhenAny waits without rethrowing a failed load.
+			await System.Threading.Tasks.Task.WhenAny(_dataContext.DisplayItemsLoading);
 
 			//if no buttons available when the dialog is first openned close the dialog
 			if (!_dataContext.SelectionPossible && !AnyButtonEnabled())

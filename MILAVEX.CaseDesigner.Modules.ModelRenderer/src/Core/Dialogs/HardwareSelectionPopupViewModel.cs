@@ -49,6 +49,10 @@ public class HardwareSelectionPopupViewModel : ViewModelBase, IDialogAware
                                                !_selectedComponent.IsExternalComponent;
 
     public bool SelectionPossible => LookupItems.Any();
+    /// <summary>
+    /// The item load started by OnDialogOpened; the view waits for it before it decides to close.
+    /// </summary>
+    public Task DisplayItemsLoading { get; private set; } = Task.CompletedTask;
     public string EntityId { get; private set; }
 
     public StringId CurrentViewContext { get; private set; }
@@ -122,7 +126,8 @@ public class HardwareSelectionPopupViewModel : ViewModelBase, IDialogAware
         // Loading is not awaited, so LookupItems fills after this method returns and
         // SelectionPossible is raised only once loading ends. Exceptions from the load go to
         // SafeFireAndForget rather than to the caller.
-        LoadDisplayItems(_selectedComponent).SafeFireAndForget();
+        DisplayItemsLoading = LoadDisplayItems(_selectedComponent);
+        DisplayItemsLoading.SafeFireAndForget();
 
         _mirrorOptions = _mirrorService.GetEntityMirrorOptions(EntityId);
     }
